@@ -1,0 +1,14 @@
+using DbStudio.Core;
+using DbStudio.Data.Common.Metadata;
+
+namespace DbStudio.Data.Common.Script
+{
+    /// <summary>
+    /// Base for engine factories that return a script generator for each script type.
+    /// </summary>
+    internal abstract class AbstractScriptGeneratorFactory : IScriptGeneratorFactory
+    {
+        public abstract IScriptGenerator GetScriptGenerator(ScriptType scriptType);
+    }
+
+}

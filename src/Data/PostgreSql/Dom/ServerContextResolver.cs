@@ -1,0 +1,52 @@
+using DbStudio.Data.Common.Dom;
+using DbStudio.Data.Common;
+using DbStudio.Data.Common.Metadata;
+
+namespace DbStudio.Data.PostgreSql.Dom
+{
+    /// <summary>
+    /// Resolves a dotted object name to a server context.
+    /// </summary>
+    static class ServerContextResolver
+    {
+   
+        /// <summary>
+        /// Returns null for null or empty input.
+        /// </summary>
+        internal static ServerContext Resolve(string input, IServer currentServer)
+        {
+            if (input == null || input.Length == 0) return null;
+
+            string[] parts = input.Split(".".ToCharArray());
+            IServer server = null;
+            IDatabase database = null;
+            User user = null;
+            SchemaChild dbobject = null;
+            // Name parts are unquoted with the current server's language provider.
+            ILanguageProvider provider = DbStudioMain.DbProviderFactory.GetDbEngineProvider(currentServer).LanguageProvider;
+
+            foreach (string part in parts)
+            {
+                string tmp = provider.GetUnSafeObjectName(part);
+                // Server names are matched without regard to case.
+                if (ServerManager.IsServerName(tmp))
+                {
+                    server = ServerManager.GetServer(tmp);
+                }
+                else
+                {
+                    server = currentServer;
+                }
+            }
+
+            // When nothing is resolved, the current server and its default database are used.
+            if (server == null && database == null && user == null && dbobject == null)
+            {
+                server = currentServer;
+                database = currentServer.DefaultDatabase;
+            }
+
+            return new ServerContext(server, database, user, dbobject);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using DbStudio.Data.Common.Script;
+
+namespace DbStudio.Data.PostgreSql.Script
+{
+    internal class SchemaCreateScriptGenerator : AbstractScriptGenerator
+    {
+        /// <summary>
+        /// The schema name is inserted as stored, without quoting.
+        /// </summary>
+        public override string Generate(ScriptContext context)
+        {
+            return string.Format("CREATE SCHEMA IF NOT EXISTS {0};", context.Schema.Name);
+        }
+    }
+   
+}

@@ -1,0 +1,48 @@
+using DbStudio.Data.Common;
+using DbStudio.Data.Common.Metadata;
+using DbStudio.Data.Common.Script;
+using System.Text;
+
+namespace DbStudio.Data.PostgreSql.Script
+{
+    internal class TableCreateScriptGenerator : AbstractScriptGenerator
+    {
+        /// <summary>
+        /// Writes a CREATE TABLE from the column metadata, headed by the incomplete-script notice.
+        /// </summary>
+        public override string Generate(ScriptContext context)
+        {
+            StringBuilder sbOut= new StringBuilder();
+            sbOut.Append(IncompleteScriptDisclaimer);
+            sbOut.Append("CREATE TABLE IF NOT EXISTS (");
+            sbOut.Append(context.Selectable.SafeNameWithSchema);
+            sbOut.Append("\n");
+
+            //Columns
+            Column[] columns = context.Selectable.GetColumns();
+            // index starts at -1 so it equals the position of the current column after the
+            // increment; the last column gets no trailing comma.
+            int index = -1;
+            foreach (Column c in columns)
+            {
+                index++;
+                sbOut.AppendFormat("{0} {1} {2}{3}\n", c.SafeName, c.DataTypeFormatted, c.NullableFormatted, (index == columns.Length - 1 ? "" : ","));
+            }
+
+            //Constraints
+            foreach (Constraint c in context.Selectable.GetConstraints())
+            {
+                // index keeps counting past the columns, so constraints go on from the last column
+                // position.
+                index++;
+                sbOut.AppendFormat("{0}{1}\n", c.Name, (index == columns.Length - 1 ? "" : ","));
+            }
+
+            sbOut.Append(")");
+            // The engine's batch separator ends the script.
+            sbOut.Append(context.Server.DbProvider.LanguageProvider.BatchSeparator);
+            return sbOut.ToString();
+        }
+    }
+
+}

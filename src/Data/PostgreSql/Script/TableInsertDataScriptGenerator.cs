@@ -1,0 +1,97 @@
+using DbStudio.Data.Common;
+using DbStudio.Data.Common.Metadata;
+using DbStudio.Data.Common.Script;
+using System;
+using System.Data;
+using System.Text;
+
+namespace DbStudio.Data.PostgreSql.Script
+{
+    internal class TableInsertDataScriptGenerator : AbstractScriptGenerator
+    {
+        /// <summary>
+        /// Writes one INSERT per data row, up to context.RowCount rows, using a format template
+        /// built from the columns.
+        /// </summary>
+        public override string Generate(ScriptContext context)
+        {
+            string insertSql;
+            string columns = string.Empty;
+            string values = string.Empty;
+            int i = 0;
+            Column[] columnsc = context.Selectable.GetColumns();
+            ILanguageProvider lp = context.Server.DbProvider.LanguageProvider;
+
+            //Build insert sql for the selectable
+            foreach (Column column in columnsc)
+            {
+                columns += string.Format("{0}, ", column.SafeName);
+                // Numeric columns get a bare placeholder and all others a quoted one. For columns
+                // (id int, name text) the template values are {0}, '{1}'.
+                if (lp.IsNumericDataType(column.DataType))
+                {
+                    values += "{" + i + "}, ";
+                }
+                else
+                {
+                    values += "'{" + i + "}', ";
+                }
+
+                i++;
+            }
+
+            // Removes the trailing ", " left by the loop; with no columns the string stays empty.
+            if (columns.Length > 0)
+            {
+                columns = columns.Remove(columns.Length - 2);
+            }
+
+            if (values.Length > 0)
+            {
+                values = values.Remove(values.Length - 2);
+            }
+
+            insertSql = string.Format("INSERT INTO {0} ({1}) VALUES ({2});\n", context.Selectable.SafeNameWithSchema, columns, values);
+
+            //Build data sql
+            StringBuilder sbOut= new StringBuilder();
+            // The row values are changed in place before formatting, so the DataTable is used only
+            // for this script.
+            DataTable dt = context.Server.DbProvider.MetadataProvider.GetData(context.Selectable, context.RowCount);
+            if (dt.Rows.Count > 0)
+            {
+                foreach (DataRow row in dt.Rows)
+                {
+                    for (int j = 0; j < row.ItemArray.Length; j++)
+                    {
+                        if (row.IsNull(j))
+                        {
+                            // Nulls become the text NULL; the quoted form is unquoted again after
+                            // all rows are written.
+                            row[j] = NULL_VALUE;
+                        }
+                        else if (row[j] is string)
+                        {
+                            // Quotes in string values are doubled so they stay inside their SQL
+                            // literal.
+                            row[j] = ((string)row[j]).Replace("'", "''");
+                        }
+                    }
+
+                    // Each row's ItemArray fills the {n} placeholders in column order.
+                    sbOut.AppendFormat(insertSql, row.ItemArray);
+                }
+            }
+            else
+            {
+                sbOut.AppendFormat("/* Table '{0}' has no rows. */", context.Selectable.Name);
+            }
+
+            // Turns 'NULL' into NULL for nulls in quoted columns. A string column whose real value
+            // is NULL is changed the same way.
+            sbOut.Replace(string.Format("'{0}'", NULL_VALUE), NULL_VALUE);
+            return sbOut.ToString();
+        }
+    }
+
+}

@@ -1,0 +1,30 @@
+using System.Text;
+using DbStudio.Data.Common.Script;
+
+namespace DbStudio.Data.SqlServer.Script
+{
+	/// <summary>
+	/// Summary description for ViewCreateScriptGenerator.
+	/// </summary>
+	class ViewCreateScriptGenerator : AbstractScriptGenerator
+	{
+		/// <summary>
+		/// Uses the plain Name rather than the schema-qualified name when calling sp_helptext.
+		/// </summary>
+		public override string Generate(ScriptContext context)
+		{
+			StringBuilder builder = new StringBuilder();
+			
+			string sql = string.Format("sp_helptext '{0}';",context.Selectable.Name.Replace("'", "''"));
+			
+			SqlServerDataProvider p = new SqlServerDataProvider(context.Selectable.Database.ConnectionString);
+			System.Data.IDataReader reader = p.ExecuteReader(sql);
+			while (reader.Read())
+			{
+				builder.Append(reader[0].ToString());
+			}
+
+			return builder.ToString();
+		}
+	}
+}

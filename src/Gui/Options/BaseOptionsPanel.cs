@@ -1,0 +1,54 @@
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace DbStudio.Gui.Options
+{	
+	class BaseOptionsPanel : System.Windows.Forms.UserControl
+	{
+		private System.ComponentModel.Container components = null;
+
+		public BaseOptionsPanel() {
+			InitializeComponent();
+		}
+		protected override void Dispose(bool disposing) {
+			if (disposing && (components != null)) {
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+		private void InitializeComponent()
+		{
+			this.SuspendLayout();
+			// 
+			// OptionPanel
+			// 
+			this.Name = "OptionPanel";
+			this.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+			this.Size = new System.Drawing.Size(384, 321);
+			this.ResumeLayout(false);
+		}
+		
+		/// <summary>
+		/// Declared new rather than overriding Control.Text, so this title is seen only through a
+		/// BaseOptionsPanel reference. It defaults to the class name.
+		/// </summary>
+		public virtual string Text {
+			get {
+				return this.GetType().Name;
+			}
+		}
+		public virtual System.Drawing.Image Image {
+			get {
+				return DbStudio.Properties.Resources.Options;
+			}
+		}
+
+		public virtual void SetActive() {
+		}
+		public virtual void LoadContents() {
+		}
+		public virtual void SaveContents() {
+		}
+	}	
+}
