@@ -3,14 +3,17 @@ using System.IO;
 
 namespace DbStudio.FileBrowser
 {
-	class DriveNode : DirectoryNode {
+	/// <summary>
+	/// Node for one drive root.
+	/// </summary>
+	internal class DriveNode : DirectoryNode {
 		public DriveNode(string name, string volumeLabel, DriveInfo driveInfo) : base(name, name) {
 			// Trims the display name only. The base already keeps "C:\" as the path, while Text
 			// shows e.g. "Data (C:)".
 			if(name.EndsWith("\\")) {
 				name = name.Substring(0, name.Length - 1);
 			}
-			if(volumeLabel.Length == 0) {
+			if(volumeLabel == null || volumeLabel.Length == 0) {
 				this.Text = name; 
 			}
 			else {

@@ -17,7 +17,7 @@ namespace DbStudio.ServerExplorer {
 		protected override IEnumerable<BaseNode> GetChildNodes(bool refresh) {
 			// The refresh flag is passed to the database, which decides whether to reload.
 			foreach (var extension in _database.GetExtensions(refresh)) {
-				yield return new ExtensionNode(extension);
+				yield return new ExtensionNode((Extension)extension);
 			}
 		}
 

@@ -17,7 +17,7 @@ namespace DbStudio.ServerExplorer {
 		protected override IEnumerable<BaseNode> GetChildNodes(bool refresh) {
 			// The refresh flag is passed to the database, which decides whether to reload.
 			foreach (var foreignDataWrapper in _database.GetForeignDataWrappers(refresh)) {
-				yield return new ForeignDataWrapperNode(foreignDataWrapper);
+				yield return new ForeignDataWrapperNode((ForeignDataWrapper)foreignDataWrapper);
 			}
 		}
 

@@ -64,7 +64,7 @@ namespace DbStudio.ServerExplorer {
 				CreateQueryWindow(ScriptType.NewFunction, new ScriptContext(_schema, 1));
 			});
 			menuScript.DropDownItems.Add("New Function (returns Table)", null, (a, b) => {
-				CreateQueryWindow(ScriptType.NewFunction, new ScriptContext(_schema, 1));
+				CreateQueryWindow(ScriptType.NewFunction, new ScriptContext(_schema, 2));
 			});
 			base.InitializeContextMenu();
 		}

@@ -17,7 +17,7 @@ namespace DbStudio.ServerExplorer {
 		protected override IEnumerable<BaseNode> GetChildNodes(bool refresh) {
 			// The refresh flag is passed to the database, which decides whether to reload.
 			foreach (var language in _database.GetLanguages(refresh)) {
-				yield return new LanguageNode(language);
+				yield return new LanguageNode((Language)language);
 			}
 		}
 

@@ -54,7 +54,7 @@ namespace DbStudio.ServerExplorer {
 				CreateQueryWindow(ScriptType.NewProcedure, new ScriptContext(_schema, 1));
 			});
 			menuScript.DropDownItems.Add("New Procedure (returns Table)", null, (a, b) => {
-				CreateQueryWindow(ScriptType.NewProcedure, new ScriptContext(_schema, 1));
+				CreateQueryWindow(ScriptType.NewProcedure, new ScriptContext(_schema, 2));
 			});
 			base.InitializeContextMenu();
 		}

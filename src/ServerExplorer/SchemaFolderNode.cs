@@ -17,7 +17,7 @@ namespace DbStudio.ServerExplorer {
 		protected override IEnumerable<BaseNode> GetChildNodes(bool refresh) {
 			// The refresh flag is passed to the database, which decides whether to reload.
 			foreach (var schema in _database.GetSchemas(refresh)) {
-				yield return new SchemaNode(schema);
+				yield return new SchemaNode((Schema)schema);
 			}
 		}
 

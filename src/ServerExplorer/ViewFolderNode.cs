@@ -32,7 +32,7 @@ namespace DbStudio.ServerExplorer
             {
                 Schema.InitializeViews();
             }
-            foreach (View item in Schema.Views)
+            foreach (Data.View item in Schema.Views)
             {
                 yield return new ViewNode(item);
             }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
+using DbStudio.Data;
 using DbStudio.Data.Common.Script;
 using DbStudio.Properties;
 

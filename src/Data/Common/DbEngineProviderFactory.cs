@@ -1,7 +1,6 @@
 using System;
 using DbStudio.Core;
 using DbStudio.Data.Common;
-using DbStudio.Data.Common.Metadata;
 using DbStudio.Data.PostgreSql;
 using DbStudio.Data.SqlServer;
 

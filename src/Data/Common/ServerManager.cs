@@ -1,5 +1,4 @@
 using DbStudio.Core;
-using DbStudio.Data.Common.Metadata;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -35,7 +35,7 @@ namespace DbStudio.Data.PostgreSql
         #region IMetadataProvider Members
 
         /// <see cref="DbStudio.Data.Common.IMetadataProvider.GetColumns(ISelectable)"/>
-        public List<DbStudio.Data.Common.Column> GetColumns(ISelectable selectable)
+        public List<Column> GetColumns(ISelectable selectable)
         {
             List<Column> columns = new List<Column>();
 
@@ -53,7 +53,7 @@ namespace DbStudio.Data.PostgreSql
                 // information_schema reports is_nullable as YES or NO; the comparison ignores
                 // case. A null length becomes an empty string through ToString.
                 while (reader.Read())
-                    columns.Add(new DbStudio.Data.Common.Column(selectable, reader["column_name"].ToString(), reader["data_type"].ToString(), reader["character_maximum_length"].ToString(), reader["is_nullable"].ToString().Equals("yes", StringComparison.OrdinalIgnoreCase)));
+                    columns.Add(new Column(selectable, reader["column_name"].ToString(), reader["data_type"].ToString(), reader["character_maximum_length"].ToString(), reader["is_nullable"].ToString().Equals("yes", StringComparison.OrdinalIgnoreCase)));
             }
 
             return columns;

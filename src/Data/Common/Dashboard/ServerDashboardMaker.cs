@@ -1,4 +1,3 @@
-using DbStudio.Data.Common.Metadata;
 using System;
 using System.Linq;
 using System.Text;

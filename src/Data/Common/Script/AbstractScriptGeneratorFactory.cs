@@ -1,5 +1,4 @@
 using DbStudio.Core;
-using DbStudio.Data.Common.Metadata;
 
 namespace DbStudio.Data.Common.Script
 {

@@ -1,4 +1,3 @@
-using DbStudio.Data.Common.Metadata;
 
 namespace DbStudio.Data.Common.Script
 {
@@ -84,7 +83,7 @@ namespace DbStudio.Data.Common.Script
         /// <summary>
         /// Casts to ISelectable so the chained call reaches the ISelectable constructor.
         /// </summary>
-        public ScriptContext(Selectable selectable, long rowCount)
+        public ScriptContext(Selectable selectable, int rowCount)
             : this((ISelectable)selectable)
         {
             this.RowCount = rowCount;

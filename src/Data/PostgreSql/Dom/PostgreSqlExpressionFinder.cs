@@ -1,7 +1,6 @@
 using DbStudio.Core;
 using DbStudio.Data.Common;
 using DbStudio.Data.Common.Dom;
-using DbStudio.Data.Common.Metadata;
 using System;
 using System.Text;
 

@@ -1,6 +1,5 @@
 using DbStudio.Core;
 using DbStudio.Data.Common;
-using DbStudio.Data.Common.Metadata;
 
 namespace DbStudio.Data.PostgreSql.Dom
 {

@@ -1,6 +1,5 @@
 using DbStudio.Data.Common.Dom;
 using DbStudio.Data.Common;
-using DbStudio.Data.Common.Metadata;
 
 namespace DbStudio.Data.PostgreSql.Dom
 {

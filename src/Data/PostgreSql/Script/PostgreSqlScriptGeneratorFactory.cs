@@ -1,5 +1,4 @@
 using DbStudio.Core;
-using DbStudio.Data.Common.Metadata;
 using DbStudio.Data.Common.Script;
 using System;
 
@@ -21,7 +20,7 @@ namespace DbStudio.Data.PostgreSql.Script
         public override IScriptGenerator GetScriptGenerator(ScriptType scriptType)
         {
             // A null type means no class matches the name, and the default generator is used.
-            Type type = (BaseNamespace + "." + scriptType.ToString() + SG_SUFFIX).GetTypeEx();
+            Type type = FwExtensions.GetTypeEx(BaseNamespace + "." + scriptType.ToString() + SG_SUFFIX);
 
             if (type != null)
             {

@@ -1,5 +1,4 @@
 using DbStudio.Data.Common;
-using DbStudio.Data.Common.Metadata;
 using DbStudio.Data.Common.Script;
 using System.Text;
 

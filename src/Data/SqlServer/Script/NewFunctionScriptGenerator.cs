@@ -13,13 +13,13 @@ namespace DbStudio.Data.SqlServer.Script
             var builder = new StringBuilder();
             switch (context.ScriptType)
             {
-                case ScriptType.SimpleScalarFunction:
+                case DbObjectScriptType.SimpleScalarFunction:
                     builder.AppendFormat(@"CREATE OR REPLACE FUNCTION {0}.increment(i integer) RETURNS integer AS 
 BEGIN
     RETURN i + 1;
 END;", context.Schema.Name);
                     break;
-                case ScriptType.SimpleTableFunction:
+                case DbObjectScriptType.SimpleTableFunction:
                     builder.AppendFormat(@"CREATE OR REPLACE FUNCTION {0}.get_table (p_pattern VARCHAR) 
 RETURNS TABLE (
  col1 VARCHAR,

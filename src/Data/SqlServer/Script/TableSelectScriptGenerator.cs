@@ -22,7 +22,7 @@ namespace DbStudio.Data.SqlServer.Script
 
 			switch (context.ScriptType)
 			{
-				case ScriptType.Select:
+				case DbObjectScriptType.Select:
 					Column[] columns = context.Selectable.GetColumns();
 
 					if (columns.Length > 0)
@@ -41,10 +41,10 @@ namespace DbStudio.Data.SqlServer.Script
 					break;
 				// SelectCountBig emits COUNT(1); any other script type adds nothing to the column
 				// list.
-				case ScriptType.SelectCountBig:
+				case DbObjectScriptType.SelectCountBig:
 					builder.Append("COUNT(1)");
 					break;
-				case ScriptType.SelectCount:
+				case DbObjectScriptType.SelectCount:
 					builder.Append("COUNT(*)");
 					break;
 			}
