@@ -193,8 +193,8 @@ namespace DbStudio.Data
 
             this._version = this.DbProvider.MetadataProvider.GetServerVersion(this);
 
-            // Setting the property raises ConnectionStatusChanged a second time after Connect
-            // already raised it.
+            // Setting the property raises ConnectionStatusChanged, after Connect raised
+            // ConnectionStatusChanging.
             this.IsConnected = true;
         }
 
@@ -204,14 +204,14 @@ namespace DbStudio.Data
         }
 
         /// <summary>
-        /// Raises the "connected" event before Initialize runs, so listeners see it even if
-        /// initialization then throws.
+        /// Raises ConnectionStatusChanging before Initialize runs, so listeners see it even if
+        /// initialization then throws; ConnectionStatusChanged follows once it is connected.
         /// </summary>
         public Boolean Connect()
         {
             if (IsConnected == false)
             {
-                this.OnConnectionStatusChanged(new ConnectionStatusChangedEventArgs
+                this.OnConnectionStatusChanging(new ConnectionStatusChangedEventArgs
                 {
                     IsConnected = true
                 });
@@ -232,7 +232,7 @@ namespace DbStudio.Data
         {
             if (this.IsConnected == true)
             {
-                this.OnConnectionStatusChanged(
+                this.OnConnectionStatusChanging(
                     new ConnectionStatusChangedEventArgs
                     {
                         IsConnected = false

@@ -76,8 +76,8 @@ namespace DbStudio.FileBrowser
 
 			if (e.Node is BaseFileNode && !(e.Node as BaseFileNode).Loaded)
 			{
-				(e.Node as BaseFileNode).PopulateChildren();
 				(e.Node as BaseFileNode).Loaded = true;
+				(e.Node as BaseFileNode).PopulateChildren();
 			}
 		}
 

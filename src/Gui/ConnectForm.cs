@@ -301,7 +301,7 @@ namespace DbStudio.Gui {
         return false;
       }
       string database = (cboDefaultDatabase.Text.Trim().Length == 0) ? sp.DefaultDatabase : cboDefaultDatabase.Text.Trim();
-      _connection = new DbStudio.Data.ConnectionInfo(server, (int)numPort.Value, database, UserName, Password, IntegratedSecurity, this.chkSaveConnection.Checked, DbEngine);
+      _connection = new DbStudio.Data.ConnectionInfo(server, (int)numPort.Value, database, UserName, Password, IntegratedSecurity, this.chkRememberPassword.Checked, DbEngine);
       string msg;
       // The profile is saved only after the connection test succeeds, so failed attempts are never
       // stored.

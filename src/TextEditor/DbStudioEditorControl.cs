@@ -304,7 +304,7 @@ namespace DbStudio.TextEditor
          }
       }
 
-      void ShowFindDialog()
+      internal void ShowFindDialog()
       {
          if (_findForm == null)
          {
@@ -321,7 +321,7 @@ namespace DbStudio.TextEditor
          _findForm.Show(this.FindForm());
       }
 
-      void FindNext()
+      internal void FindNext()
       {
          if (_findForm == null)
          {
