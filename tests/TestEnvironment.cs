@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DbStudio.Core;
+using DbStudio.Data;
+using DbStudio.Data.Common;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DbStudio.Tests
+{
+    /// <summary>
+    /// What the tests share: a fresh per-user folder, the services started as DbStudioMain starts
+    /// them, one UI thread with a message loop, and the servers named by environment variables.
+    /// </summary>
+    internal static class TestEnvironment
+    {
+        private static Form _host;
+        private static MainForm _mainForm;
+
+        static TestEnvironment()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "dbstudio-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                _host = new Form();
+                IntPtr handle = _host.Handle;
+                ready.Set();
+                Application.Run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            ready.WaitOne();
+
+            Invoke(() => typeof(DbStudioMain).GetMethod("InitializeServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+        }
+
+        internal static void Start()
+        {
+        }
+
+        internal static void Invoke(Action action)
+        {
+            _host.Invoke(action);
+        }
+
+        internal static T Invoke<T>(Func<T> function)
+        {
+            return (T)_host.Invoke(function);
+        }
+
+        /// <summary>
+        /// Polls the condition on the UI thread, which goes on pumping messages in between.
+        /// </summary>
+        internal static void WaitUntil(Func<bool> condition, int timeoutMilliseconds = 30000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
+            while (!Invoke(condition))
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException("Condition not met in time");
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// The main window, shown once behind the EULA, which is accepted as a user accepts it.
+        /// </summary>
+        internal static MainForm MainForm
+        {
+            get
+            {
+                if (_mainForm == null)
+                {
+                    _host.BeginInvoke(new Action(() => MainForm.Instance.Show()));
+                    WaitUntil(() => Application.OpenForms.OfType<Gui.EulaForm>().Any() || EulaOptions.IsEulaAccepted);
+                    Invoke(() =>
+                    {
+                        Gui.EulaForm eula = Application.OpenForms.OfType<Gui.EulaForm>().FirstOrDefault();
+                        if (eula != null)
+                        {
+                            Field<CheckBox>(eula, "chkAccept").Checked = true;
+                            Field<Button>(eula, "btnAccept").PerformClick();
+                        }
+                    });
+                    WaitUntil(() => EulaOptions.IsEulaAccepted);
+                    _mainForm = Invoke(() => MainForm.Instance);
+                }
+                return _mainForm;
+            }
+        }
+
+        internal static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        internal static string Setting(string name, string defaultValue)
+        {
+            string value = Environment.GetEnvironmentVariable(name);
+            return string.IsNullOrEmpty(value) ? defaultValue : value;
+        }
+
+        /// <summary>
+        /// The test PostgreSQL cluster (.ci/start-postgres) with its test database.
+        /// </summary>
+        internal static ConnectionInfo PostgreSqlConnection(string password = null)
+        {
+            return new ConnectionInfo(Setting("DBSTUDIO_PG_HOST", "127.0.0.1"), int.Parse(Setting("DBSTUDIO_PG_PORT", "5433")),
+                Setting("DBSTUDIO_PG_DATABASE", "testdb"), Setting("DBSTUDIO_PG_USER", "postgres"),
+                password ?? Setting("DBSTUDIO_PG_PASSWORD", "postgres"), false, true, DbEngine.PostgreSql);
+        }
+
+        /// <summary>
+        /// The SQL Server stand-in (stubs/SqlServerStandIn), which listens on port 1433.
+        /// </summary>
+        internal static ConnectionInfo SqlServerConnection(string password = null)
+        {
+            return new ConnectionInfo(Setting("DBSTUDIO_SQLSERVER_HOST", "127.0.0.1"), 1433, "TestDb",
+                Setting("DBSTUDIO_SQLSERVER_USER", "sa"), password ?? Setting("DBSTUDIO_SQLSERVER_PASSWORD", "StandIn#1433"),
+                false, true, DbEngine.SqlServer);
+        }
+    }
+}
