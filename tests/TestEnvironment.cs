@@ -22,17 +22,24 @@ namespace DbStudio.Tests
         private static Form _host;
         private static MainForm _mainForm;
 
-        static TestEnvironment()
+        /// <summary>
+        /// Starts once: every test class calls it first.
+        /// </summary>
+        internal static void Start()
         {
+            if (_host != null)
+                return;
+
             string home = Path.Combine(Path.GetTempPath(), "dbstudio-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
 
+            Form host = null;
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(() =>
             {
-                _host = new Form();
-                IntPtr handle = _host.Handle;
+                host = new Form();
+                IntPtr handle = host.Handle;
                 ready.Set();
                 Application.Run();
             });
@@ -40,12 +47,9 @@ namespace DbStudio.Tests
             thread.IsBackground = true;
             thread.Start();
             ready.WaitOne();
+            _host = host;
 
             Invoke(() => typeof(DbStudioMain).GetMethod("InitializeServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
-        }
-
-        internal static void Start()
-        {
         }
 
         internal static void Invoke(Action action)
