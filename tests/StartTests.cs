@@ -40,22 +40,22 @@ namespace DbStudio.Tests
             properties.Set("Bool", true);
             properties.Set("String", "a|b");
             properties.Set("Font", new Font("Courier New", 12f, FontStyle.Bold));
-            PropertyService.Save();
+            TestEnvironment.ReloadProperties(() =>
+            {
+                Core.Properties loaded = PropertyService.Get("StartTests", new Core.Properties());
+                changedKey = null;
+                loaded.PropertyChanged += (s, e) => changedKey = e.Key;
+                loaded.Set("Int", 42);
 
-            PropertyService.InitializeService(FileUtility.AppDataBasePath, FileUtility.AppDataDirectory, FileUtility.ApplicationName);
-            Core.Properties loaded = PropertyService.Get("StartTests", new Core.Properties());
-            changedKey = null;
-            loaded.PropertyChanged += (s, e) => changedKey = e.Key;
-            loaded.Set("Int", 42);
-
-            Assert.Null(changedKey);
-            Assert.Equal(42, loaded.Get("Int", 0));
-            Assert.True(loaded.Get("Bool", false));
-            Assert.Equal("a|b", loaded.Get("String", string.Empty));
-            Font font = loaded.Get<Font>("Font", null);
-            Assert.Equal(12f, font.Size);
-            Assert.True(font.Bold);
-            Assert.Equal(7, loaded.Get("Missing", 7));
+                Assert.Null(changedKey);
+                Assert.Equal(42, loaded.Get("Int", 0));
+                Assert.True(loaded.Get("Bool", false));
+                Assert.Equal("a|b", loaded.Get("String", string.Empty));
+                Font font = loaded.Get<Font>("Font", null);
+                Assert.Equal(12f, font.Size);
+                Assert.True(font.Bold);
+                Assert.Equal(7, loaded.Get("Missing", 7));
+            });
         }
 
         [Fact]

@@ -103,6 +103,27 @@ namespace DbStudio.Tests
             }
         }
 
+        /// <summary>
+        /// Saves the properties, loads them again from the file as the next start does, and runs
+        /// the check on the loaded store; then puts the running store back, since the option
+        /// classes keep the instances they read at the start.
+        /// </summary>
+        internal static void ReloadProperties(Action check)
+        {
+            FieldInfo root = typeof(PropertyService).GetField("properties", BindingFlags.NonPublic | BindingFlags.Static);
+            object running = root.GetValue(null);
+            PropertyService.Save();
+            PropertyService.InitializeService(FileUtility.AppDataBasePath, FileUtility.AppDataDirectory, FileUtility.ApplicationName);
+            try
+            {
+                check();
+            }
+            finally
+            {
+                root.SetValue(null, running);
+            }
+        }
+
         internal static T Field<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
