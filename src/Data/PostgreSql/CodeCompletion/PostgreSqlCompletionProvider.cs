@@ -135,7 +135,7 @@ namespace DbStudio.Data.PostgreSql.CodeCompletion
                 int imageIndex = 0;
                 // CompletionType is treated as flags, so one call may fill several groups. Each
                 // block tests its own bit.
-                if ((type & CompletionType.Keyword) == CompletionType.Keyword)
+                if ((type & CompletionType.Keyword) == CompletionType.Keyword && CodeCompletionOptions.EnableKeywordCompletion)
                 {
                     imageIndex = 0;
                     foreach (string st in this.Server.DbProvider.LanguageProvider.Keywords)

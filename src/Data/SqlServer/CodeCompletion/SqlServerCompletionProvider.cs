@@ -132,7 +132,7 @@ namespace DbStudio.Data.SqlServer.CodeCompletion
                 }
 
                 var imageIndex = 0;
-                if ((type & CompletionType.Keyword) == CompletionType.Keyword)
+                if ((type & CompletionType.Keyword) == CompletionType.Keyword && CodeCompletionOptions.EnableKeywordCompletion)
                 {
                     imageIndex = 0;
                     foreach (var keyword in this._server.DbProvider.LanguageProvider.Keywords)
