@@ -15,10 +15,10 @@ namespace DbStudio.Data.CodeCompletion {
         }
 
         public KeywordCompletionData(string text, string substitutionText, int imageIndex) {
-            // Only the displayed text is uppercased. SubstitutionText keeps the casing passed in.
-            // The option is read once at construction, so a later change affects only new items.
+            // The displayed and the inserted text follow the option. It is read once at
+            // construction, so a later change affects only new items.
             this.Text = CodeCompletionOptions.KeywordsInUppercase ? text.ToUpper() : text;
-            SubstitutionText = substitutionText; 
+            SubstitutionText = CodeCompletionOptions.KeywordsInUppercase ? substitutionText.ToUpper() : substitutionText; 
             description = string.Empty;
             this.imageIndex = imageIndex;
         }
