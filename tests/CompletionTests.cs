@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DbStudio.Core;
+using DbStudio.Data;
+using DbStudio.TextEditor;
+using ICSharpCode.TextEditor.Gui.CompletionWindow;
+using Xunit;
+
+namespace DbStudio.Tests
+{
+    /// <summary>Job 6: code completion in a query window on the test PostgreSQL, typed through the editor's key handling.</summary>
+    public class CompletionTests : IDisposable
+    {
+        static Server _server;
+        static readonly MethodInfo KeyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly MethodInfo KeyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+        QueryForm _form;
+
+        public CompletionTests()
+        {
+            TestEnvironment.Start();
+            TestEnvironment.Invoke(() =>
+            {
+                if (_server == null)
+                {
+                    _server = new Server(TestEnvironment.PostgreSqlConnection());
+                    _server.Connect();
+                }
+                _form = new QueryForm(_server);
+            });
+        }
+
+        public void Dispose()
+        {
+            TestEnvironment.Invoke(() =>
+            {
+                _form.Dispose();
+                CodeCompletionOptions.EnableCodeCompletion = CodeCompletionOptions.EnableKeywordCompletion = true;
+                CodeCompletionOptions.CompleteWhenTyping = CodeCompletionOptions.KeywordsInUppercase = true;
+            });
+        }
+
+        /// <summary>Puts text before the caret, then types keys the way the text area gets them; returns the list shown.</summary>
+        string[] After(string text, string typed, Keys key = Keys.None)
+        {
+            return TestEnvironment.Invoke(() =>
+            {
+                DbStudioEditorControl editor = _form.Editor;
+                Control textArea = editor.ActiveTextAreaControl.TextArea;
+                editor.CloseCodeCompletionWindow(this, EventArgs.Empty);
+                editor.Text = text;
+                editor.ActiveTextAreaControl.Caret.Offset = text.Length;
+                foreach (char ch in typed)
+                    KeyPress.Invoke(textArea, new object[] { new KeyPressEventArgs(ch) });
+                if (key != Keys.None)
+                    KeyDown.Invoke(textArea, new object[] { new KeyEventArgs(key) });
+                var window = TestEnvironment.Field<CodeCompletionWindow>(editor, "_codeCompletionWindow");
+                return window == null ? new string[0]
+                    : TestEnvironment.Field<ListBox>(window, "listBox").Items.Cast<ICompletionData>().Select(d => d.Text).ToArray();
+            });
+        }
+
+        string Text { get { return TestEnvironment.Invoke(() => _form.Editor.Text); } }
+
+        [Fact]
+        public void TypingAfterFromListsTablesAndViewsAndEnterInsertsTheChosenOne()
+        {
+            Assert.Equal(new[] { "big_orders", "customers", "orders", "regions" }, After("select * from", " "));
+            After("select * from ", "cu", Keys.Enter);
+            Assert.Equal("select * from public.customers", Text);
+        }
+
+        [Fact]
+        public void DotAfterATableOrItsAliasListsItsColumns()
+        {
+            Assert.Equal(new[] { "created", "email", "id", "name" }, After("select customers", "."));
+            Assert.Equal(new[] { "amount", "customer_id", "id", "note" }, After("select * from orders o where o", "."));
+            Assert.Empty(After("select nosuchtable", "."));
+        }
+
+        [Fact]
+        public void WhereOffersTheAliasesOfTheFromClauseOrTheColumnsOfItsOnlyTable()
+        {
+            Assert.Equal(new[] { "c", "o" }, After("select * from customers c join orders o where", " "));
+            Assert.Equal(new[] { "created", "email", "id", "name" }, After("select * from customers where", " "));
+        }
+
+        [Fact]
+        public void ListsStayOnTheServersDatabaseWhenAnotherDatabaseIsBrowsed()
+        {
+            var server = new Server(TestEnvironment.PostgreSqlConnection());
+            TestEnvironment.Invoke(() =>
+            {
+                server.Connect();
+                server.GetDatabase("postgres").GetSchemas(true);
+                _form.Dispose();
+                _form = new QueryForm(server);
+            });
+            Assert.Equal("testdb", server.Connection.DatabaseName);
+            Assert.Contains("customers", After("select * from", " "));
+        }
+
+        [Fact]
+        public void KeywordOptionsDecideTheKeywordItemsAndTheirCase()
+        {
+            string[] items = After("select * from customers c", " ");
+            Assert.Contains("WHERE", items);
+            Assert.Contains("int4", items);
+            After("select * from customers c ", "wher", Keys.Enter);
+            Assert.Equal("select * from customers c WHERE", Text);
+
+            CodeCompletionOptions.KeywordsInUppercase = false;
+            Assert.Contains("where", After("select sel", "", Keys.Control | Keys.Space));
+            After("select * from customers c ", "wher", Keys.Enter);
+            Assert.Equal("select * from customers c where", Text);
+
+            CodeCompletionOptions.EnableKeywordCompletion = false;
+            items = After("select * from customers c", " ");
+            Assert.DoesNotContain("where", items);
+            Assert.Contains("int4", items);
+        }
+
+        [Fact]
+        public void NothingOpensInCommentsOrWithCompletionOff()
+        {
+            Assert.Empty(After("-- select * from", " "));
+            Assert.Empty(After("/* select customers", "."));
+            Assert.NotEmpty(After("/* note */ select customers", "."));
+
+            CodeCompletionOptions.CompleteWhenTyping = false;
+            Assert.Empty(After("select * from", " "));
+
+            CodeCompletionOptions.CompleteWhenTyping = true;
+            CodeCompletionOptions.EnableCodeCompletion = false;
+            Assert.Empty(After("select * from", " "));
+            Assert.Empty(After("select * from ", "", Keys.Control | Keys.Space));
+        }
+    }
+}
