@@ -88,16 +88,8 @@ namespace DbStudio.Data.Common.Dashboard {
                     sb.Append("</tr>");
                 }
             } else {
-                // When there are no rows, one message cell is padded with Columns.Count - 1 empty
-                // cells. With 4 columns that gives 1 + 3 cells. With zero columns the padding loop
-                // does not run.
-                sb.AppendFormat("<tr><td çolspan=\"{0}\">{1}</td>", dt.Columns.Count, "(No rows)");
-
-                for (int i = 0; i < dt.Columns.Count - 1; i++) {
-                    sb.Append("<td></td>");
-                }
-
-                sb.Append("</tr>");
+                // When there are no rows, one message cell spans all Columns.Count columns.
+                sb.AppendFormat("<tr><td colspan=\"{0}\">{1}</td></tr>", dt.Columns.Count, "(No rows)");
             }
             sb.Append("</table></div><p/>");
 
