@@ -89,16 +89,13 @@ namespace DbStudio.Data
         }
 
         /// <summary>
-        /// Unlike the other getters there is no refresh flag, and limit is only honoured on the
-        /// first call; later calls return the first table whatever limit they pass.
+        /// Unlike the other getters there is no refresh flag: every call fetches again, so the
+        /// limit passed is honoured.
         /// </summary>
         public DataTable GetData(long limit)
         {
-            if (_cache.Data == null)
-            {
-                this.InitializeData(limit);
-            }
-            
+            this.InitializeData(limit);
+
             return _cache.Data;
         }
 
