@@ -22,7 +22,7 @@ namespace DbStudio.Gui
             this.StartPosition = FormStartPosition.CenterParent;
             this.MinimizeBox = false;
             this.MaximizeBox = false;
-            this.ClientSize = new Size(600, 380);
+            this.ClientSize = new Size(700, 380);
 
             _panels = new BaseOptionsPanel[] {
                 new GeneralOptionsPanel(), new EditorOptionsPanel(), new ConnectionOptionsPanel(),
@@ -32,7 +32,7 @@ namespace DbStudio.Gui
             _lvwPanels.SetBounds(8, 8, 190, 326);
             _lvwPanels.SmallImageList = new ImageList();
             _pnlContent = new Panel();
-            _pnlContent.SetBounds(206, 8, 386, 326);
+            _pnlContent.SetBounds(206, 8, 486, 326);
 
             for (int i = 0; i < _panels.Length; i++)
             {
@@ -46,10 +46,10 @@ namespace DbStudio.Gui
             };
 
             Button btnOk = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            btnOk.SetBounds(436, 345, 75, 23);
+            btnOk.SetBounds(536, 345, 75, 23);
             btnOk.Click += (s, e) => SaveOptions();
             Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            btnCancel.SetBounds(517, 345, 75, 23);
+            btnCancel.SetBounds(617, 345, 75, 23);
             this.AcceptButton = btnOk;
             this.CancelButton = btnCancel;
 
