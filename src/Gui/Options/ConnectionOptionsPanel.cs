@@ -67,7 +67,6 @@ namespace DbStudio.Gui.Options
 			this.numCommandTimeout.Name = "numCommandTimeout";
 			this.numCommandTimeout.Size = new System.Drawing.Size(51, 21);
 			this.numCommandTimeout.TabIndex = 1;
-			this.numCommandTimeout.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
 			// chkRetainServerTreeState
 			// 

@@ -60,7 +60,6 @@ namespace DbStudio.Gui.Options
 			this.numPreviewRows.Name = "numPreviewRows";
 			this.numPreviewRows.Size = new System.Drawing.Size(58, 21);
 			this.numPreviewRows.TabIndex = 2;
-			this.numPreviewRows.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			this.numPreviewRows.Value = new decimal(new int[] {
 			100,
 			0,
