@@ -21,10 +21,6 @@ namespace DbStudio.Tests
             TestEnvironment.Start();
             _previewRows = DashboardOptions.PreviewRows;
             _font = EditorOptions.Font;
-            // StartTests loads the properties anew, which the program never does; this puts the
-            // option stores back among those that PropertyService.Save writes.
-            PropertyService.Set("DashboardOptions", DashboardOptions.Properties);
-            PropertyService.Set("EditorOptions", EditorOptions.Properties);
         }
 
         public void Dispose()
