@@ -25,15 +25,16 @@ namespace DbStudio.Data
 		}
 
 		/// <summary>
-		/// This sets the shared server connection's database name as a side effect, so later
-		/// readers of that connection see this database.
+		/// The server's connection string pointed at this database; the server's own connection
+		/// is left unchanged.
 		/// </summary>
 		public string ConnectionString
 		{
 			get
 			{
-				Server.Connection.DatabaseName = Name;
-				return Server.Connection.ConnectionString;
+				ConnectionInfo connection = Server.Connection.Clone();
+				connection.DatabaseName = Name;
+				return connection.ConnectionString;
 			}
 		}
 
@@ -169,8 +170,7 @@ namespace DbStudio.Data
 			if (Server == null)
 				return;
 
-			// Left as an empty list, so DataTypes returns nothing and rebuilds on each read.
-			_dataTypes = new List<string>();
+			_dataTypes = Server.DbProvider.MetadataProvider.GetDataTypes(this);
 		}
 
 		public bool IsSelectable(string selectableName)

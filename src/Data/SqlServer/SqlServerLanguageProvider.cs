@@ -48,6 +48,7 @@ namespace DbStudio.Data.SqlServer
 				case "bigint":
 				case "bit":
 				case "char":
+				case "date":
 				case "datetime":
 				case "decimal":
 				case "float":
@@ -69,20 +70,24 @@ namespace DbStudio.Data.SqlServer
 		}
 
 		/// <summary>
-		/// Only names listed here count as numeric; "int", "float" and "money" are not in the list
-		/// and return false, so insert scripts quote them.
+		/// Only names listed here count as numeric; insert scripts quote the others.
 		/// </summary>
 		public bool IsNumericDataType(string dataType)
 		{
 			switch (dataType.ToLower())
 			{
+				case "tinyint":
 				case "smallint":
+				case "int":
 				case "integer":
 				case "bigint":
 				case "decimal":
 				case "numeric":
 				case "real":
 				case "double precision":
+				case "float":
+				case "money":
+				case "smallmoney":
 				case "smallserial":
 				case "serial":
 				case "bigserial":
@@ -163,8 +168,7 @@ namespace DbStudio.Data.SqlServer
 		}
 
 		/// <summary>
-		/// Static and shared by all instances, yet filled by every constructor call, so entries
-		/// repeat once per provider created.
+		/// Static and shared by all instances; every constructor call refills it.
 		/// </summary>
 		static List<string> _keywords = new List<string>();
 		public string[] Keywords
@@ -233,6 +237,7 @@ namespace DbStudio.Data.SqlServer
 		private void InitializeKeywords()
 		{
 			// Transact-SQL reserved keywords
+			_keywords.Clear();
 			_keywords.AddRange(new string[]{    "add", "all", "replace", "and", "any", "as", "asc", "begin", "between", "break", "cascade", "case",
 												"check", "close", "clustered", "coalesce", "collate", "column", "commit", "compute", "constraint",
 												"continue", "convert", "create", "cursor", "database", "deallocate", "declare", "default", "delete",

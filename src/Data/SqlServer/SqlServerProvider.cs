@@ -144,10 +144,6 @@ namespace DbStudio.Data.SqlServer
         {
             using (SqlConnection connection = new SqlConnection(_connectionString))
             {
-                // With this set, errors of low severity arrive as InfoMessage events instead of
-                // exceptions, so the user sees them as server messages.
-                connection.FireInfoMessageEventOnUserErrors = true;
-
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
@@ -166,8 +162,6 @@ namespace DbStudio.Data.SqlServer
         {
             using (SqlConnection connection = new SqlConnection(_connectionString))
             {
-                connection.FireInfoMessageEventOnUserErrors = true;
-
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
@@ -187,8 +181,6 @@ namespace DbStudio.Data.SqlServer
         {
             SqlConnection connection = new SqlConnection(_connectionString);
 
-            connection.FireInfoMessageEventOnUserErrors = true;
-
             connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
             connection.Open();
 
@@ -201,8 +193,6 @@ namespace DbStudio.Data.SqlServer
         {
             using (SqlConnection connection = new SqlConnection(_connectionString))
             {
-                connection.FireInfoMessageEventOnUserErrors = true;
-
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
@@ -279,7 +269,12 @@ namespace DbStudio.Data.SqlServer
 
                 while (reader.Read())
                 {                    
-                    items.Add(new Column(selectable, reader["Column_name"].ToString(), reader["Type"].ToString(), reader["Length"].ToString(), reader["Nullable"].ToString().Equals("yes", StringComparison.OrdinalIgnoreCase)));
+                    // sp_help gives the length in bytes; nchar and nvarchar take two a character.
+                    string type = reader["Type"].ToString();
+                    int length = Convert.ToInt32(reader["Length"]);
+                    if ((type == "nchar" || type == "nvarchar") && length > 0)
+                        length /= 2;
+                    items.Add(new Column(selectable, reader["Column_name"].ToString(), type, length.ToString(), reader["Nullable"].ToString().Equals("yes", StringComparison.OrdinalIgnoreCase)));
                 }
             }
 

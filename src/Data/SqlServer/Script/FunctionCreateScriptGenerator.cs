@@ -16,8 +16,7 @@ namespace DbStudio.Data.SqlServer.Script
 			string sql = string.Format("sp_helptext '{0}'",context.Function.SafeNameWithSchema.Replace("'", "''"));
 			
 			SqlServerDataProvider p = new SqlServerDataProvider(context.Database.ConnectionString);
-			System.Data.IDataReader reader = p.ExecuteReader(sql);
-
+			using (System.Data.IDataReader reader = p.ExecuteReader(sql))
 			while (reader.Read())
 			{
 				builder.Append(reader[0].ToString());

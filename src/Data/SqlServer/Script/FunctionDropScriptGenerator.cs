@@ -5,14 +5,11 @@ namespace DbStudio.Data.SqlServer.Script
 {
     class FunctionDropScriptGenerator : AbstractScriptGenerator
     {
-        /// <summary>
-        /// Uses DisplayName rather than the bracketed schema name, so the name goes out unquoted.
-        /// </summary>
         public override string Generate(ScriptContext context)
         {
             var builder = new StringBuilder();
             builder.AppendLine(DisclaimerHeader);
-            builder.AppendFormat("DROP FUNCTION {0};", context.Function.DisplayName);
+            builder.AppendFormat("DROP FUNCTION {0};", context.Function.SafeNameWithSchema);
             builder.AppendLine(DisclaimerFooter);
             return builder.ToString();
         }

@@ -18,9 +18,9 @@ namespace DbStudio.Data.SqlServer.Script
 			string sql = string.Format("sp_helptext '{0}'",context.Procedure.SafeNameWithSchema.Replace("'", "''"));
 			
 			SqlServerDataProvider p = new SqlServerDataProvider(context.Database.ConnectionString);
-			System.Data.IDataReader reader = p.ExecuteReader(sql);
 			// sp_helptext returns the body split across rows; appending them in order rebuilds the
 			// text.
+			using (System.Data.IDataReader reader = p.ExecuteReader(sql))
 			while (reader.Read())
 			{
 				builder.Append(reader[0].ToString());

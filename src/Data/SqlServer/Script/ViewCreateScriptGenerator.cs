@@ -8,17 +8,14 @@ namespace DbStudio.Data.SqlServer.Script
 	/// </summary>
 	class ViewCreateScriptGenerator : AbstractScriptGenerator
 	{
-		/// <summary>
-		/// Uses the plain Name rather than the schema-qualified name when calling sp_helptext.
-		/// </summary>
 		public override string Generate(ScriptContext context)
 		{
 			StringBuilder builder = new StringBuilder();
 			
-			string sql = string.Format("sp_helptext '{0}';",context.Selectable.Name.Replace("'", "''"));
+			string sql = string.Format("sp_helptext '{0}';",context.Selectable.SafeNameWithSchema.Replace("'", "''"));
 			
 			SqlServerDataProvider p = new SqlServerDataProvider(context.Selectable.Database.ConnectionString);
-			System.Data.IDataReader reader = p.ExecuteReader(sql);
+			using (System.Data.IDataReader reader = p.ExecuteReader(sql))
 			while (reader.Read())
 			{
 				builder.Append(reader[0].ToString());
