@@ -1,0 +1,250 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DbStudio.Core.Persistence;
+using DbStudio.Data;
+using DbStudio.Data.Common.Script;
+using DbStudio.ServerExplorer;
+using ICSharpCode.TextEditor.Gui.CompletionWindow;
+using Xunit;
+
+namespace DbStudio.Tests
+{
+    /// <summary>Job 10: jobs 2 to 7 against the SQL Server stand-in, with SQL Server authentication.</summary>
+    public class SqlServerTests
+    {
+        static Server _server;
+
+        public SqlServerTests()
+        {
+            TestEnvironment.Start();
+            TestEnvironment.Invoke(() =>
+            {
+                if (_server == null)
+                {
+                    _server = new Server(TestEnvironment.SqlServerConnection());
+                    _server.Connect();
+                }
+            });
+        }
+
+        static Schema Schema(string name) => (Schema)_server.GetDatabase("TestDb").GetSchema(name);
+
+        /// <summary>What Server → Connect… does with the form's connection; waits for the Databases folder.</summary>
+        static ServerNode Connect()
+        {
+            ServerExplorerView view = TestEnvironment.MainForm.ServerExplorerView;
+            ConnectionInfo connection = TestEnvironment.SqlServerConnection();
+            TestEnvironment.Invoke(() => view.AddServer(connection, true));
+            ServerNode node = TestEnvironment.Invoke(() => view.ServerNodes.First(n => n.Server.Connection.Equals(connection)));
+            TestEnvironment.WaitUntil(() => node.IsConnected && node.IsExpanded && node.Nodes.OfType<DatabaseFolderNode>().Any());
+            return node;
+        }
+
+        static void Remove(ServerNode node)
+        {
+            TestEnvironment.Invoke(() => node.RemoveServer());
+            ServerExplorerStatePersistor.DeleteServerTreeState(node.Server.DisplayName);
+        }
+
+        static BaseNode Child(TreeNode parent, params string[] path)
+        {
+            return TestEnvironment.Invoke(() =>
+            {
+                foreach (string text in path)
+                {
+                    ((BaseNode)parent).ExpandSync();
+                    parent = parent.Nodes.OfType<BaseNode>().Single(n => n.Text == text);
+                }
+                return (BaseNode)parent;
+            });
+        }
+
+        static string[] Texts(TreeNode parent, params string[] path)
+        {
+            BaseNode node = Child(parent, path);
+            return TestEnvironment.Invoke(() => { node.ExpandSync(); return node.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray(); });
+        }
+
+        /// <summary>New Query for the server, Query → Execute, then the check on the window's results.</summary>
+        static void Run(string text, Action<QueryForm> check)
+        {
+            QueryForm form = TestEnvironment.Invoke(() => TestEnvironment.MainForm.NewQuery(_server));
+            try
+            {
+                TestEnvironment.Invoke(() => { form.SetText(text, false); return form.Execute(); }).Join();
+                TestEnvironment.WaitUntil(() => !form.IsExecuting);
+                TestEnvironment.Invoke(() => check(form));
+            }
+            finally
+            {
+                TestEnvironment.Invoke(() => form.Close());
+            }
+        }
+
+        [Fact]
+        public void ConnectBrowseTheTreeAndScriptATableFromItsMenu()
+        {
+            ServerNode node = Connect();
+            try
+            {
+                Assert.Equal(new[] { "master", "TestDb" }, Texts(node, "Databases"));
+                Assert.Equal(new[] { "dbo", "guest", "sales" }, Texts(node, "Databases", "TestDb", "Schemas"));
+                BaseNode dbo = Child(node, "Databases", "TestDb", "Schemas", "dbo");
+                Assert.Equal(new[] { "Tables", "Views", "Procedures", "Functions" }, Texts(dbo));
+                BaseNode customers = Child(dbo, "Tables", "Customers");
+                Assert.Equal(new[] { "Id (int, not null)", "Name (nvarchar(100), not null)", "City (nvarchar(50), null)", "Active (bit, not null)" },
+                    Texts(customers, "Columns"));
+                Assert.Equal(new[] { "PK_Customers", "IX_Customers_City" }, Texts(customers, "Indexes"));
+                Assert.Equal(new[] { "trg_Customers_NoDelete" }, Texts(customers, "Triggers"));
+                BaseNode sales = Child(node, "Databases", "TestDb", "Schemas", "sales");
+                Assert.Contains("OrderDate (date, not null)", Texts(sales, "Tables", "Orders", "Columns"));
+                Assert.Equal(new[] { "LargeOrders" }, Texts(sales, "Views"));
+                Assert.Equal(new[] { "[GetCustomerOrders] ()" }, Texts(sales, "Procedures"));
+                Assert.Equal(new[] { "[fn_CustomerTotal] ()" }, Texts(sales, "Functions"));
+
+                // Script → Select → 10 Rows opens a query window holding the generated script.
+                string text = TestEnvironment.Invoke(() =>
+                {
+                    customers.ContextMenu_Opening(customers.ContextMenuStrip, new CancelEventArgs());
+                    var select = (ToolStripMenuItem)((ToolStripMenuItem)customers.ContextMenuStrip.Items[0]).DropDownItems[0];
+                    select.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "10 Rows").PerformClick();
+                    QueryForm form = TestEnvironment.MainForm.ActiveQueryForm;
+                    form.Close();
+                    return form.Editor.Text;
+                });
+                Assert.Equal("SELECT TOP 10 [Id], [Name], [City], [Active]\nFROM dbo.[Customers];", text);
+            }
+            finally
+            {
+                Remove(node);
+            }
+        }
+
+        [Fact]
+        public void RefusedLoginGivesTheServersMessage()
+        {
+            string message;
+            Assert.False(TestEnvironment.SqlServerConnection("wrong").CheckConnection(out message));
+            Assert.Contains("Login failed for user 'sa'.", message);
+        }
+
+        [Fact]
+        public void QueryWindowShowsTwoResultSetsAndThePrint()
+        {
+            Run("SELECT * FROM dbo.Customers; SELECT TOP 2 * FROM sales.Orders; PRINT 'hello'", form =>
+            {
+                Assert.Equal(new[] { 4, 2 }, form.Grids.Select(g => g.Rows.Count));
+                Assert.Equal("Ada Lovelace", form.Grids[0].Rows[0].Cells["Name"].Value);
+                Assert.Contains("hello", form.Messages);
+            });
+        }
+
+        [Fact]
+        public void AnErrorReachesTheErrorsPaneAndBrowsingMasterLeavesTheWindowInTestDb()
+        {
+            TestEnvironment.Invoke(() => _server.GetDatabase("master").GetSchemas(true));
+            Assert.Equal("TestDb", _server.Connection.DatabaseName);
+            Run("SELECT TOP 1 * FROM dbo.Customers; SELECT * FROM nosuch", form =>
+            {
+                Assert.Single(form.Grids);
+                Assert.Contains("Invalid object name 'nosuch'.", form.Messages);
+                ListView errors = TestEnvironment.Field<ListView>(TestEnvironment.MainForm.ErrorForm, "lvwErrors");
+                Assert.Contains(errors.Items.Cast<ListViewItem>(), i => i.Text.Contains("Invalid object name 'nosuch'."));
+            });
+        }
+
+        [Fact]
+        public void GeneratorsPerScriptType()
+        {
+            Schema dbo = Schema("dbo"), sales = Schema("sales");
+            Table customers = dbo.GetTable("Customers"), orders = sales.GetTable("Orders");
+            Data.View view = dbo.GetView("CustomerCities");
+            Procedure procedure = sales.Procedures.Single();
+            Function function = sales.Functions.Single();
+            ScriptContext o = new ScriptContext(orders), c = new ScriptContext(customers);
+            var cases = new (ScriptType type, ScriptContext context, string part)[]
+            {
+                (ScriptType.TableSelect, new ScriptContext(customers) { ScriptType = 1 }, "SELECT COUNT(1)\nFROM dbo.[Customers];"),
+                (ScriptType.TableSelect, new ScriptContext(view) { ScriptType = 2 }, "SELECT COUNT(*)\nFROM dbo.[CustomerCities];"),
+                (ScriptType.TableSelect, new ScriptContext(view), "SELECT [Id], [Name], [City]\nFROM dbo.[CustomerCities];"),
+                (ScriptType.TableInsert, c, "([Id], [Name], [City], [Active])\nVALUES\n\t\t(, '', '', '');"),
+                (ScriptType.TableInsertData, new ScriptContext(orders, 2), "[Note]) VALUES (2, 1, 35.00, '2024-02-03', NULL);\n"),
+                (ScriptType.TableCreate, o, "[Amount] decimal not null,\n[OrderDate] date not null,\n"),
+                (ScriptType.TableCreate, c, "[Name] nvarchar(100) not null,"),
+                (ScriptType.TableUpdate, o, "UPDATE sales.[Orders]"),
+                (ScriptType.TableDelete, o, "DELETE FROM sales.[Orders]"),
+                (ScriptType.TableAlter, o, "ALTER TABLE sales.[Orders]"),
+                (ScriptType.TableDrop, o, "DROP TABLE sales.[Orders];"),
+                (ScriptType.TableRename, o, "sales.[Orders] RENAME"),
+                (ScriptType.TableChangeSchema, o, "sales.[Orders] SET SCHEMA"),
+                (ScriptType.ViewCreate, new ScriptContext(sales.GetView("LargeOrders")), "CREATE VIEW sales.LargeOrders AS\nSELECT OrderId, CustomerId, Amount\n"),
+                (ScriptType.ViewDrop, new ScriptContext(view), "DROP VIEW dbo.[CustomerCities];"),
+                (ScriptType.ProcedureCreate, new ScriptContext(procedure), "CREATE PROCEDURE sales.GetCustomerOrders @CustomerId int, @Since date\nAS\n"),
+                (ScriptType.ProcedureDrop, new ScriptContext(procedure), "DROP PROCEDURE sales.[GetCustomerOrders];"),
+                (ScriptType.FunctionCreate, new ScriptContext(function), "CREATE FUNCTION sales.fn_CustomerTotal (@CustomerId int)\n"),
+                (ScriptType.FunctionDrop, new ScriptContext(function), "DROP FUNCTION sales.[fn_CustomerTotal];"),
+                (ScriptType.DatabaseCreate, new ScriptContext(_server.GetDatabase("TestDb")), "CREATE DATABASE [TestDb]\nGO"),
+                (ScriptType.SchemaCreate, new ScriptContext(sales), "CREATE SCHEMA sales;"),
+                (ScriptType.SchemaDrop, new ScriptContext(sales), "DROP SCHEMA sales;"),
+                (ScriptType.NewSchema, null, "CREATE SCHEMA /*"),
+                (ScriptType.NewTable, new ScriptContext(sales), "CREATE TABLE sales./*"),
+                (ScriptType.NewView, new ScriptContext(sales), "CREATE VIEW sales./*"),
+                (ScriptType.NewFunction, new ScriptContext(sales, 1), "sales.increment("),
+                (ScriptType.NewFunction, new ScriptContext(sales, 2), "sales.get_table ("),
+                (ScriptType.ExtensionCreate, null, "(DefaultScriptGenerator)"),
+            };
+            foreach (var t in cases)
+                Assert.Contains(t.part, TestEnvironment.Invoke(() => _server.DbProvider.ScriptGeneratorFactory.GetScriptGenerator(t.type).Generate(t.context)));
+        }
+
+        static readonly MethodInfo KeyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        /// <summary>Types after the text as the text area gets keys; returns the completion list shown.</summary>
+        static string[] After(QueryForm form, string text, string typed)
+        {
+            return TestEnvironment.Invoke(() =>
+            {
+                form.Editor.CloseCodeCompletionWindow(null, EventArgs.Empty);
+                form.Editor.Text = text;
+                form.Editor.ActiveTextAreaControl.Caret.Offset = text.Length;
+                foreach (char ch in typed)
+                    KeyPress.Invoke(form.Editor.ActiveTextAreaControl.TextArea, new object[] { new KeyPressEventArgs(ch) });
+                var window = TestEnvironment.Field<CodeCompletionWindow>(form.Editor, "_codeCompletionWindow");
+                return window == null ? new string[0]
+                    : TestEnvironment.Field<ListBox>(window, "listBox").Items.Cast<ICompletionData>().Select(d => d.Text).ToArray();
+            });
+        }
+
+        [Fact]
+        public void CompletionListsTablesAndViewsColumnsAndKeywordsOnce()
+        {
+            QueryForm form = TestEnvironment.Invoke(() => new QueryForm(_server));
+            try
+            {
+                Assert.Equal(new[] { "CustomerCities", "Customers", "LargeOrders", "Orders" }, After(form, "select * from", " "));
+                Assert.Equal(new[] { "Active", "City", "Id", "Name" }, After(form, "select Customers", "."));
+                Assert.Equal(new[] { "Amount", "CustomerId", "Note", "OrderDate", "OrderId" }, After(form, "select * from sales.Orders o where o", "."));
+                string[] keywords = After(form, "select 1 and", " ");
+                Assert.Single(keywords, k => k.Equals("select", StringComparison.OrdinalIgnoreCase));
+                Assert.Contains("nvarchar", keywords);
+            }
+            finally
+            {
+                TestEnvironment.Invoke(() => form.Dispose());
+            }
+        }
+
+        [Fact]
+        public void TableDashboardShowsCountsColumnsAndRows()
+        {
+            string html = TestEnvironment.Invoke(() => _server.DbProvider.DashboardMakerFactory.GetDashboardMaker(Schema("dbo").GetTable("Customers")).MakeDashboard());
+            foreach (string count in new[] { "Rows</h3><p>4<", "Columns</h3><p>4<", "Indexes</h3><p>2<", "Triggers</h3><p>1<" })
+                Assert.Contains(count, html);
+            Assert.Contains("<tr><td>Name</td><td>nvarchar(100)</td><td>not null</td></tr>", html);
+            Assert.Contains("<tr><td>3</td><td>Grace Hopper</td><td></td><td>False</td></tr>", html);
+        }
+    }
+}
