@@ -33,14 +33,14 @@ namespace DbStudio.FileBrowser
 		}
 
 		/// <summary>
-		/// The match is exact and case-sensitive, so ".SQL" gets the generic "File" key.
+		/// The match is exact and case-sensitive, so ".SQL" gets the generic "TextFile" key.
 		/// </summary>
 		internal static string GetImageKeyFromFileExtension(string extension) {
 			if (extension == ".sql") {
 				return "QueryFile";
 			}
 
-			return "File";
+			return "TextFile";
 		}
 	}
 }

@@ -8,7 +8,7 @@ using DbStudio.Core;
 namespace DbStudio.FileBrowser
 {
 	/// <summary>
-	/// Root node; its children are desktop, documents and then each drive.
+	/// Root node; its children are desktop and documents where those folders exist, then each drive.
 	/// </summary>
 	internal class MyComputerNode : BaseFileNode
 	{
@@ -27,10 +27,10 @@ namespace DbStudio.FileBrowser
 			try
 			{
 				this.Nodes.Clear();
-				DirectoryNode	node = new SpecialDirectoryNode(SpecialFolder.DesktopDirectory);
-				Nodes.Add(node);
-				node = new SpecialDirectoryNode(SpecialFolder.Personal);
-				Nodes.Add(node);
+				if (Directory.Exists(GetFolderPath(SpecialFolder.DesktopDirectory)))
+					Nodes.Add(new SpecialDirectoryNode(SpecialFolder.DesktopDirectory));
+				if (Directory.Exists(GetFolderPath(SpecialFolder.Personal)))
+					Nodes.Add(new SpecialDirectoryNode(SpecialFolder.Personal));
 
 				DriveInfo[] drives = DriveInfo.GetDrives();
 				string		label;
