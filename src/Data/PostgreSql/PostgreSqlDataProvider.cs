@@ -1,6 +1,7 @@
 using System;
 using Npgsql;
 using System.Data;
+using DbStudio.Core;
 using DbStudio.Data.Common;
 
 namespace DbStudio.Data.PostgreSql
@@ -35,7 +36,7 @@ namespace DbStudio.Data.PostgreSql
 
                 connection.Open();
                 
-                NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(new NpgsqlCommand(queryText, connection));
+                NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(new NpgsqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout });
                 DataTable dt = new DataTable();
                 // Fill runs every statement in queryText; only the first result set goes into dt.
                 adapter.Fill(dt);
@@ -52,7 +53,7 @@ namespace DbStudio.Data.PostgreSql
                 connection.Notice += new NoticeEventHandler(PgConnection_Notice);
 
                 connection.Open();
-                NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(new NpgsqlCommand(queryText, connection));
+                NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(new NpgsqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout });
                 // Each result set is added to the caller's DataSet as its own table.
                 adapter.Fill(dataSet);
             }
@@ -67,7 +68,7 @@ namespace DbStudio.Data.PostgreSql
             NpgsqlConnection connection = new NpgsqlConnection(_connectionString);
             connection.Open();
 
-            NpgsqlCommand command = new NpgsqlCommand(queryText, connection);
+            NpgsqlCommand command = new NpgsqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
             return command.ExecuteReader(CommandBehavior.CloseConnection);
         }
 
@@ -77,7 +78,7 @@ namespace DbStudio.Data.PostgreSql
             using (NpgsqlConnection connection = new NpgsqlConnection(_connectionString))
             {
                 connection.Open();
-                NpgsqlCommand command = new NpgsqlCommand(queryText, connection);
+                NpgsqlCommand command = new NpgsqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
                 // A direct cast: a DBNull result, or a type other than T, throws
                 // InvalidCastException.
                 return (T)command.ExecuteScalar();

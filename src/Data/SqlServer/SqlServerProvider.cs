@@ -151,7 +151,7 @@ namespace DbStudio.Data.SqlServer
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
-                SqlCommand command = new SqlCommand(queryText, connection);
+                SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
 
                 SqlDataAdapter adapter = new SqlDataAdapter(command);
 
@@ -171,7 +171,7 @@ namespace DbStudio.Data.SqlServer
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
-                SqlCommand command = new SqlCommand(queryText, connection);
+                SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
 
                 SqlDataAdapter adapter = new SqlDataAdapter(command);
 
@@ -192,7 +192,7 @@ namespace DbStudio.Data.SqlServer
             connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
             connection.Open();
 
-            SqlCommand command = new SqlCommand(queryText, connection);
+            SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
 
             return command.ExecuteReader(CommandBehavior.CloseConnection);
         }
@@ -206,7 +206,7 @@ namespace DbStudio.Data.SqlServer
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
-                SqlCommand command = new SqlCommand(queryText, connection);
+                SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
 
                 // A direct cast: it throws if the result is DBNull or the server type differs from
                 // T.
