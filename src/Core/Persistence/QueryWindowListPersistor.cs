@@ -98,10 +98,11 @@ namespace DbStudio.Core.Persistence
                             string language = file.Attribute("language")?.Value;
                             string connectionName = file.Attribute("connectionName")?.Value;
 
-                            // An empty directory part means the query was never saved to disk, so
-                            // its text comes from the temp copy. A missing path attribute makes
+                            // An empty directory part means the query was never saved to disk, and
+                            // a changed text differs from its file, so either text comes from the
+                            // temp copy. A missing path attribute on an unchanged window makes
                             // GetDirectoryName return null and this line throw.
-                            if (Path.GetDirectoryName(filePath).Length == 0)
+                            if (isDirty || Path.GetDirectoryName(filePath).Length == 0)
                             {
                                 string path = Path.Combine(TempFilesPath, fileName);
                                 fileText = File.Exists(path) ? File.ReadAllText(path) : string.Empty;
