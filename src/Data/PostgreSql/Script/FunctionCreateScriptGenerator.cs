@@ -15,7 +15,7 @@ namespace DbStudio.Data.PostgreSql.Script
             // The oid is numeric, so it is formatted into the query without quoting.
             string sql = string.Format("select pg_get_functiondef(oid) from pg_proc where oid = {0}", context.Function.Oid);
             PostgreSqlDataProvider dataProvider = new PostgreSqlDataProvider(context.Database.ConnectionString);
-            IDataReader reader = dataProvider.ExecuteReader(sql);
+            using (IDataReader reader = dataProvider.ExecuteReader(sql))
             // If no row matches the oid, an empty string is returned.
             if (reader.Read())
             {

@@ -87,7 +87,7 @@ namespace DbStudio.Data.PostgreSql.Script
             foreach (Function function in context.Schema.GetFunctionsByFamily(context.FunctionFamily))
             {
                 // DisplayName is used, so each overload of the family gets its own DROP line.
-                sb.AppendFormat("DROP FUNCTION IF EXISTS {0};\n",function.DisplayName);
+                sb.AppendFormat("DROP FUNCTION IF EXISTS {0}.{1};\n", function.Schema.Name, function.DisplayName);
             }
             sb.AppendLine(DisclaimerFooter);
             return sb.ToString();
@@ -118,7 +118,7 @@ namespace DbStudio.Data.PostgreSql.Script
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine(DisclaimerHeader);
-            sb.AppendFormat("DROP FUNCTION IF EXISTS {0};", context.Function.DisplayName);
+            sb.AppendFormat("DROP FUNCTION IF EXISTS {0}.{1};", context.Function.Schema.Name, context.Function.DisplayName);
             sb.AppendLine(DisclaimerFooter);
             return sb.ToString();
         }

@@ -13,28 +13,31 @@ namespace DbStudio.Data.PostgreSql.Script
         {
             StringBuilder sbOut= new StringBuilder();
             sbOut.Append(IncompleteScriptDisclaimer);
-            sbOut.Append("CREATE TABLE IF NOT EXISTS (");
+            sbOut.Append("CREATE TABLE IF NOT EXISTS ");
             sbOut.Append(context.Selectable.SafeNameWithSchema);
-            sbOut.Append("\n");
+            sbOut.Append(" (\n");
 
             //Columns
             Column[] columns = context.Selectable.GetColumns();
-            // index starts at -1 so it equals the position of the current column after the
-            // increment; the last column gets no trailing comma.
+            Constraint[] constraints = context.Selectable.GetConstraints();
+            // index starts at -1 so it equals the position of the current item after the
+            // increment; columns and constraints share one comma sequence, and only the last item
+            // gets no trailing comma.
+            int lastIndex = columns.Length + constraints.Length - 1;
             int index = -1;
             foreach (Column c in columns)
             {
                 index++;
-                sbOut.AppendFormat("{0} {1} {2}{3}\n", c.SafeName, c.DataTypeFormatted, c.NullableFormatted, (index == columns.Length - 1 ? "" : ","));
+                sbOut.AppendFormat("{0} {1} {2}{3}\n", c.SafeName, c.DataTypeFormatted, c.NullableFormatted, (index == lastIndex ? "" : ","));
             }
 
             //Constraints
-            foreach (Constraint c in context.Selectable.GetConstraints())
+            foreach (Constraint c in constraints)
             {
                 // index keeps counting past the columns, so constraints go on from the last column
                 // position.
                 index++;
-                sbOut.AppendFormat("{0}{1}\n", c.Name, (index == columns.Length - 1 ? "" : ","));
+                sbOut.AppendFormat("{0}{1}\n", c.Name, (index == lastIndex ? "" : ","));
             }
 
             sbOut.Append(")");

@@ -19,8 +19,7 @@ namespace DbStudio.Data.PostgreSql.Script
                     (context.Selectable.Schema.Name ?? string.Empty).Replace("'", "''"));
 
             PostgreSqlDataProvider dataProvider = new PostgreSqlDataProvider(context.Selectable.Database.ConnectionString);
-            IDataReader reader = dataProvider.ExecuteReader(sql);
-
+            using (IDataReader reader = dataProvider.ExecuteReader(sql))
             if (reader.Read())
             {
                 sbOut.Append(reader[0].ToString());
