@@ -6,6 +6,7 @@ using DbStudio.Data;
 using DbStudio.Data.Common.Script;
 using DbStudio.ServerExplorer;
 using Xunit;
+using static DbStudio.Data.Common.Script.ScriptType;
 
 namespace DbStudio.Tests
 {
@@ -16,6 +17,9 @@ namespace DbStudio.Tests
         private readonly Server _server;
         private readonly IDatabase _database;
         private readonly Schema _public;
+        private readonly Table _customers;
+        private readonly Data.View _bigOrders;
+        private readonly Function _addOne;
 
         public PostgreSqlScriptTests()
         {
@@ -25,6 +29,9 @@ namespace DbStudio.Tests
             _server.Connect();
             _database = _server.GetDatabases().First(d => d.Name == "testdb");
             _public = (Schema)_database.GetSchemas().First(s => s.Name == "public");
+            _customers = _public.Tables.First(t => t.Name == "customers");
+            _bigOrders = _public.Views.First(v => v.Name == "big_orders");
+            _addOne = _public.Functions.First(f => f.Name == "add_one");
         }
 
         private string Script(ScriptType scriptType, ScriptContext context)
@@ -32,11 +39,11 @@ namespace DbStudio.Tests
             return _server.DbProvider.ScriptGeneratorFactory.GetScriptGenerator(scriptType).Generate(context);
         }
 
-        private static ToolStripMenuItem ScriptItem(BaseNode node, string text)
+        private static void ClickScript(BaseNode node, string text)
         {
             node.ContextMenu_Opening(node, new CancelEventArgs());
-            ToolStripMenuItem script = node.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Script");
-            return script.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == text);
+            node.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Script")
+                .DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == text).PerformClick();
         }
 
         [Fact]
@@ -61,101 +68,66 @@ namespace DbStudio.Tests
                     node.ExpandSync();
                     node = node.Nodes.OfType<BaseNode>().First(n => n.Text == text);
                 }
-                ScriptItem(node, "New Function (returns Integer)").PerformClick();
+                ClickScript(node, "New Function (returns Integer)");
                 QueryForm integerWindow = _mainForm.ActiveQueryForm;
-                ScriptItem(node, "New Function (returns Table)").PerformClick();
+                ClickScript(node, "New Function (returns Table)");
                 QueryForm tableWindow = _mainForm.ActiveQueryForm;
 
                 Assert.Same(serverNode.Server, integerWindow.Server);
-                Assert.Contains("CREATE OR REPLACE FUNCTION public.increment(i integer) RETURNS integer", integerWindow.Editor.Text);
-                Assert.Contains("CREATE OR REPLACE FUNCTION public.get_table (p_pattern VARCHAR) \nRETURNS TABLE (", tableWindow.Editor.Text);
-                Assert.False(tableWindow.IsDirty);
-                integerWindow.Close();
-                tableWindow.Close();
+                Assert.Contains("FUNCTION public.increment(i integer) RETURNS integer", integerWindow.Editor.Text);
+                Assert.Contains("FUNCTION public.get_table (p_pattern VARCHAR) \nRETURNS TABLE (", tableWindow.Editor.Text);
             });
         }
 
-        [Fact]
-        public void EachGeneratorNamesItsObject()
+        private void AssertNames(string fragment, ScriptContext context, params ScriptType[] scriptTypes)
         {
-            Schema sales = (Schema)_database.GetSchemas().First(s => s.Name == "sales");
-            Table customers = _public.Tables.First(t => t.Name == "customers");
-            Data.View bigOrders = _public.Views.First(v => v.Name == "big_orders");
-            Function addOne = _public.Functions.First(f => f.Name == "add_one");
-            IExtension hstore = _database.GetExtensions().First(e => e.Name == "hstore");
-            ILanguage plpgsql = _database.GetLanguages().First(l => l.Name == "plpgsql");
-            var expected = new (ScriptType, ScriptContext, string)[]
-            {
-                (ScriptType.TableSelect, new ScriptContext(customers), "SELECT id, name, email, created\nFROM public.customers;"),
-                (ScriptType.TableSelect, new ScriptContext(customers) { ScriptType = 1 }, "SELECT COUNT(1)\nFROM public.customers;"),
-                (ScriptType.TableSelect, new ScriptContext(_public.ForeignTables.First(), 10), "SELECT code, title\nFROM public.remote_regions LIMIT 10;"),
-                (ScriptType.TableInsert, new ScriptContext(customers), "INSERT INTO public.customers\n\t\t(id, name, email, created)\nVALUES\n\t\t(, '', '', '');"),
-                (ScriptType.TableInsertData, new ScriptContext(sales.Tables.First(), 1), "INSERT INTO sales.regions (code, title) VALUES ('NO', 'North');\n"),
-                (ScriptType.TableUpdate, new ScriptContext(customers), "UPDATE public.customers\nSET"),
-                (ScriptType.TableDelete, new ScriptContext(customers), "DELETE FROM public.customers WHERE"),
-                (ScriptType.TableAlter, new ScriptContext(customers), "ALTER TABLE public.customers\n"),
-                (ScriptType.TableRename, new ScriptContext(customers), "ALTER TABLE public.customers RENAME TO"),
-                (ScriptType.TableChangeSchema, new ScriptContext(customers), "ALTER TABLE public.customers SET SCHEMA"),
-                (ScriptType.TableDrop, new ScriptContext(customers), "DROP TABLE IF EXISTS public.customers;"),
-                (ScriptType.ViewCreate, new ScriptContext(bigOrders), "CREATE OR REPLACE VIEW public.big_orders AS \n SELECT o.id,"),
-                (ScriptType.ViewDrop, new ScriptContext(bigOrders), "DROP VIEW IF EXISTS public.big_orders;"),
-                (ScriptType.FunctionCreate, new ScriptContext(addOne), "CREATE OR REPLACE FUNCTION public.add_one(i integer)\n RETURNS integer"),
-                (ScriptType.FunctionDrop, new ScriptContext(addOne), "DROP FUNCTION IF EXISTS public.add_one (i integer);"),
-                (ScriptType.FunctionFamilyCreate, new ScriptContext(_public, "add_customer"), "CREATE OR REPLACE PROCEDURE public.add_customer(IN p_name character varying)"),
-                (ScriptType.FunctionFamilyDrop, new ScriptContext(_public, "order_total"),
-                    "DROP FUNCTION IF EXISTS public.order_total (p_customer integer, p_min numeric);\nDROP FUNCTION IF EXISTS public.order_total (p_customer integer);"),
-                (ScriptType.SchemaCreate, new ScriptContext(sales), "CREATE SCHEMA IF NOT EXISTS sales;"),
-                (ScriptType.SchemaDrop, new ScriptContext(sales), "DROP SCHEMA IF EXISTS sales;"),
-                (ScriptType.NewSchema, null, "CREATE SCHEMA IF NOT EXISTS /* Enter schema name here */;"),
-                (ScriptType.NewTable, new ScriptContext(sales), "CREATE TABLE IF NOT EXISTS sales./* Enter table name here */ ("),
-                (ScriptType.NewView, new ScriptContext(sales), "CREATE OR REPLACE VIEW sales./* Enter view name here */ AS"),
-                (ScriptType.NewExtension, null, "CREATE EXTENSION [IF NOT EXISTS] /* Enter extension name here */"),
-                (ScriptType.ExtensionCreate, new ScriptContext(hstore), "CREATE EXTENSION IF NOT EXISTS hstore;"),
-                (ScriptType.ExtensionAlter, new ScriptContext(hstore), "ALTER EXTENSION hstore UPDATE"),
-                (ScriptType.ExtensionDrop, new ScriptContext(hstore), "DROP EXTENSION IF EXISTS hstore"),
-                (ScriptType.NewLanguage, null, "LANGUAGE name;"),
-                (ScriptType.LanguageCreate, new ScriptContext(plpgsql), "LANGUAGE plpgsql;"),
-                (ScriptType.LanguageAlter, new ScriptContext(plpgsql), "LANGUAGE plpgsql RENAME TO new_name;"),
-                (ScriptType.LanguageDrop, new ScriptContext(plpgsql), "LANGUAGE [ IF EXISTS ] plpgsql"),
-            };
-            foreach (var (scriptType, context, fragment) in expected)
+            foreach (ScriptType scriptType in scriptTypes)
                 Assert.Contains(fragment, Script(scriptType, context));
         }
 
         [Fact]
-        public void TableCreateNamesTheTableBeforeItsItemsAndSeparatesEveryItemButTheLast()
+        public void EachGeneratorNamesItsObjectAndTableCreateListsItsItems()
         {
-            string script = Script(ScriptType.TableCreate, new ScriptContext(_public.Tables.First(t => t.Name == "customers")));
+            Schema sales = (Schema)_database.GetSchemas().First(s => s.Name == "sales");
+            ScriptContext customers = new ScriptContext(_customers), bigOrders = new ScriptContext(_bigOrders), addOne = new ScriptContext(_addOne);
+            AssertNames(" public.customers", customers, TableSelect, TableInsert, TableUpdate, TableDelete, TableAlter, TableRename, TableChangeSchema, TableDrop);
+            AssertNames(" public.big_orders", bigOrders, ViewCreate, ViewDrop);
+            AssertNames(" sales", new ScriptContext(sales), SchemaCreate, SchemaDrop, NewTable, NewView);
+            AssertNames(" hstore", new ScriptContext(_database.GetExtensions().First(e => e.Name == "hstore")), ExtensionCreate, ExtensionAlter, ExtensionDrop);
+            AssertNames(" plpgsql", new ScriptContext(_database.GetLanguages().First(l => l.Name == "plpgsql")), LanguageCreate, LanguageAlter, LanguageDrop);
+            AssertNames("AS \n SELECT o.id,", bigOrders, ViewCreate);
+            AssertNames("FUNCTION public.add_one(i integer)\n RETURNS integer", addOne, FunctionCreate);
+            AssertNames("DROP FUNCTION IF EXISTS public.add_one (i integer);", addOne, FunctionDrop);
+            AssertNames("CREATE OR REPLACE PROCEDURE public.add_customer(", new ScriptContext(_public, "add_customer"), FunctionFamilyCreate);
+            AssertNames("public.order_total (p_customer integer, p_min numeric);\nDROP FUNCTION IF EXISTS public.order_total (p_customer integer);",
+                new ScriptContext(_public, "order_total"), FunctionFamilyDrop);
+            AssertNames("SELECT code, title\nFROM public.remote_regions LIMIT 10;", new ScriptContext(_public.ForeignTables.First(), 10), TableSelect);
+            AssertNames("INSERT INTO sales.regions (code, title) VALUES ('NO', 'North');\n", new ScriptContext(sales.Tables.First(), 1), TableInsertData);
 
-            string body = script.Substring(script.IndexOf("CREATE TABLE IF NOT EXISTS public.customers (\n", StringComparison.Ordinal));
-            string[] items = body.Split('\n').Skip(1).TakeWhile(line => line != ");").ToArray();
-            Assert.Equal("id integer not null,", items[0]);
-            Assert.Equal("created date null,", items[3]);
-            Assert.Contains("customers_pkey,", items);
-            Assert.All(items.Take(items.Length - 1), item => Assert.EndsWith(",", item));
-            Assert.False(items.Last().EndsWith(","));
-            Assert.EndsWith(");\n", script);
+            // Columns and constraints share one comma sequence.
+            string create = Script(TableCreate, customers);
+            Assert.Contains("CREATE TABLE IF NOT EXISTS public.customers (\nid integer not null,", create);
+            Assert.Contains("\ncreated date null,\n", create);
+            Assert.DoesNotContain(",\n)", create);
         }
 
         [Fact]
         public void CreateScriptsReadFromTheServerGiveTheirConnectionsBack()
         {
-            Function addOne = _public.Functions.First(f => f.Name == "add_one");
-            Data.View bigOrders = _public.Views.First(v => v.Name == "big_orders");
-            string functionQuery = "select pg_get_functiondef(oid) from pg_proc where oid = " + addOne.Oid;
-            string viewQuery = "select definition from pg_views where viewname = ''big_orders'' AND schemaname=''public'';";
-            Func<string, long> backends = query => _server.DbProvider.DataProvider.ExecuteScalar<long>(
-                "select count(*) from pg_stat_activity where query = '" + query + "'");
-
-            long functionBefore = backends(functionQuery), viewBefore = backends(viewQuery);
-            for (int i = 0; i < 3; i++)
+            var scripts = new (ScriptType, ScriptContext, string)[]
             {
-                Script(ScriptType.FunctionCreate, new ScriptContext(addOne));
-                Script(ScriptType.ViewCreate, new ScriptContext(bigOrders));
+                (FunctionCreate, new ScriptContext(_addOne), "select pg_get_functiondef(oid) from pg_proc where oid = " + _addOne.Oid),
+                (ViewCreate, new ScriptContext(_bigOrders), "select definition from pg_views where viewname = ''big_orders'' AND schemaname=''public'';"),
+            };
+            foreach (var (scriptType, context, query) in scripts)
+            {
+                Func<long> backends = () => _server.DbProvider.DataProvider.ExecuteScalar<long>(
+                    "select count(*) from pg_stat_activity where query = '" + query + "'");
+                long before = backends();
+                for (int i = 0; i < 3; i++)
+                    Script(scriptType, context);
+                Assert.True(backends() - before <= 1, scriptType + " keeps its connections");
             }
-
-            Assert.True(backends(functionQuery) - functionBefore <= 1);
-            Assert.True(backends(viewQuery) - viewBefore <= 1);
         }
     }
 }

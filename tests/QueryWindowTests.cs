@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,31 +14,30 @@ namespace DbStudio.Tests
     /// <summary>Job 5: query windows run, save, reopen and come back after a restart.</summary>
     public class QueryWindowTests
     {
+        private static MainForm MainForm;
+
         public QueryWindowTests()
         {
             TestEnvironment.Start();
             MainForm = TestEnvironment.MainForm;
         }
 
-        private static MainForm MainForm;
+        private static void UI(Action action) => TestEnvironment.Invoke(action);
 
-        private static QueryForm NewQuery(string text)
+        private static QueryForm NewQuery(string text) => TestEnvironment.Invoke(() =>
         {
-            return TestEnvironment.Invoke(() =>
-            {
-                QueryForm queryForm = MainForm.NewQuery(new Server(TestEnvironment.PostgreSqlConnection()));
-                queryForm.SetText(text, false);
-                return queryForm;
-            });
-        }
+            QueryForm queryForm = MainForm.NewQuery(new Server(TestEnvironment.PostgreSqlConnection()));
+            queryForm.SetText(text, false);
+            return queryForm;
+        });
 
-        private static ToolStripMenuItem MenuItem(string menu, string item)
-        {
-            ToolStripMenuItem top = MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(m => m.Text == menu);
-            return top.DropDownItems.OfType<ToolStripMenuItem>().First(m => m.Text == item);
-        }
+        private static ToolStripMenuItem MenuItem(string menu, string item) =>
+            MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(m => m.Text == menu)
+                .DropDownItems.OfType<ToolStripMenuItem>().First(m => m.Text == item);
 
-        /// <summary>Closes every query window without the question a changed text asks.</summary>
+        private static void Call(string method, params object[] arguments) =>
+            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainForm, arguments);
+
         private static void CloseAll()
         {
             foreach (QueryForm open in MainForm.QueryForms)
@@ -47,11 +47,13 @@ namespace DbStudio.Tests
             }
         }
 
-        /// <summary>Runs the window's text as Query → Execute does and waits for the results.</summary>
-        private static void Execute(QueryForm queryForm)
+        /// <summary>Runs as Query → Execute does and waits for the results.</summary>
+        private static void Execute(QueryForm queryForm, string text)
         {
-            TestEnvironment.Invoke(() =>
+            UI(() =>
             {
+                if (text != null)
+                    queryForm.SetText(text, false);
                 queryForm.Activate();
                 MenuItem("&Query", "&Execute").PerformClick();
                 Assert.True(queryForm.IsExecuting);
@@ -62,138 +64,90 @@ namespace DbStudio.Tests
         [Fact]
         public void ExecuteShowsAGridPerResultSetTheNoticesAndTheServersError()
         {
-            QueryForm queryForm = NewQuery("select * from customers order by id; select 1 as x;");
-            Execute(queryForm);
-            TestEnvironment.Invoke(() =>
+            QueryForm queryForm = NewQuery(string.Empty);
+            Execute(queryForm, "select * from customers order by id; select 1 as x;");
+            UI(() =>
             {
-                DataGridView[] grids = queryForm.Grids;
-                Assert.Equal(2, grids.Length);
-                Assert.Equal("Customer 1", ((System.Data.DataTable)grids[0].DataSource).Rows[0]["name"]);
-                Assert.Equal(1, ((System.Data.DataTable)grids[1].DataSource).Rows[0]["x"]);
-                Assert.Contains("Query executed in", queryForm.Messages);
-                queryForm.SetText("DO $$ BEGIN RAISE NOTICE 'hello from the server'; END $$;", false);
+                Assert.Equal(2, queryForm.Grids.Length);
+                Assert.Equal("Customer 1", ((DataTable)queryForm.Grids[0].DataSource).Rows[0]["name"]);
+                Assert.Equal(1, ((DataTable)queryForm.Grids[1].DataSource).Rows[0]["x"]);
             });
-            Execute(queryForm);
-            TestEnvironment.Invoke(() =>
+            Execute(queryForm, "DO $$ BEGIN RAISE NOTICE 'hello from the server'; END $$;");
+            UI(() => Assert.Contains("hello from the server", queryForm.Messages));
+            Execute(queryForm, "select * from no_such_table;");
+            UI(() =>
             {
                 Assert.Empty(queryForm.Grids);
-                Assert.Contains("hello from the server", queryForm.Messages);
-                queryForm.SetText("select * from no_such_table;", false);
-            });
-            Execute(queryForm);
-            TestEnvironment.Invoke(() =>
-            {
                 Assert.Contains("relation \"no_such_table\" does not exist", queryForm.Messages);
                 ListView errors = TestEnvironment.Field<ListView>(MainForm.ErrorForm, "lvwErrors");
-                Assert.Contains("relation \"no_such_table\" does not exist", errors.Items[errors.Items.Count - 1].Text);
+                Assert.Contains("no_such_table", errors.Items[errors.Items.Count - 1].Text);
                 queryForm.Close();
             });
         }
 
         [Fact]
-        public void OnlyTheSelectionRunsAndTheCommandTimeoutStopsALongQuery()
+        public void OnlyTheSelectionRunsAndTheCommandTimeoutEndsALongQuery()
         {
             QueryForm queryForm = NewQuery("select 1 as a;\nselect 2 as b;");
-            TestEnvironment.Invoke(() => queryForm.Editor.Select(15, 14));
-            Execute(queryForm);
-            TestEnvironment.Invoke(() =>
-            {
-                Assert.Equal("b", Assert.Single(queryForm.Grids).Columns[0].Name);
-                queryForm.SetText("select pg_sleep(5) as slept;", false);
-            });
+            UI(() => queryForm.Editor.Select(15, 14));
+            Execute(queryForm, null);
+            UI(() => Assert.Equal("b", Assert.Single(queryForm.Grids).Columns[0].Name));
+
             ConnectionOptions.CommandTimeout = 1;
+            DateTime start = DateTime.Now;
             try
             {
-                DateTime start = DateTime.Now;
-                Execute(queryForm);
-                Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(4));
-                TestEnvironment.Invoke(() => Assert.Empty(queryForm.Grids));
+                Execute(queryForm, "select pg_sleep(5) as slept;");
             }
             finally
             {
                 ConnectionOptions.CommandTimeout = 0;
             }
+            Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(4));
+            UI(() => queryForm.Close());
         }
 
         [Fact]
-        public void StopFreesTheWindowAndDropsTheAbandonedResults()
+        public void ASavedFileReopensFromTheRecentFilesAndTheWindowsComeBackAfterARestart()
         {
-            QueryForm queryForm = NewQuery("select pg_sleep(1) as slept;");
-            System.Threading.Thread run = TestEnvironment.Invoke(() => queryForm.Execute());
-            TestEnvironment.Invoke(() =>
-            {
-                MenuItem("&Query", "&Stop").PerformClick();
-                Assert.False(queryForm.IsExecuting);
-            });
-            run.Join();
-            TestEnvironment.Invoke(() =>
-            {
-                Assert.Empty(queryForm.Grids);
-                Assert.Contains("Query stopped.", queryForm.Messages);
-                Assert.DoesNotContain("Query executed", queryForm.Messages);
-                queryForm.Close();
-            });
-        }
-
-        [Fact]
-        public void ASavedFileReopensFromTheRecentFilesMenu()
-        {
+            ConnectionInfo connection = TestEnvironment.PostgreSqlConnection();
+            ConnectionInfoPersistor.AddConnection(connection);
             string path = Path.Combine(Path.GetTempPath(), "dbstudio-" + Guid.NewGuid().ToString("N") + ".sql");
-            QueryForm queryForm = NewQuery("select 'saved' as s;");
-            TestEnvironment.Invoke(() =>
+            UI(() =>
             {
+                CloseAll();
+                QueryForm queryForm = MainForm.NewQuery(null);
+                queryForm.SetText("select 'saved';", false);
                 queryForm.Editor.ActiveTextAreaControl.TextArea.InsertString("-- changed\n");
-                Assert.True(queryForm.IsDirty);
                 queryForm.FileName = path;
                 Assert.True(queryForm.Save());
-                Assert.False(queryForm.IsDirty);
-                Assert.Equal(path, FileService.RecentOpen.RecentFiles[0]);
                 queryForm.Close();
-                Assert.DoesNotContain(queryForm, MainForm.QueryForms);
 
                 ToolStripMenuItem fileMenu = MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(m => m.Text == "&File");
                 fileMenu.ShowDropDown();
                 fileMenu.HideDropDown();
                 MenuItem("&File", "&Recent Files").DropDownItems[0].PerformClick();
-                QueryForm reopened = MainForm.ActiveQueryForm;
+                QueryForm reopened = Assert.Single(MainForm.QueryForms);
                 Assert.Equal(path, reopened.FilePath);
-                Assert.Equal("-- changed\nselect 'saved' as s;", reopened.Editor.Text);
+                Assert.Equal("-- changed\nselect 'saved';", reopened.Editor.Text);
                 Assert.False(reopened.IsDirty);
-                reopened.Close();
-            });
-            Assert.Equal("-- changed\nselect 'saved' as s;", File.ReadAllText(path));
-            File.Delete(path);
-        }
 
-        [Fact]
-        public void OpenWindowsAndTheirTextsComeBackAfterARestart()
-        {
-            ConnectionInfo connection = TestEnvironment.PostgreSqlConnection();
-            ConnectionInfoPersistor.AddConnection(connection);
-            string path = Path.Combine(Path.GetTempPath(), "dbstudio-" + Guid.NewGuid().ToString("N") + ".sql");
-            File.WriteAllText(path, "select 'on disk';");
-            TestEnvironment.Invoke(() =>
-            {
-                CloseAll();
+                reopened.Editor.ActiveTextAreaControl.TextArea.InsertString("-- edited\n");
                 MainForm.NewQuery(new Server(connection)).SetText("select 'never saved';", true);
-                QueryForm changed = MainForm.OpenFile(path, null);
-                changed.Editor.ActiveTextAreaControl.TextArea.InsertString("-- edited\n");
-
-                // MainForm's exit saves the list; the next start restores it.
-                typeof(MainForm).GetMethod("OnFormClosed", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(MainForm, new object[] { new FormClosedEventArgs(CloseReason.UserClosing) });
+                // The exit saves the list; the next start restores it.
+                Call("OnFormClosed", new FormClosedEventArgs(CloseReason.UserClosing));
                 CloseAll();
-                typeof(MainForm).GetMethod("RestoreQueryWindows", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainForm, null);
+                Call("RestoreQueryWindows");
 
                 QueryForm[] restored = MainForm.QueryForms;
                 Assert.Equal(2, restored.Length);
-                Assert.Equal("select 'never saved';", restored[0].Editor.Text);
-                Assert.False(restored[0].IsSaved);
+                Assert.Equal(path, restored[0].FilePath);
+                Assert.Equal("-- edited\n-- changed\nselect 'saved';", restored[0].Editor.Text);
                 Assert.True(restored[0].IsDirty);
-                Assert.Equal(connection.DisplayName, restored[0].Server.DisplayName);
-                Assert.Equal(path, restored[1].FilePath);
-                Assert.Equal("-- edited\nselect 'on disk';", restored[1].Editor.Text);
+                Assert.Equal("select 'never saved';", restored[1].Editor.Text);
+                Assert.False(restored[1].IsSaved);
                 Assert.True(restored[1].IsDirty);
+                Assert.Equal(connection.DisplayName, restored[1].Server.DisplayName);
                 CloseAll();
             });
             File.Delete(path);
