@@ -147,7 +147,7 @@ namespace DbStudio.Data.SqlServer
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
-                SqlCommand command = new SqlCommand(queryText, connection);
+                SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
 
                 SqlDataAdapter adapter = new SqlDataAdapter(command);
 
@@ -165,7 +165,7 @@ namespace DbStudio.Data.SqlServer
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
-                SqlCommand command = new SqlCommand(queryText, connection);
+                SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
 
                 SqlDataAdapter adapter = new SqlDataAdapter(command);
 
@@ -184,7 +184,7 @@ namespace DbStudio.Data.SqlServer
             connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
             connection.Open();
 
-            SqlCommand command = new SqlCommand(queryText, connection);
+            SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
 
             return command.ExecuteReader(CommandBehavior.CloseConnection);
         }
@@ -196,7 +196,7 @@ namespace DbStudio.Data.SqlServer
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
-                SqlCommand command = new SqlCommand(queryText, connection);
+                SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
 
                 // A direct cast: it throws if the result is DBNull or the server type differs from
                 // T.

@@ -1,0 +1,133 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+using DbStudio.Data;
+using DbStudio.Data.Common.Script;
+using DbStudio.ServerExplorer;
+using Xunit;
+using static DbStudio.Data.Common.Script.ScriptType;
+
+namespace DbStudio.Tests
+{
+    /// <summary>Job 4 on PostgreSQL: the Script entries of the tree and the generators behind them.</summary>
+    public class PostgreSqlScriptTests
+    {
+        private readonly MainForm _mainForm;
+        private readonly Server _server;
+        private readonly IDatabase _database;
+        private readonly Schema _public;
+        private readonly Table _customers;
+        private readonly Data.View _bigOrders;
+        private readonly Function _addOne;
+
+        public PostgreSqlScriptTests()
+        {
+            TestEnvironment.Start();
+            _mainForm = TestEnvironment.MainForm;
+            _server = new Server(TestEnvironment.PostgreSqlConnection());
+            _server.Connect();
+            _database = _server.GetDatabases().First(d => d.Name == "testdb");
+            _public = (Schema)_database.GetSchemas().First(s => s.Name == "public");
+            _customers = _public.Tables.First(t => t.Name == "customers");
+            _bigOrders = _public.Views.First(v => v.Name == "big_orders");
+            _addOne = _public.Functions.First(f => f.Name == "add_one");
+        }
+
+        private string Script(ScriptType scriptType, ScriptContext context)
+        {
+            return _server.DbProvider.ScriptGeneratorFactory.GetScriptGenerator(scriptType).Generate(context);
+        }
+
+        private static void ClickScript(BaseNode node, string text)
+        {
+            node.ContextMenu_Opening(node, new CancelEventArgs());
+            node.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Script")
+                .DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == text).PerformClick();
+        }
+
+        [Fact]
+        public void ScriptEntriesOfTheTreeOpenAQueryWindowWithTheirOwnScript()
+        {
+            ConnectionInfo connection = TestEnvironment.PostgreSqlConnection();
+            ServerNode serverNode = TestEnvironment.Invoke(() =>
+            {
+                _mainForm.ServerExplorerView.AddServer(connection, false);
+                ServerNode node = _mainForm.ServerExplorerView.ServerNodes.First(n => n.Server.Connection.Equals(connection));
+                if (!node.IsConnected)
+                    node.Connect();
+                return node;
+            });
+            TestEnvironment.WaitUntil(() => serverNode.Nodes.OfType<DatabaseFolderNode>().Any());
+            TestEnvironment.Invoke(() =>
+            {
+                _mainForm.ServerExplorerView.AsyncExpand = false;
+                BaseNode node = serverNode;
+                foreach (string text in new[] { "Databases", "testdb", "Schemas", "public", "Functions" })
+                {
+                    node.ExpandSync();
+                    node = node.Nodes.OfType<BaseNode>().First(n => n.Text == text);
+                }
+                ClickScript(node, "New Function (returns Integer)");
+                QueryForm integerWindow = _mainForm.ActiveQueryForm;
+                ClickScript(node, "New Function (returns Table)");
+                QueryForm tableWindow = _mainForm.ActiveQueryForm;
+
+                Assert.Same(serverNode.Server, integerWindow.Server);
+                Assert.Contains("FUNCTION public.increment(i integer) RETURNS integer", integerWindow.Editor.Text);
+                Assert.Contains("FUNCTION public.get_table (p_pattern VARCHAR) \nRETURNS TABLE (", tableWindow.Editor.Text);
+            });
+        }
+
+        private void AssertNames(string fragment, ScriptContext context, params ScriptType[] scriptTypes)
+        {
+            foreach (ScriptType scriptType in scriptTypes)
+                Assert.Contains(fragment, Script(scriptType, context));
+        }
+
+        [Fact]
+        public void EachGeneratorNamesItsObjectAndTableCreateListsItsItems()
+        {
+            Schema sales = (Schema)_database.GetSchemas().First(s => s.Name == "sales");
+            ScriptContext customers = new ScriptContext(_customers), bigOrders = new ScriptContext(_bigOrders), addOne = new ScriptContext(_addOne);
+            AssertNames(" public.customers", customers, TableSelect, TableInsert, TableUpdate, TableDelete, TableAlter, TableRename, TableChangeSchema, TableDrop);
+            AssertNames(" public.big_orders", bigOrders, ViewCreate, ViewDrop);
+            AssertNames(" sales", new ScriptContext(sales), SchemaCreate, SchemaDrop, NewTable, NewView);
+            AssertNames(" hstore", new ScriptContext(_database.GetExtensions().First(e => e.Name == "hstore")), ExtensionCreate, ExtensionAlter, ExtensionDrop);
+            AssertNames(" plpgsql", new ScriptContext(_database.GetLanguages().First(l => l.Name == "plpgsql")), LanguageCreate, LanguageAlter, LanguageDrop);
+            AssertNames("AS \n SELECT o.id,", bigOrders, ViewCreate);
+            AssertNames("FUNCTION public.add_one(i integer)\n RETURNS integer", addOne, FunctionCreate);
+            AssertNames("DROP FUNCTION IF EXISTS public.add_one (i integer);", addOne, FunctionDrop);
+            AssertNames("CREATE OR REPLACE PROCEDURE public.add_customer(", new ScriptContext(_public, "add_customer"), FunctionFamilyCreate);
+            AssertNames("public.order_total (p_customer integer, p_min numeric);\nDROP FUNCTION IF EXISTS public.order_total (p_customer integer);",
+                new ScriptContext(_public, "order_total"), FunctionFamilyDrop);
+            AssertNames("SELECT code, title\nFROM public.remote_regions LIMIT 10;", new ScriptContext(_public.ForeignTables.First(), 10), TableSelect);
+            AssertNames("INSERT INTO sales.regions (code, title) VALUES ('NO', 'North');\n", new ScriptContext(sales.Tables.First(), 1), TableInsertData);
+
+            // Columns and constraints share one comma sequence.
+            string create = Script(TableCreate, customers);
+            Assert.Contains("CREATE TABLE IF NOT EXISTS public.customers (\nid integer not null,", create);
+            Assert.Contains("\ncreated date null,\n", create);
+            Assert.DoesNotContain(",\n)", create);
+        }
+
+        [Fact]
+        public void CreateScriptsReadFromTheServerGiveTheirConnectionsBack()
+        {
+            var scripts = new (ScriptType, ScriptContext, string)[]
+            {
+                (FunctionCreate, new ScriptContext(_addOne), "select pg_get_functiondef(oid) from pg_proc where oid = " + _addOne.Oid),
+                (ViewCreate, new ScriptContext(_bigOrders), "select definition from pg_views where viewname = ''big_orders'' AND schemaname=''public'';"),
+            };
+            foreach (var (scriptType, context, query) in scripts)
+            {
+                Func<long> backends = () => _server.DbProvider.DataProvider.ExecuteScalar<long>(
+                    "select count(*) from pg_stat_activity where query = '" + query + "'");
+                long before = backends();
+                for (int i = 0; i < 3; i++)
+                    Script(scriptType, context);
+                Assert.True(backends() - before <= 1, scriptType + " keeps its connections");
+            }
+        }
+    }
+}
