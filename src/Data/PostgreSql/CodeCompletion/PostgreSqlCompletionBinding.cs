@@ -30,7 +30,8 @@ namespace DbStudio.Data.PostgreSql.CodeCompletion
             if (char.IsLetter(ch) || ch == '_' || ch == ' ' || ch == '.')
             {
 
-                if (CodeCompletionOptions.CompleteWhenTyping)
+                // Ctrl+Space (Control held) opens the list even when completing while typing is off.
+                if (CodeCompletionOptions.CompleteWhenTyping || System.Windows.Forms.Control.ModifierKeys == System.Windows.Forms.Keys.Control)
                 {
 
                     string stmt = string.Empty;

@@ -28,7 +28,8 @@ namespace DbStudio.Data.SqlServer.CodeCompletion
         {
             if (Char.IsLetter(ch) || ch == '_' || ch == ' ' || ch == '.')
             {
-                if (Core.CodeCompletionOptions.CompleteWhenTyping)
+                // Ctrl+Space (Control held) opens the list even when completing while typing is off.
+                if (Core.CodeCompletionOptions.CompleteWhenTyping || System.Windows.Forms.Control.ModifierKeys == System.Windows.Forms.Keys.Control)
                 {
                     var token = string.Empty;
                     if (!this.IsInComment(editor))
