@@ -138,8 +138,8 @@ namespace DbStudio.Gui {
     }
 
     private void LoadConnections() {
-      // The port is reset to the engine default before profiles load, since loading a profile does
-      // not set the port.
+      // The port is reset to the engine default before profiles load; picking a profile sets its
+      // own port.
       numPort.Value = this.ConnectionProvider.DefaultPort;
       _connections.Clear();
       // Only profiles of the selected engine are listed, so switching engines rebuilds both combos
@@ -199,6 +199,7 @@ namespace DbStudio.Gui {
             ConnectionInfo ci = _connections.Where(i => i != null).FirstOrDefault(i => i.DisplayName.Equals(cboSavedConnections.Text, StringComparison.OrdinalIgnoreCase));
             if (ci != null) {
               cboServerName.Text = ci.ServerName;
+              numPort.Value = ci.Port;
               cboDefaultDatabase.Text = ci.DatabaseName;
               this.IntegratedSecurity = ci.IntegratedSecurity;
               chkRememberPassword.Checked = ci.SavePassword;

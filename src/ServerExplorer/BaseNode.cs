@@ -273,13 +273,11 @@ namespace DbStudio.ServerExplorer
                 {
                     ClearChildNodes();
 
-                    IEnumerable<BaseNode> nodes = GetChildNodes(refresh);
+                    IEnumerable<BaseNode> nodes = GetChildNodes(refresh)?.ToList();
 
                     if (nodes != null)
                     {
-                        // Count() enumerates GetChildNodes once and the foreach enumerates it
-                        // again. Iterator overrides therefore run twice, creating two sets of
-                        // nodes or querying twice.
+                        // The children are listed once, so iterator overrides run a single time.
                         if (nodes.Count() > 0)
                         {
                             try

@@ -32,7 +32,7 @@ namespace DbStudio.ServerExplorer {
 			get {
 				var sb = new StringBuilder();
 				if (!Loaded) {
-					Expand();
+					ExpandSync();
 				}
 				foreach (TreeNode node in Nodes) {
 					var child = node as ColumnNode;

@@ -23,9 +23,8 @@ namespace DbStudio.ServerExplorer {
             if (refresh) {
                 _schema.InitializeFunctions();
             }
-            // With overloads supported, children are FunctionFamilyNode rather than FunctionNode,
-            // so DragDropData, which keeps only FunctionNode children, gives an empty string in
-            // that mode.
+            // With overloads supported, children are FunctionFamilyNode rather than FunctionNode;
+            // DragDropData takes the text of either.
             if (Server.DbProvider.DbFeatureProvider.IsFeatureSupported(DbFeature.FunctionOverload)) {
                 foreach (string functionFamily in _schema.GetFunctionFamilies()) {
                     yield return new FunctionFamilyNode(functionFamily, _schema);
@@ -45,10 +44,10 @@ namespace DbStudio.ServerExplorer {
 			get {
 				StringBuilder buffer = new StringBuilder();
 				if (!Loaded) {
-					Expand();
+					ExpandSync();
 				}
 				foreach (TreeNode node in Nodes) {
-					FunctionNode functionNode = node as FunctionNode;
+					BaseNode functionNode = node as FunctionNode ?? (BaseNode)(node as FunctionFamilyNode);
 					if (functionNode != null) {
 						buffer.AppendLine(functionNode.Text);
 					}

@@ -27,7 +27,7 @@ namespace DbStudio.ServerExplorer {
         }
 
 		/// <summary>
-		/// Drags the index names one per line. Unlike sibling folders, it loads children with
+		/// Drags the index names one per line. Like its sibling folders, it loads children with
 		/// ExpandSync, so the names are present before the text is built.
 		/// </summary>
 		protected internal override object DragDropData {

@@ -36,7 +36,7 @@ namespace DbStudio.ServerExplorer {
 			get {
 				StringBuilder buffer = new StringBuilder();
 				if (!Loaded) {
-					Expand();
+					ExpandSync();
 				}
 				foreach (TreeNode node in Nodes) {
 					ProcedureNode procedureNode = node as ProcedureNode;

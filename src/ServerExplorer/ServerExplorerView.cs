@@ -297,11 +297,11 @@ namespace DbStudio.ServerExplorer
 
             if (!exists)
             {
-                ServerNode serverNode = new ServerNode(connection, connect);
+                ServerNode serverNode = new ServerNode(connection, false);
                 this.Nodes.Add(serverNode);
 
-                // A new server is connected straight away, or else only given a placeholder so it
-                // can be expanded later.
+                // A new server is connected straight away once it is in the tree, or else only
+                // given a placeholder so it can be expanded later.
                 if (connect)
                 {
                     serverNode.Connect();

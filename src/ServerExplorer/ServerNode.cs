@@ -40,16 +40,12 @@ namespace DbStudio.ServerExplorer
 
         private void Server_ConnectionStatusChanging(object sender, ConnectionStatusChangedEventArgs e)
         {
-            // Tree state is saved on Changing, so saving starts before the Changed handler clears
-            // the child nodes. The thread is not awaited.
+            // Tree state is saved on Changing, and finished before the Changed handler clears the
+            // child nodes.
             if (!e.IsConnected)
             {
-                Thread thread = new Thread(() =>
-                {
-                    // Save the tree state when disconnecting
-                    ServerExplorerStatePersistor.SaveServerTreeState(this);
-                });
-                thread.Start();
+                // Save the tree state when disconnecting
+                ServerExplorerStatePersistor.SaveServerTreeState(this);
             }
         }
 
@@ -65,26 +61,32 @@ namespace DbStudio.ServerExplorer
                 {
                     PopulateChildren(true);
 
-                    ExpandSync();
+                    // Expanding and restoring change the tree, so like PopulateChildren they run
+                    // on the tree's thread: X calls from this thread hang or crash the program.
+                    Action restore = () =>
+                    {
+                        ExpandSync();
 
-                    // Restore the tree state when connecting again
-                    ServerExplorerStatePersistor.RestoreServerTreeState(this);
+                        // Restore the tree state when connecting again
+                        ServerExplorerStatePersistor.RestoreServerTreeState(this);
+                    };
+
+                    if (TreeView != null && TreeView.InvokeRequired)
+                        TreeView.Invoke(restore);
+                    else
+                        restore();
                 });
                 thread.Start();
             }
             else
             {
-                Thread thread = new Thread(() =>
-                    {
-                        // Failures while resetting the children are ignored.
-                        try
-                        {
-                            Nodes.Clear();
-                            this.Prepare();
-                        }
-                        catch { }
-                    });
-                thread.Start();
+                // Failures while resetting the children are ignored.
+                try
+                {
+                    Nodes.Clear();
+                    this.Prepare();
+                }
+                catch { }
             }
         }
 

@@ -34,7 +34,7 @@ namespace DbStudio.ServerExplorer {
 			get {
 				var sb = new StringBuilder();
 				if (!Loaded) {
-					Expand();
+					ExpandSync();
 				}
 				foreach (TreeNode node in Nodes) {
 					var child = node as TriggerNode;

@@ -52,7 +52,7 @@ namespace DbStudio.ServerExplorer
                 // dragged text could be empty.
                 if (!this.Loaded)
                 {
-                    this.Expand();
+                    this.ExpandSync();
                 }
 
                 foreach (TreeNode node in this.Nodes)

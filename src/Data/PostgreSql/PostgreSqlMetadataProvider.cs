@@ -345,7 +345,7 @@ namespace DbStudio.Data.PostgreSql
         {
             List<ForeignTable> tables = new List<ForeignTable>();
             // Foreign tables are separated from base tables and views by their table_type.
-            string queryText = string.Format("SELECT table_name, table_schema FROM information_schema.tables WHERE table_schema = '{0}' AND table_type = 'FOREIGN TABLE' ORDER BY table_name;", EscapeLiteral(schema.Name));
+            string queryText = string.Format("SELECT table_name, table_schema FROM information_schema.tables WHERE table_schema = '{0}' AND table_type = 'FOREIGN' ORDER BY table_name;", EscapeLiteral(schema.Name));
 
             IDataProvider provider = new PostgreSqlDataProvider(schema.ConnectionString);
             using (IDataReader reader = provider.ExecuteReader(queryText))

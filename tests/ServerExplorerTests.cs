@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DbStudio.Core;
+using DbStudio.Core.Persistence;
+using DbStudio.Data;
+using DbStudio.ServerExplorer;
+using Xunit;
+
+namespace DbStudio.Tests
+{
+    /// <summary>Jobs 2 and 3: connect to the test cluster and browse it in Server Explorer.</summary>
+    public class ServerExplorerTests
+    {
+        public ServerExplorerTests()
+        {
+            TestEnvironment.Start();
+        }
+
+        static ServerExplorerView View
+        {
+            get { return TestEnvironment.MainForm.ServerExplorerView; }
+        }
+
+        /// <summary>What Server → Connect… does with the form's connection; waits for the Databases folder.</summary>
+        static ServerNode Connect(ConnectionInfo connection)
+        {
+            ServerExplorerView view = View;
+            TestEnvironment.Invoke(() => view.AddServer(connection, true));
+            ServerNode node = TestEnvironment.Invoke(() => view.ServerNodes.First(n => n.Server.Connection.Equals(connection)));
+            TestEnvironment.WaitUntil(() => node.IsConnected && node.IsExpanded && node.Nodes.OfType<DatabaseFolderNode>().Any());
+            return node;
+        }
+
+        static void Remove(ServerNode node)
+        {
+            TestEnvironment.Invoke(() => node.RemoveServer());
+            ServerExplorerStatePersistor.DeleteServerTreeState(node.Server.DisplayName);
+        }
+
+        static string[] Texts(TreeNode parent)
+        {
+            return TestEnvironment.Invoke(() =>
+            {
+                ((BaseNode)parent).ExpandSync();
+                return parent.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+            });
+        }
+
+        static BaseNode Child(TreeNode parent, params string[] path)
+        {
+            foreach (string text in path)
+                parent = TestEnvironment.Invoke(() =>
+                {
+                    ((BaseNode)parent).ExpandSync();
+                    return parent.Nodes.OfType<BaseNode>().Single(n => n.Text == text);
+                });
+            return (BaseNode)parent;
+        }
+
+        [Fact]
+        public void ConnectChecksTheLoginAndAddsTheServerConnected()
+        {
+            string message;
+            Assert.True(TestEnvironment.PostgreSqlConnection().CheckConnection(out message));
+
+            ServerNode node = Connect(TestEnvironment.PostgreSqlConnection());
+            try
+            {
+                Assert.Equal(TestEnvironment.PostgreSqlConnection().DisplayName, TestEnvironment.Invoke(() => node.Text));
+                Assert.Contains("testdb", Texts(Child(node, "Databases")));
+            }
+            finally
+            {
+                Remove(node);
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordFailsWithTheServersMessage()
+        {
+            string message;
+            Assert.False(TestEnvironment.PostgreSqlConnection("wrong password").CheckConnection(out message));
+            Assert.Contains("password authentication failed", message);
+        }
+
+        [Fact]
+        public void TreeReachesEveryNodeKindOfTheTestDatabase()
+        {
+            ServerNode server = Connect(TestEnvironment.PostgreSqlConnection());
+            try
+            {
+                BaseNode db = Child(server, "Databases", "testdb");
+                Assert.Equal(new[] { "Schemas", "ForeignDataWrappers", "Extensions", "Languages" }, Texts(db));
+                Assert.Contains("postgres_fdw", Texts(Child(db, "ForeignDataWrappers")));
+                Assert.Contains(Texts(Child(db, "Extensions")), t => t.StartsWith("hstore ("));
+                Assert.Contains("plpgsql", Texts(Child(db, "Languages")));
+
+                BaseNode schema = Child(db, "Schemas", "public");
+                Assert.Equal(new[] { "Tables", "Foreign Tables", "Views", "Functions" }, Texts(schema));
+                Assert.Equal(new[] { "customers", "orders" }, Texts(Child(schema, "Tables")));
+                Assert.Equal(new[] { "remote_regions" }, Texts(Child(schema, "Foreign Tables")));
+                Assert.Equal(new[] { "big_orders" }, Texts(Child(schema, "Views")));
+                Assert.Equal(new[] { "regions" }, Texts(Child(db, "Schemas", "sales", "Tables")));
+
+                BaseNode customers = Child(schema, "Tables", "customers");
+                Assert.Equal(new[] { "id", "name", "email", "created" }, Texts(Child(customers, "Columns")).Select(t => t.Split(' ')[0]));
+                Assert.Equal(new[] { "customers_name_idx", "customers_pkey" }, Texts(Child(customers, "Indexes")).OrderBy(t => t));
+                Assert.Equal(new[] { "customers_touch" }, Texts(Child(customers, "Triggers")));
+                Assert.Equal(new[] { "code", "title" }, Texts(Child(schema, "Foreign Tables", "remote_regions", "Columns")).Select(t => t.Split(' ')[0]));
+
+                BaseNode functions = Child(schema, "Functions");
+                Assert.Contains("add_customer", Texts(functions));
+                string[] overloads = Texts(Child(functions, "order_total"));
+                Assert.Equal(2, overloads.Length);
+                Assert.Equal(new[] { "p_customer", "p_min" }, Texts(Child(functions, "order_total", overloads.Max(), "Parameters")).Select(t => t.Split(' ')[0]));
+                Assert.Equal(new[] { "i" }, Texts(Child(functions, "add_one", Texts(Child(functions, "add_one")).Single(), "Parameters")).Select(t => t.Split(' ')[0]));
+            }
+            finally
+            {
+                Remove(server);
+            }
+        }
+
+        [Fact]
+        public void TreeStateIsSavedOnDisconnectAndRestoredOnConnect()
+        {
+            ServerNode server = Connect(TestEnvironment.PostgreSqlConnection());
+            try
+            {
+                BaseNode views = Child(server, "Databases", "testdb", "Schemas", "public", "Views");
+                string path = TestEnvironment.Invoke(() =>
+                {
+                    views.ExpandSync();
+                    View.SelectedNode = views;
+                    string fullPath = views.FullPath;
+                    View.Disconnect();
+                    return fullPath;
+                });
+                Assert.Contains("path=\"" + path + "\"", File.ReadAllText(EnvironmentService.ServerStateFile));
+                TestEnvironment.WaitUntil(() => !server.Nodes.OfType<DatabaseFolderNode>().Any());
+
+                TestEnvironment.Invoke(() => server.Connect());
+                TestEnvironment.WaitUntil(() => View.SelectedNode?.TreeView != null && View.SelectedNode.FullPath == path && View.SelectedNode.IsExpanded, 10000);
+                Assert.Equal(new[] { "big_orders" }, Texts(View.SelectedNode));
+            }
+            finally
+            {
+                Remove(server);
+            }
+        }
+    }
+}
