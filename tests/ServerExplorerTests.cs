@@ -145,10 +145,125 @@ namespace DbStudio.Tests
                 TestEnvironment.Invoke(() => server.Connect());
                 TestEnvironment.WaitUntil(() => View.SelectedNode?.TreeView != null && View.SelectedNode.FullPath == path && View.SelectedNode.IsExpanded, 10000);
                 Assert.Equal(new[] { "big_orders" }, Texts(View.SelectedNode));
+
+                // Disconnect All works without a selection too.
+                ServerExplorerStatePersistor.DeleteServerTreeState(server.Server.DisplayName);
+                TestEnvironment.Invoke(() => View.SelectedNode = null);
+                TestEnvironment.Invoke(() => View.DisconnectAll());
+                Assert.Contains("path=\"" + path + "\"", File.ReadAllText(EnvironmentService.ServerStateFile));
             }
             finally
             {
                 Remove(server);
+            }
+        }
+
+        [Fact]
+        public void DraggingANodeDragsItsTextAndAFolderItsChildrenLoadedFirst()
+        {
+            ServerNode server = Connect(TestEnvironment.PostgreSqlConnection());
+            try
+            {
+                BaseNode schema = Child(server, "Databases", "testdb", "Schemas", "public");
+                BaseNode customers = Child(schema, "Tables", "customers");
+                BaseNode columns = Child(customers, "Columns");
+                Assert.Equal("customers", TestEnvironment.Invoke(() => customers.DragDropData));
+                Assert.Equal("id, name, email, created", TestEnvironment.Invoke(() => columns.DragDropData));
+                Assert.Contains("order_total" + Environment.NewLine, (string)TestEnvironment.Invoke(() => Child(schema, "Functions").DragDropData));
+            }
+            finally
+            {
+                Remove(server);
+            }
+        }
+
+        [Fact]
+        public void RefreshReloadsAFolder()
+        {
+            ServerNode server = Connect(TestEnvironment.PostgreSqlConnection());
+            string table = "refresh_" + Guid.NewGuid().ToString("N");
+            try
+            {
+                BaseNode tables = Child(server, "Databases", "postgres", "Schemas", "public", "Tables");
+                Assert.DoesNotContain(table, Texts(tables));
+                server.Server.DbProvider.DataProvider.ExecuteDataSet("CREATE TABLE public." + table + " (id int)", new System.Data.DataSet());
+                Assert.DoesNotContain(table, Texts(tables));
+                TestEnvironment.Invoke(() => tables.PopulateChildren(true));
+                Assert.Contains(table, Texts(tables));
+            }
+            finally
+            {
+                server.Server.DbProvider.DataProvider.ExecuteDataSet("DROP TABLE IF EXISTS public." + table, new System.Data.DataSet());
+                Remove(server);
+            }
+        }
+
+        [Fact]
+        public void ASavedProfileKeepsItsPasswordEncryptedAndConnectsFromTheFormWithoutTyping()
+        {
+            ConnectionInfo saved = TestEnvironment.PostgreSqlConnection();
+            ConnectionInfo other = new ConnectionInfo("example.invalid", 5432, "db", "someone", "not kept", false, false, saved.DbEngine);
+            MethodInfo load = typeof(ConnectionInfoPersistor).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+            ConnectionInfoPersistor.AddConnection(saved);
+            ConnectionInfoPersistor.AddConnection(other);
+            try
+            {
+                string file = File.ReadAllText(EnvironmentService.ConnectionsFile);
+                Assert.DoesNotContain("Password=\"" + saved.Password + "\"", file);
+                load.Invoke(null, null);
+                Assert.Equal(saved.Password, ConnectionInfoPersistor.GetConnection(saved.DisplayName).Password);
+                Assert.Equal(string.Empty, ConnectionInfoPersistor.GetConnection(other.DisplayName).Password);
+
+                ConnectionInfo connected = TestEnvironment.Invoke(() =>
+                {
+                    using (Gui.ConnectForm form = new Gui.ConnectForm())
+                    {
+                        form.Show();
+                        TestEnvironment.Field<ComboBox>(form, "cboSavedConnections").Text = saved.DisplayName;
+                        Assert.Equal(saved.Port, (int)TestEnvironment.Field<NumericUpDown>(form, "numPort").Value);
+                        TestEnvironment.Field<Button>(form, "btnConnect").PerformClick();
+                        Assert.Equal(DialogResult.OK, form.DialogResult);
+                        return form.Connection;
+                    }
+                });
+                Assert.True(connected.Equals(saved));
+            }
+            finally
+            {
+                ConnectionInfoPersistor.RemoveConnection(saved);
+                ConnectionInfoPersistor.RemoveConnection(other);
+            }
+            load.Invoke(null, null);
+            Assert.Null(ConnectionInfoPersistor.GetConnection(saved.DisplayName));
+            Assert.Null(ConnectionInfoPersistor.GetConnection(other.DisplayName));
+        }
+
+        [Fact]
+        public void ConnectAllAtStartupReconnectsTheServersSavedAtExit()
+        {
+            ConnectionInfo connection = TestEnvironment.PostgreSqlConnection();
+            MainForm mainForm = TestEnvironment.MainForm;
+            MethodInfo reconnect = typeof(MainForm).GetMethod("ReconnectServers", BindingFlags.NonPublic | BindingFlags.Instance);
+            ConnectionInfoPersistor.AddConnection(connection);
+            try
+            {
+                ServerConnectionsPersistor.SaveServerConnections(new[] { connection.DisplayName });
+                Assert.Null(ServerConnectionsPersistor.GetSavedServerConnections());
+                Assert.False(File.Exists(EnvironmentService.ServerConnectionsFile));
+
+                ConnectionOptions.ConnectAllAtStartup = true;
+                ServerConnectionsPersistor.SaveServerConnections(new[] { connection.DisplayName, "missing (nobody)" });
+                Assert.Equal(new[] { connection.DisplayName, "missing (nobody)" }, ServerConnectionsPersistor.GetSavedServerConnections());
+
+                TestEnvironment.Invoke(() => reconnect.Invoke(mainForm, null));
+                ServerNode node = TestEnvironment.Invoke(() => View.ServerNodes.Single(n => n.Server.Connection.Equals(connection)));
+                TestEnvironment.WaitUntil(() => node.IsConnected && node.Nodes.OfType<DatabaseFolderNode>().Any());
+                Remove(node);
+            }
+            finally
+            {
+                ConnectionOptions.ConnectAllAtStartup = false;
+                ConnectionInfoPersistor.RemoveConnection(connection);
             }
         }
     }

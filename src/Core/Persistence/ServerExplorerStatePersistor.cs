@@ -225,13 +225,14 @@ namespace DbStudio.Core.Persistence
 		}
 
 		/// <summary>
-		/// Walks up to the top node to check that the selection belongs to this server.
+		/// Walks up to the top node to check that the selection belongs to this server; with no
+		/// selection the path is empty.
 		/// </summary>
 		private static string GetSelectedNodePath (ServerNode serverNode)
 		{
 			BaseNode	rootNode = serverNode.TreeView.SelectedNode as BaseNode;
 
-			while (rootNode.Parent != null)
+			while (rootNode != null && rootNode.Parent != null)
 			{
 				rootNode = rootNode.Parent as BaseNode;
 			}
