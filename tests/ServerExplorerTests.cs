@@ -182,18 +182,19 @@ namespace DbStudio.Tests
         {
             ServerNode server = Connect(TestEnvironment.PostgreSqlConnection());
             string table = "refresh_" + Guid.NewGuid().ToString("N");
+            var postgres = new Data.PostgreSql.PostgreSqlDataProvider(server.Server.GetDatabase("postgres").ConnectionString);
             try
             {
                 BaseNode tables = Child(server, "Databases", "postgres", "Schemas", "public", "Tables");
                 Assert.DoesNotContain(table, Texts(tables));
-                server.Server.DbProvider.DataProvider.ExecuteDataSet("CREATE TABLE public." + table + " (id int)", new System.Data.DataSet());
+                postgres.ExecuteDataSet("CREATE TABLE public." + table + " (id int)", new System.Data.DataSet());
                 Assert.DoesNotContain(table, Texts(tables));
                 TestEnvironment.Invoke(() => tables.PopulateChildren(true));
                 Assert.Contains(table, Texts(tables));
             }
             finally
             {
-                server.Server.DbProvider.DataProvider.ExecuteDataSet("DROP TABLE IF EXISTS public." + table, new System.Data.DataSet());
+                postgres.ExecuteDataSet("DROP TABLE IF EXISTS public." + table, new System.Data.DataSet());
                 Remove(server);
             }
         }
