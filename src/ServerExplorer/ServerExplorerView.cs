@@ -291,6 +291,9 @@ namespace DbStudio.ServerExplorer
                 if((node as ServerNode).Server.Connection.Equals(connection))
                 {
                     exists = true;
+                    // A server already in the tree is not added again, but connected when asked.
+                    if (connect)
+                        (node as ServerNode).Connect();
                     break;
                 }
             }
