@@ -30,5 +30,15 @@ namespace DbStudio.Gui
             this.Controls.Add(title);
             this.Controls.Add(version);
         }
+
+        /// <summary>
+        /// The splash is shown before the message loop runs, so it paints itself when it appears.
+        /// </summary>
+        protected override void SetVisibleCore(bool value)
+        {
+            base.SetVisibleCore(value);
+            if (value)
+                Application.DoEvents();
+        }
     }
 }
