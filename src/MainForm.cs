@@ -245,6 +245,9 @@ namespace DbStudio
         internal QueryForm NewQuery(IServer server)
         {
             QueryForm queryForm = new QueryForm(server);
+            // A name a restored window already has is skipped, so each window keeps its own copy.
+            while (QueryForms.Any(q => q.FileName == queryForm.FileName))
+                queryForm.FileName = QueryForm.NewFileName();
             queryForm.Show(dockPanel, DockState.Document);
             return queryForm;
         }
@@ -389,8 +392,16 @@ namespace DbStudio
             foreach (string name in names)
             {
                 ConnectionInfo connection = ConnectionInfoPersistor.GetConnection(name);
-                if (connection != null)
-                    _serverExplorerView.AddServer(connection, true);
+                // A server that cannot be reached is listed in Errors; the start goes on.
+                try
+                {
+                    if (connection != null)
+                        _serverExplorerView.AddServer(connection, true);
+                }
+                catch (Exception ex)
+                {
+                    _errorForm.AddError(ex);
+                }
             }
         }
 

@@ -34,7 +34,7 @@ namespace DbStudio
 
         internal QueryForm(IServer server)
         {
-            _fileName = string.Format("Query{0}.sql", ++_queryCount);
+            _fileName = NewFileName();
             _filePath = _fileName;
             this.DockAreas = DockAreas.Document | DockAreas.Float;
 
@@ -63,6 +63,11 @@ namespace DbStudio
             this.Server = server;
             _editor.TextChanged += (s, e) => { _isDirty = true; UpdateTitle(); };
             UpdateTitle();
+        }
+
+        internal static string NewFileName()
+        {
+            return string.Format("Query{0}.sql", ++_queryCount);
         }
 
         internal DbStudioEditorControl Editor
