@@ -40,7 +40,6 @@ namespace DbStudio
 
             _editor = new DbStudioEditorControl();
             _editor.Dock = DockStyle.Fill;
-            _editor.Font = EditorOptions.Font;
             _editor.AllowDrop = true;
             _editor.DragEnter += (s, e) => e.Effect = e.Data.GetDataPresent(DataFormats.Text) ? DragDropEffects.Copy : DragDropEffects.None;
             _editor.DragDrop += Editor_DragDrop;

@@ -71,7 +71,7 @@ namespace DbStudio.Tests
 
             Assert.Equal(rows, Saved("DashboardOptions").Get("PreviewRows", 0));
             Assert.Equal(14f, Saved("EditorOptions").Get<Font>("Font", null).Size);
-            Assert.Equal(14f, TestEnvironment.Invoke(() => { using (QueryForm query = new QueryForm(null)) return query.Editor.Font.Size; }));
+            Assert.Equal(14f, TestEnvironment.Invoke(() => { using (QueryForm query = new QueryForm(null)) return query.Editor.TextEditorProperties.Font.Size; }));
 
             UseOptions(form => Control<NumericUpDown>(form, "numPreviewRows").Value = rows + 1, "Cancel");
 

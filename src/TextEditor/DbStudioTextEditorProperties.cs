@@ -14,14 +14,7 @@ namespace DbStudio.TextEditor
    {
       public DbStudioTextEditorProperties()
       {
-         try
-         {
-            Font = EditorOptions.Font;
-         }
-         catch
-         {
-            // Without readable options the editor keeps the default monospace font.
-         }
+         Font = EditorOptions.Font;
          TabIndent = 4;
          ConvertTabsToSpaces = true;
          LineTerminator = Environment.NewLine;
