@@ -8,6 +8,7 @@ using DbStudio.Core.Persistence;
 using DbStudio.Data;
 using DbStudio.ServerExplorer;
 using Xunit;
+using static DbStudio.Tests.TestEnvironment;
 
 namespace DbStudio.Tests
 {
@@ -22,42 +23,6 @@ namespace DbStudio.Tests
         static ServerExplorerView View
         {
             get { return TestEnvironment.MainForm.ServerExplorerView; }
-        }
-
-        /// <summary>What Server → Connect… does with the form's connection; waits for the Databases folder.</summary>
-        static ServerNode Connect(ConnectionInfo connection)
-        {
-            ServerExplorerView view = View;
-            TestEnvironment.Invoke(() => view.AddServer(connection, true));
-            ServerNode node = TestEnvironment.Invoke(() => view.ServerNodes.First(n => n.Server.Connection.Equals(connection)));
-            TestEnvironment.WaitUntil(() => node.IsConnected && node.IsExpanded && node.Nodes.OfType<DatabaseFolderNode>().Any());
-            return node;
-        }
-
-        static void Remove(ServerNode node)
-        {
-            TestEnvironment.Invoke(() => node.RemoveServer());
-            ServerExplorerStatePersistor.DeleteServerTreeState(node.Server.DisplayName);
-        }
-
-        static string[] Texts(TreeNode parent)
-        {
-            return TestEnvironment.Invoke(() =>
-            {
-                ((BaseNode)parent).ExpandSync();
-                return parent.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
-            });
-        }
-
-        static BaseNode Child(TreeNode parent, params string[] path)
-        {
-            foreach (string text in path)
-                parent = TestEnvironment.Invoke(() =>
-                {
-                    ((BaseNode)parent).ExpandSync();
-                    return parent.Nodes.OfType<BaseNode>().Single(n => n.Text == text);
-                });
-            return (BaseNode)parent;
         }
 
         [Fact]

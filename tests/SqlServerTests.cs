@@ -9,6 +9,7 @@ using DbStudio.Data.Common.Script;
 using DbStudio.ServerExplorer;
 using ICSharpCode.TextEditor.Gui.CompletionWindow;
 using Xunit;
+using static DbStudio.Tests.TestEnvironment;
 
 namespace DbStudio.Tests
 {
@@ -32,42 +33,6 @@ namespace DbStudio.Tests
 
         static Schema Schema(string name) => (Schema)_server.GetDatabase("TestDb").GetSchema(name);
 
-        /// <summary>What Server → Connect… does with the form's connection; waits for the Databases folder.</summary>
-        static ServerNode Connect()
-        {
-            ServerExplorerView view = TestEnvironment.MainForm.ServerExplorerView;
-            ConnectionInfo connection = TestEnvironment.SqlServerConnection();
-            TestEnvironment.Invoke(() => view.AddServer(connection, true));
-            ServerNode node = TestEnvironment.Invoke(() => view.ServerNodes.First(n => n.Server.Connection.Equals(connection)));
-            TestEnvironment.WaitUntil(() => node.IsConnected && node.IsExpanded && node.Nodes.OfType<DatabaseFolderNode>().Any());
-            return node;
-        }
-
-        static void Remove(ServerNode node)
-        {
-            TestEnvironment.Invoke(() => node.RemoveServer());
-            ServerExplorerStatePersistor.DeleteServerTreeState(node.Server.DisplayName);
-        }
-
-        static BaseNode Child(TreeNode parent, params string[] path)
-        {
-            return TestEnvironment.Invoke(() =>
-            {
-                foreach (string text in path)
-                {
-                    ((BaseNode)parent).ExpandSync();
-                    parent = parent.Nodes.OfType<BaseNode>().Single(n => n.Text == text);
-                }
-                return (BaseNode)parent;
-            });
-        }
-
-        static string[] Texts(TreeNode parent, params string[] path)
-        {
-            BaseNode node = Child(parent, path);
-            return TestEnvironment.Invoke(() => { node.ExpandSync(); return node.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray(); });
-        }
-
         /// <summary>New Query for the server, Query → Execute, then the check on the window's results.</summary>
         static void Run(string text, Action<QueryForm> check)
         {
@@ -87,7 +52,7 @@ namespace DbStudio.Tests
         [Fact]
         public void ConnectBrowseTheTreeAndScriptATableFromItsMenu()
         {
-            ServerNode node = Connect();
+            ServerNode node = Connect(TestEnvironment.SqlServerConnection());
             try
             {
                 Assert.Equal(new[] { "master", "TestDb" }, Texts(node, "Databases"));

@@ -6,7 +6,9 @@ using System.Threading;
 using System.Windows.Forms;
 using DbStudio.Core;
 using DbStudio.Data;
+using DbStudio.Core.Persistence;
 using DbStudio.Data.Common;
+using DbStudio.ServerExplorer;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -122,6 +124,42 @@ namespace DbStudio.Tests
             {
                 root.SetValue(null, running);
             }
+        }
+
+        /// <summary>What Server → Connect… does with the form's connection; waits for the Databases folder.</summary>
+        internal static ServerNode Connect(ConnectionInfo connection)
+        {
+            ServerExplorerView view = MainForm.ServerExplorerView;
+            Invoke(() => view.AddServer(connection, true));
+            ServerNode node = Invoke(() => view.ServerNodes.First(n => n.Server.Connection.Equals(connection)));
+            WaitUntil(() => node.IsConnected && node.IsExpanded && node.Nodes.OfType<DatabaseFolderNode>().Any());
+            return node;
+        }
+
+        internal static void Remove(ServerNode node)
+        {
+            Invoke(() => node.RemoveServer());
+            ServerExplorerStatePersistor.DeleteServerTreeState(node.Server.DisplayName);
+        }
+
+        /// <summary>The node at the path of texts below the parent, each level loaded first.</summary>
+        internal static BaseNode Child(TreeNode parent, params string[] path)
+        {
+            return Invoke(() =>
+            {
+                foreach (string text in path)
+                {
+                    ((BaseNode)parent).ExpandSync();
+                    parent = parent.Nodes.OfType<BaseNode>().Single(n => n.Text == text);
+                }
+                return (BaseNode)parent;
+            });
+        }
+
+        internal static string[] Texts(TreeNode parent, params string[] path)
+        {
+            BaseNode node = Child(parent, path);
+            return Invoke(() => { node.ExpandSync(); return node.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray(); });
         }
 
         internal static T Field<T>(object target, string name)
