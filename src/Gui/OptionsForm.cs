@@ -70,7 +70,7 @@ namespace DbStudio.Gui
             panel.SetActive();
         }
 
-        internal void SaveOptions()
+        private void SaveOptions()
         {
             foreach (BaseOptionsPanel panel in _panels)
                 panel.SaveContents();
