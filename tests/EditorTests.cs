@@ -6,6 +6,11 @@ namespace DbStudio.Tests
    /// <summary>The editor's own commands, on a real DbStudioEditorControl.</summary>
    public class EditorTests
    {
+      public EditorTests()
+      {
+         TestEnvironment.Start();
+      }
+
       static DbStudioEditorControl Editor(string text, int caret)
       {
          var editor = new DbStudioEditorControl();
@@ -27,12 +32,16 @@ namespace DbStudio.Tests
       [Fact]
       public void CopyWithoutSelectionTakesTheLineAndPastePutsItAbove()
       {
-         var editor = Editor("one\ntwo", 1);
-         editor.Copy();
-         editor.Paste();
-         Assert.Equal("one\none\ntwo", editor.Text);
-         Assert.Equal(1, editor.ActiveTextAreaControl.Caret.Line);
-         Assert.Equal(1, editor.ActiveTextAreaControl.Caret.Column);
+         // The clipboard is used on the UI thread, whose message loop answers the X selection.
+         TestEnvironment.Invoke(() =>
+         {
+            var editor = Editor("one\ntwo", 1);
+            editor.Copy();
+            editor.Paste();
+            Assert.Equal("one\none\ntwo", editor.Text);
+            Assert.Equal(1, editor.ActiveTextAreaControl.Caret.Line);
+            Assert.Equal(1, editor.ActiveTextAreaControl.Caret.Column);
+         });
       }
 
       [Fact]
