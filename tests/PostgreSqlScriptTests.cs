@@ -39,11 +39,13 @@ namespace DbStudio.Tests
             return _server.DbProvider.ScriptGeneratorFactory.GetScriptGenerator(scriptType).Generate(context);
         }
 
-        private static void ClickScript(BaseNode node, string text)
+        private static void ClickScript(BaseNode node, params string[] path)
         {
             node.ContextMenu_Opening(node, new CancelEventArgs());
-            node.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Script")
-                .DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == text).PerformClick();
+            ToolStripMenuItem item = node.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Script");
+            foreach (string text in path)
+                item = item.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == text);
+            item.PerformClick();
         }
 
         [Fact]
@@ -77,6 +79,47 @@ namespace DbStudio.Tests
                 Assert.Contains("FUNCTION public.increment(i integer) RETURNS integer", integerWindow.Editor.Text);
                 Assert.Contains("FUNCTION public.get_table (p_pattern VARCHAR) \nRETURNS TABLE (", tableWindow.Editor.Text);
             });
+        }
+
+        [Fact]
+        public void NewQueryAndScriptsOfAnotherDatabaseRunOnThatDatabase()
+        {
+            ConnectionInfo connection = TestEnvironment.PostgreSqlConnection();
+            connection.DatabaseName = "postgres";
+            ServerNode serverNode = TestEnvironment.Connect(connection);
+            try
+            {
+                BaseNode schema = TestEnvironment.Child(serverNode, "Databases", "testdb", "Schemas", "public");
+                BaseNode customers = TestEnvironment.Child(schema, "Tables", "customers");
+                BaseNode orderTotal = TestEnvironment.Child(schema, "Functions", "order_total");
+                QueryForm[] windows = TestEnvironment.Invoke(() => new[] { "Select", "Insert", "Create" }.Select(script =>
+                {
+                    if (script == "Create")
+                        ClickScript(orderTotal, script);
+                    else
+                        ClickScript(customers, script, "All Rows");
+                    return _mainForm.ActiveQueryForm;
+                }).ToArray());
+                QueryForm newQuery = TestEnvironment.Invoke(() =>
+                {
+                    _mainForm.ServerExplorerView.SelectedNode = customers;
+                    TestEnvironment.MenuItem("&File", "&New Query").PerformClick();
+                    return _mainForm.ActiveQueryForm;
+                });
+
+                Assert.Contains("'c25@example.com', NULL);", windows[1].Editor.Text);
+                foreach (QueryForm window in new[] { windows[0], windows[2], newQuery })
+                {
+                    Assert.Equal("testdb", window.Server.Connection.DatabaseName);
+                    TestEnvironment.Execute(window, window == newQuery ? "select count(*) as n from customers" : null);
+                    TestEnvironment.Invoke(() => Assert.StartsWith("Query executed", window.Messages));
+                }
+                TestEnvironment.Invoke(() => Assert.Equal(25, ((System.Data.DataTable)windows[0].Grids[0].DataSource).Rows.Count));
+            }
+            finally
+            {
+                TestEnvironment.Remove(serverNode);
+            }
         }
 
         private void AssertNames(string fragment, ScriptContext context, params ScriptType[] scriptTypes)

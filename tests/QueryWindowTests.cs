@@ -8,6 +8,7 @@ using DbStudio.Core;
 using DbStudio.Core.Persistence;
 using DbStudio.Data;
 using Xunit;
+using static DbStudio.Tests.TestEnvironment;
 
 namespace DbStudio.Tests
 {
@@ -31,10 +32,6 @@ namespace DbStudio.Tests
             return queryForm;
         });
 
-        private static ToolStripMenuItem MenuItem(string menu, string item) =>
-            MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(m => m.Text == menu)
-                .DropDownItems.OfType<ToolStripMenuItem>().First(m => m.Text == item);
-
         private static void Call(string method, params object[] arguments) =>
             typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainForm, arguments);
 
@@ -45,20 +42,6 @@ namespace DbStudio.Tests
                 open.SetText(string.Empty, false);
                 open.Close();
             }
-        }
-
-        /// <summary>Runs as Query → Execute does and waits for the results.</summary>
-        private static void Execute(QueryForm queryForm, string text)
-        {
-            UI(() =>
-            {
-                if (text != null)
-                    queryForm.SetText(text, false);
-                queryForm.Activate();
-                MenuItem("&Query", "&Execute").PerformClick();
-                Assert.True(queryForm.IsExecuting);
-            });
-            TestEnvironment.WaitUntil(() => !queryForm.IsExecuting);
         }
 
         [Fact]

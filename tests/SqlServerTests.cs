@@ -39,8 +39,7 @@ namespace DbStudio.Tests
             QueryForm form = TestEnvironment.Invoke(() => TestEnvironment.MainForm.NewQuery(_server));
             try
             {
-                TestEnvironment.Invoke(() => { form.SetText(text, false); return form.Execute(); }).Join();
-                TestEnvironment.WaitUntil(() => !form.IsExecuting);
+                TestEnvironment.Execute(form, text);
                 TestEnvironment.Invoke(() => check(form));
             }
             finally

@@ -136,6 +136,24 @@ namespace DbStudio.Tests
             return node;
         }
 
+        internal static ToolStripMenuItem MenuItem(string menu, string item) =>
+            MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(m => m.Text == menu)
+                .DropDownItems.OfType<ToolStripMenuItem>().First(m => m.Text == item);
+
+        /// <summary>Runs as Query → Execute does and waits for the results.</summary>
+        internal static void Execute(QueryForm queryForm, string text)
+        {
+            Invoke(() =>
+            {
+                if (text != null)
+                    queryForm.SetText(text, false);
+                queryForm.Activate();
+                MenuItem("&Query", "&Execute").PerformClick();
+                Assert.True(queryForm.IsExecuting);
+            });
+            WaitUntil(() => !queryForm.IsExecuting);
+        }
+
         internal static void Remove(ServerNode node)
         {
             Invoke(() => node.RemoveServer());

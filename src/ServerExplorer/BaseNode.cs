@@ -99,7 +99,7 @@ namespace DbStudio.ServerExplorer
 
         protected void CreateQueryWindow(ScriptType scriptType, ScriptContext scriptContext)
         {
-            ServerExplorerView.CreateQueryWindow(Server, scriptType, scriptContext);
+            ServerExplorerView.CreateQueryWindow(ServerExplorerView.GetServer(this), scriptType, scriptContext);
         }
         #endregion
 

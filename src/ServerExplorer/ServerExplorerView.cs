@@ -52,38 +52,33 @@ namespace DbStudio.ServerExplorer
 
         private ServerNode SelectedServerNode
         {
-            get
-            {
-                if (this.SelectedNode == null) return null;
-
-                TreeNode node = this.SelectedNode;
-
-                while (!(node is ServerNode) && node.Parent != null )
-                    node = node.Parent;
-
-                if (node is ServerNode)
-                    return (ServerNode)node;
-
-                return null;
-            }
+            get { return GetServerNode(this.SelectedNode); }
         }
 
-        private DatabaseNode SelectedDatabaseNode
+        private static ServerNode GetServerNode(TreeNode node)
         {
-            get
-            {
-                if (this.SelectedNode == null) return null;
+            if (node == null) return null;
 
-                TreeNode node = this.SelectedNode;
+            while (!(node is ServerNode) && node.Parent != null )
+                node = node.Parent;
 
-                while (!(node is DatabaseNode) && node.Parent != null)
-                    node = node.Parent;
+            if (node is ServerNode)
+                return (ServerNode)node;
 
-                if (node is DatabaseNode)
-                    return (DatabaseNode)node;
+            return null;
+        }
 
-                return null;
-            }
+        private static DatabaseNode GetDatabaseNode(TreeNode node)
+        {
+            if (node == null) return null;
+
+            while (!(node is DatabaseNode) && node.Parent != null)
+                node = node.Parent;
+
+            if (node is DatabaseNode)
+                return (DatabaseNode)node;
+
+            return null;
         }
 
         /// <summary>
@@ -94,27 +89,32 @@ namespace DbStudio.ServerExplorer
         /// </summary>
         internal IServer SelectedServer
         {
-            get
-            {
-                ServerNode server = SelectedServerNode;
-                DatabaseNode database = SelectedDatabaseNode;
+            get { return GetServer(this.SelectedNode); }
+        }
 
-                if (server == null)
-                    return null;
+        /// <summary>
+        /// The server for a node, as SelectedServer gives it for the selected node.
+        /// </summary>
+        internal static IServer GetServer(TreeNode node)
+        {
+            ServerNode server = GetServerNode(node);
+            DatabaseNode database = GetDatabaseNode(node);
 
-                if (database == null)
-                    return server.Server;
+            if (server == null)
+                return null;
 
-                // Database names are compared case-insensitively, so a match that differs only in
-                // case reuses the existing server object.
-                if (server.Server.Connection.DatabaseName.Equals(database.Database.Name, StringComparison.OrdinalIgnoreCase))
-                    return server.Server;
+            if (database == null)
+                return server.Server;
 
-                var serverClone = server.Server.Clone();
-                serverClone.Connection.DatabaseName = database.Database.Name;
+            // Database names are compared case-insensitively, so a match that differs only in
+            // case reuses the existing server object.
+            if (server.Server.Connection.DatabaseName.Equals(database.Database.Name, StringComparison.OrdinalIgnoreCase))
+                return server.Server;
 
-                return serverClone;
-            }
+            var serverClone = server.Server.Clone();
+            serverClone.Connection.DatabaseName = database.Database.Name;
+
+            return serverClone;
         }
 
         internal void CreateQueryWindow(IServer server, ScriptType scriptType, ScriptContext scriptContext)

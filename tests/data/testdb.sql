@@ -20,6 +20,7 @@ CREATE TABLE sales.regions (code char(2) PRIMARY KEY, title varchar(50));
 
 INSERT INTO public.customers (name, email)
 SELECT 'Customer ' || i, 'c' || i || '@example.com' FROM generate_series(1, 25) AS i;
+UPDATE public.customers SET created = NULL WHERE id = 25;
 INSERT INTO public.orders (customer_id, amount) SELECT (i % 25) + 1, i * 1.5 FROM generate_series(1, 40) AS i;
 INSERT INTO sales.regions VALUES ('NO', 'North'), ('SO', 'South');
 

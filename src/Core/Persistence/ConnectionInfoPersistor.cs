@@ -37,9 +37,8 @@ namespace DbStudio.Core.Persistence
 
 		internal static void AddConnection (ConnectionInfo connection)
 		{
-			// Drops any equal entry first, which also saves and deletes that server's saved tree
-			// state.
-			RemoveConnection(connection);
+			// Drops any equal entry first; that server's saved tree state stays.
+			_connections.RemoveAll(connection.Equals);
 
 			_connections.Add(connection);
 			Save();

@@ -21,9 +21,7 @@ namespace DbStudio.Data.Common
 
         private static void OnServerChanged()
         {
-            // Raises ServerChanged directly, so at least one handler must be attached before a
-            // server is added or removed.
-            ServerChanged();
+            ServerChanged?.Invoke();
         }
 
         internal static IServer[] Servers

@@ -100,12 +100,13 @@ namespace DbStudio.Data.PostgreSql.Script
         {
             StringBuilder sb = new StringBuilder();
             Function[] funcs = context.Schema.GetFunctionsByFamily(context.FunctionFamily);
-            // One generator is reused for every overload. Each function gets its own context and a
-            // blank line after it.
+            // One generator is reused for every overload. Each function gets its own context, and
+            // the batch separator and a blank line after it.
             IScriptGenerator gen = new FunctionCreateScriptGenerator();
             foreach (Function func in funcs)
             {
-                sb.AppendLine(gen.Generate(new ScriptContext(func)));
+                sb.Append(gen.Generate(new ScriptContext(func)));
+                sb.Append(context.Server.DbProvider.LanguageProvider.BatchSeparator);
                 sb.AppendLine();
             }
             return sb.ToString();

@@ -54,31 +54,32 @@ namespace DbStudio.Data.PostgreSql.Script
 
             //Build data sql
             StringBuilder sbOut= new StringBuilder();
-            // The row values are changed in place before formatting, so the DataTable is used only
-            // for this script.
+            // The values are changed in a copy of each row, since a typed column can't hold the
+            // text NULL.
             DataTable dt = context.Server.DbProvider.MetadataProvider.GetData(context.Selectable, context.RowCount);
             if (dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
                 {
-                    for (int j = 0; j < row.ItemArray.Length; j++)
+                    object[] items = row.ItemArray;
+                    for (int j = 0; j < items.Length; j++)
                     {
                         if (row.IsNull(j))
                         {
                             // Nulls become the text NULL; the quoted form is unquoted again after
                             // all rows are written.
-                            row[j] = NULL_VALUE;
+                            items[j] = NULL_VALUE;
                         }
-                        else if (row[j] is string)
+                        else if (items[j] is string)
                         {
                             // Quotes in string values are doubled so they stay inside their SQL
                             // literal.
-                            row[j] = ((string)row[j]).Replace("'", "''");
+                            items[j] = ((string)items[j]).Replace("'", "''");
                         }
                     }
 
-                    // Each row's ItemArray fills the {n} placeholders in column order.
-                    sbOut.AppendFormat(insertSql, row.ItemArray);
+                    // Each row's values fill the {n} placeholders in column order.
+                    sbOut.AppendFormat(insertSql, items);
                 }
             }
             else

@@ -51,21 +51,22 @@ namespace DbStudio.Data.SqlServer.Script
 			{
 				foreach (DataRow dr in tbl.Rows)
 				{
-					for (int x = 0;x< dr.ItemArray.Length;x++)
+					object[] items = dr.ItemArray;
+					for (int x = 0;x< items.Length;x++)
 					{
-						// Nulls become the NULL_VALUE marker and strings get quotes doubled,
-						// altering the row in place before it is formatted.
+						// Nulls become the NULL_VALUE marker and strings get quotes doubled, in a
+						// copy of the row, since a typed column can't hold the marker.
 						if (dr.IsNull(x))
 						{
-							dr[x] = NULL_VALUE;
+							items[x] = NULL_VALUE;
 						}
-						else if (dr[x] is string)
+						else if (items[x] is string)
 						{
-							dr[x] = ((string)dr[x]).Replace("'", "''");
+							items[x] = ((string)items[x]).Replace("'", "''");
 						}
 					}
 
-					builder.AppendFormat(strSQL,dr.ItemArray);
+					builder.AppendFormat(strSQL,items);
 				}
 			}
 			else
