@@ -39,7 +39,7 @@ namespace ICSharpCode.TextEditor
          AutoClearSelection = true;
          Caret = new Caret(this);
          SelectionManager = new SelectionManager(Document);
-         ClipboardHandler = new TextAreaClipboardHandler(this);
+         ClipboardHandler = new TextAreaClipboardHandler();
          Caret.PositionChanged += (s, e) => UpdateMatchingBracket();
          SelectionManager.SelectionChanged += (s, e) => Repaint();
          Doc.Changed += DocumentChanged;
@@ -233,7 +233,7 @@ namespace ICSharpCode.TextEditor
          Repaint();
       }
 
-      string LineText(int line)
+      internal string LineText(int line)
       {
          LineSegment segment = Document.GetLineSegment(line);
          return Document.GetText(segment.Offset, segment.Length);
@@ -297,7 +297,7 @@ namespace ICSharpCode.TextEditor
             var colors = new Color[text.Length];
             for (int i = 0; i < colors.Length; i++) colors[i] = ForeColor;
             if (strategy != null)
-               foreach (ColorSpan span in strategy.GetSpans(Doc, line))
+               foreach (ColorSpan span in strategy.GetSpans(this, line))
                   for (int i = span.Start; i < span.Start + span.Length; i++) colors[i] = span.Color;
             if (selStart < segment.Offset + segment.TotalLength && selEnd > segment.Offset)
             {
@@ -353,16 +353,6 @@ namespace ICSharpCode.TextEditor
       {
          base.OnMouseUp(e);
          dragAnchor = -1;
-      }
-
-      protected override void OnMouseDoubleClick(MouseEventArgs e)
-      {
-         base.OnMouseDoubleClick(e);
-         dragAnchor = -1;
-         int start = TextUtilities.FindWordStart(Document, Caret.Offset), end = Caret.Offset;
-         while (end < Document.TextLength && TextUtilities.IsWordChar(Document.GetCharAt(end))) end++;
-         Caret.Offset = end;
-         Select(start, end);
       }
 
       protected override void OnMouseWheel(MouseEventArgs e)
@@ -440,20 +430,17 @@ namespace ICSharpCode.TextEditor
          switch (key)
          {
             case Keys.Left:
-               MoveCaret(control ? TextUtilities.FindPrevWordStart(Document, offset) : offset > 0 && line > 0 && offset == segment.Offset ? Document.GetLineSegment(line - 1).Offset + Document.GetLineSegment(line - 1).Length : Math.Max(0, offset - 1), shift);
+               MoveCaret(offset > 0 && line > 0 && offset == segment.Offset ? Document.GetLineSegment(line - 1).Offset + Document.GetLineSegment(line - 1).Length : Math.Max(0, offset - 1), shift);
                return true;
             case Keys.Right:
-               MoveCaret(control ? NextWordStart(offset) : offset == segment.Offset + segment.Length ? offset + segment.DelimiterLength : offset + 1, shift);
+               MoveCaret(offset == segment.Offset + segment.Length ? offset + segment.DelimiterLength : offset + 1, shift);
                return true;
             case Keys.Up: MoveLines(-1, shift); return true;
             case Keys.Down: MoveLines(1, shift); return true;
             case Keys.PageUp: MoveLines(-VisibleLineCount, shift); return true;
             case Keys.PageDown: MoveLines(VisibleLineCount, shift); return true;
             case Keys.Home:
-               if (control) { MoveCaret(0, shift); return true; }
-               string text = LineText(line);
-               int indent = text.Length - text.TrimStart().Length;
-               MoveCaret(segment.Offset + (Caret.Column == indent ? 0 : indent), shift);
+               MoveCaret(control ? 0 : segment.Offset, shift);
                return true;
             case Keys.End:
                MoveCaret(control ? Document.TextLength : segment.Offset + segment.Length, shift);
@@ -472,8 +459,7 @@ namespace ICSharpCode.TextEditor
                ScrollToCaret();
                return true;
             case Keys.Enter:
-               string lineText = LineText(line);
-               InsertString(TextEditorProperties.LineTerminator + lineText.Substring(0, lineText.Length - lineText.TrimStart().Length));
+               InsertString(TextEditorProperties.LineTerminator);
                return true;
             case Keys.Tab:
                int tab = Math.Max(1, TextEditorProperties.TabIndent), column = VisualColumns(LineText(line))[Caret.Column];
@@ -484,21 +470,8 @@ namespace ICSharpCode.TextEditor
          switch (key)
          {
             case Keys.Z: Undo(); return true;
-            case Keys.C: ClipboardHandler.Copy(); return true;
-            case Keys.X: ClipboardHandler.Cut(); return true;
-            case Keys.V: ClipboardHandler.Paste(); return true;
-            case Keys.A: ClipboardHandler.SelectAll(); return true;
          }
          return false;
-      }
-
-      int NextWordStart(int offset)
-      {
-         if (offset < Document.TextLength && !TextUtilities.IsWordChar(Document.GetCharAt(offset)) && !char.IsWhiteSpace(Document.GetCharAt(offset))) offset++;
-         else
-            while (offset < Document.TextLength && TextUtilities.IsWordChar(Document.GetCharAt(offset))) offset++;
-         while (offset < Document.TextLength && char.IsWhiteSpace(Document.GetCharAt(offset))) offset++;
-         return offset;
       }
 
       void MoveLines(int lines, bool shift)

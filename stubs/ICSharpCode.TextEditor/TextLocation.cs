@@ -12,15 +12,12 @@ namespace ICSharpCode.TextEditor
          Y = line;
       }
 
-      public int X { get; set; }
-      public int Y { get; set; }
-      public int Column { get { return X; } set { X = value; } }
-      public int Line { get { return Y; } set { Y = value; } }
+      public int X { get; }
+      public int Y { get; }
 
       public bool Equals(TextLocation other) { return X == other.X && Y == other.Y; }
       public override bool Equals(object obj) { return obj is TextLocation && Equals((TextLocation)obj); }
       public override int GetHashCode() { return unchecked(Y * 65537 + X); }
-      public override string ToString() { return string.Format("(Line {0}, Col {1})", Y, X); }
       public int CompareTo(TextLocation other) { return Y != other.Y ? Y.CompareTo(other.Y) : X.CompareTo(other.X); }
 
       public static bool operator ==(TextLocation a, TextLocation b) { return a.Equals(b); }
@@ -29,8 +26,6 @@ namespace ICSharpCode.TextEditor
 
    public enum TextAreaUpdateType
    {
-      WholeTextArea,
-      SingleLine,
       PositionToEnd
    }
 
@@ -39,11 +34,6 @@ namespace ICSharpCode.TextEditor
    {
       public TextAreaUpdate(TextAreaUpdateType type, TextLocation position)
       {
-         TextAreaUpdateType = type;
-         Position = position;
       }
-
-      public TextAreaUpdateType TextAreaUpdateType { get; private set; }
-      public TextLocation Position { get; private set; }
    }
 }

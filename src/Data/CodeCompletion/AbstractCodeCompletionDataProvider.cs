@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Windows.Forms;
 using ICSharpCode.TextEditor;
 using ICSharpCode.TextEditor.Gui.CompletionWindow;
 
@@ -15,19 +14,9 @@ namespace DbStudio.Data.CodeCompletion
 
         protected List<ICompletionData> _completionData = new List<ICompletionData>();
 
-        public ImageList ImageList
-        {
-            get { return null; }
-        }
-
         public string PreSelection
         {
             get { return preSelection; }
-        }
-
-        public int DefaultIndex
-        {
-            get { return -1; }
         }
 
         public ICompletionData[] GenerateCompletionData(string fileName, TextArea textArea, char charTyped)

@@ -69,8 +69,6 @@ namespace ICSharpCode.TextEditor.Document
 
       internal UndoStack(DefaultDocument document) { this.document = document; }
 
-      public bool CanUndo { get { return changes.Count > 0; } }
-
       /// <summary>Changes made until the matching EndUndoGroup are undone together. Groups nest.</summary>
       public void StartUndoGroup()
       {
@@ -88,19 +86,8 @@ namespace ICSharpCode.TextEditor.Document
       {
          if (undoing) return;
          int group = depth > 0 ? currentGroup : 0;
-         Change last = changes.Count > 0 ? changes[changes.Count - 1] : null;
-         // Typing a word char by char makes one step.
-         if (group == 0 && last != null && last.Group == 0 && removed.Length == 0 && last.Removed.Length == 0
-             && inserted.Length == 1 && IsWordChar(inserted[0]) && IsWordChar(last.Inserted[last.Inserted.Length - 1])
-             && last.Offset + last.Inserted.Length == offset)
-         {
-            last.Inserted += inserted;
-            return;
-         }
          changes.Add(new Change { Offset = offset, Removed = removed, Inserted = inserted, Group = group });
       }
-
-      static bool IsWordChar(char c) { return char.IsLetterOrDigit(c) || c == '_'; }
 
       /// <summary>Reverts the last step and returns the offset where it happened, or -1 when there is nothing to undo.</summary>
       public int Undo()

@@ -89,31 +89,25 @@ namespace ICSharpCode.TextEditor.Document
       public string Name { get; private set; }
 
       /// <summary>The coloured runs of one line; characters outside them have the default colour.</summary>
-      internal List<ColorSpan> GetSpans(DefaultDocument document, int line)
+      internal List<ColorSpan> GetSpans(TextArea textArea, int line)
       {
          var spans = new List<ColorSpan>();
          if (Name == "Default") return spans;
-         if (statesDocument != document || statesVersion != document.Version || lineStates == null)
+         if (statesDocument != textArea.Doc || statesVersion != textArea.Doc.Version || lineStates == null)
          {
-            lineStates = new int[document.TotalNumberOfLines];
+            lineStates = new int[textArea.Doc.TotalNumberOfLines];
             int s = Normal;
             for (int i = 0; i < lineStates.Length; i++)
             {
                lineStates[i] = s;
-               Scan(LineText(document, i), ref s, null);
+               Scan(textArea.LineText(i), ref s, null);
             }
-            statesDocument = document;
-            statesVersion = document.Version;
+            statesDocument = textArea.Doc;
+            statesVersion = textArea.Doc.Version;
          }
          int state = lineStates[line];
-         Scan(LineText(document, line), ref state, spans);
+         Scan(textArea.LineText(line), ref state, spans);
          return spans;
-      }
-
-      static string LineText(IDocument document, int line)
-      {
-         LineSegment segment = document.GetLineSegment(line);
-         return document.GetText(segment.Offset, segment.Length);
       }
 
       void Scan(string line, ref int state, List<ColorSpan> spans)

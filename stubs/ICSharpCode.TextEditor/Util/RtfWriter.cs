@@ -28,7 +28,7 @@ namespace ICSharpCode.TextEditor.Util
             LineSegment segment = document.GetLineSegment(line);
             var lineColors = new Color[segment.Length];
             if (strategy != null)
-               foreach (ColorSpan span in strategy.GetSpans((DefaultDocument)document, line))
+               foreach (ColorSpan span in strategy.GetSpans(textArea, line))
                   for (int i = span.Start; i < span.Start + span.Length; i++) lineColors[i] = span.Color;
             int to = Math.Min(end, segment.Offset + segment.Length);
             for (int i = Math.Max(offset, segment.Offset); i < to;)

@@ -11,8 +11,6 @@ namespace ICSharpCode.TextEditor.Gui.CompletionWindow
    public interface ICompletionData
    {
       string Text { get; set; }
-      string Description { get; }
-      int ImageIndex { get; }
       /// <summary>Puts the entry in at the caret; key is the key that chose it.</summary>
       bool InsertAction(TextArea textArea, char key);
    }
@@ -20,11 +18,8 @@ namespace ICSharpCode.TextEditor.Gui.CompletionWindow
    /// <summary>Gives the entries of a completion list and inserts the chosen one.</summary>
    public interface ICompletionDataProvider
    {
-      ImageList ImageList { get; }
       /// <summary>When not empty, the entry first selected is the first one starting with this text.</summary>
       string PreSelection { get; }
-      /// <summary>The index of the entry first selected when nothing typed selects one, or -1.</summary>
-      int DefaultIndex { get; }
       ICompletionData[] GenerateCompletionData(string fileName, TextArea textArea, char charTyped);
       /// <summary>Inserts data at insertionOffset, where the caret is; the typed part of the word is already removed.</summary>
       bool InsertAction(ICompletionData data, TextArea textArea, int insertionOffset, char key);
@@ -46,7 +41,6 @@ namespace ICSharpCode.TextEditor.Gui.CompletionWindow
          this.substitutionText = substitutionText;
          this.description = description;
          this.imageIndex = imageIndex;
-         RequireDelimiter = requireDelimiter;
       }
 
       /// <summary>What the list shows.</summary>
@@ -58,10 +52,6 @@ namespace ICSharpCode.TextEditor.Gui.CompletionWindow
          get { return string.IsNullOrEmpty(substitutionText) ? Text : substitutionText; }
          set { substitutionText = value; }
       }
-
-      public string Description { get { return description; } }
-      public int ImageIndex { get { return imageIndex; } }
-      public bool RequireDelimiter { get; private set; }
 
       public virtual bool InsertAction(TextArea textArea, char key)
       {
@@ -112,14 +102,9 @@ namespace ICSharpCode.TextEditor.Gui.CompletionWindow
          listBox.Dock = DockStyle.Fill;
          listBox.IntegralHeight = false;
          listBox.TabStop = false;
-         listBox.DrawMode = DrawMode.OwnerDrawFixed;
-         ImageList images = provider.ImageList;
-         listBox.ItemHeight = Math.Max(Font.Height + 4, images != null ? images.ImageSize.Height + 2 : 0);
-         listBox.DrawItem += DrawItem;
          listBox.DoubleClick += (s, e) => InsertSelected('\0');
          listBox.MouseUp += (s, e) => { if (!IsDisposed) textArea.Focus(); };
          Controls.Add(listBox);
-         ICompletionData preferred = provider.DefaultIndex >= 0 && provider.DefaultIndex < data.Length ? data[provider.DefaultIndex] : null;
          listBox.Items.AddRange(data.OrderBy(d => d.Text, StringComparer.OrdinalIgnoreCase).ToArray<object>());
          ClientSize = new Size(280, Math.Min(VisibleRows, data.Length) * listBox.ItemHeight + 4);
 
@@ -131,8 +116,7 @@ namespace ICSharpCode.TextEditor.Gui.CompletionWindow
          string word = wordStart <= caret ? textArea.Document.GetText(wordStart, caret - wordStart) : string.Empty;
          if (pending && TextUtilities.IsWordChar(firstChar)) word += firstChar;
          if (!string.IsNullOrEmpty(provider.PreSelection)) word = provider.PreSelection;
-         if (word.Length > 0 || preferred == null) SelectFirstMatch(word);
-         else listBox.SelectedItem = preferred;
+         SelectFirstMatch(word);
 
          textArea.KeyDown += TextAreaKeyDown;
          textArea.Caret.PositionChanged += CaretPositionChanged;
@@ -236,23 +220,6 @@ namespace ICSharpCode.TextEditor.Gui.CompletionWindow
             document.UndoStack.EndUndoGroup();
          }
          CloseWindow();
-      }
-
-      void DrawItem(object sender, DrawItemEventArgs e)
-      {
-         if (e.Index < 0) return;
-         e.DrawBackground();
-         var data = (ICompletionData)listBox.Items[e.Index];
-         int x = e.Bounds.X + 2;
-         ImageList images = provider.ImageList;
-         if (images != null)
-         {
-            if (data.ImageIndex >= 0 && data.ImageIndex < images.Images.Count)
-               images.Draw(e.Graphics, x, e.Bounds.Y + (e.Bounds.Height - images.ImageSize.Height) / 2, data.ImageIndex);
-            x += images.ImageSize.Width + 2;
-         }
-         bool selected = (e.State & DrawItemState.Selected) != 0;
-         e.Graphics.DrawString(data.Text, listBox.Font, selected ? SystemBrushes.HighlightText : SystemBrushes.WindowText, x, e.Bounds.Y + 2);
       }
 
       void Unhook()
