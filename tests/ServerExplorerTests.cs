@@ -107,7 +107,12 @@ namespace DbStudio.Tests
                 Assert.Contains("path=\"" + path + "\"", File.ReadAllText(EnvironmentService.ServerStateFile));
                 TestEnvironment.WaitUntil(() => !server.Nodes.OfType<DatabaseFolderNode>().Any());
 
-                TestEnvironment.Invoke(() => server.Connect());
+                // Server → Connect… with the saved profile: the form saves it and the main form adds it.
+                TestEnvironment.Invoke(() =>
+                {
+                    ConnectionInfoPersistor.AddConnection(server.Server.Connection);
+                    View.AddServer(server.Server.Connection, true);
+                });
                 TestEnvironment.WaitUntil(() => View.SelectedNode?.TreeView != null && View.SelectedNode.FullPath == path && View.SelectedNode.IsExpanded, 10000);
                 Assert.Equal(new[] { "big_orders" }, Texts(View.SelectedNode));
 
