@@ -59,7 +59,8 @@ namespace DbStudio.Tests
                 FileNode b = TestEnvironment.Invoke(() => node.Nodes.OfType<FileNode>().First(f => f.Text == "b.sql"));
                 TestEnvironment.Invoke(() => typeof(TreeView).GetMethod("OnNodeMouseHover", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(view, new object[] { new TreeNodeMouseHoverEventArgs(b) }));
-                TestEnvironment.WaitUntil(() => node.Nodes.OfType<FileNode>().Any(f => f.Text == "b.sql" && f.ToolTipText == "select 2;"));
+                // The node is swapped for a copy that has the text, so the tooltip shows at once.
+                TestEnvironment.WaitUntil(() => node.Nodes.OfType<FileNode>().Any(f => f != b && f.FileName == b.FileName && f.ToolTipText == "select 2;"));
             }
             finally
             {

@@ -151,12 +151,14 @@ namespace DbStudio.FileBrowser
 
 					string text = File.ReadAllText(node.FileName);
 
-					node.ToolTipText = text;
-
 					// The node is cloned and swapped in at the same index so the new tooltip
-					// shows; this touches the tree from the worker thread.
-					node.Parent.Nodes.Insert(node.Index, (FileNode)node.Clone());
-					node.Remove();
+					// shows; the tree is changed on its own thread.
+					this.Invoke(new Action(() =>
+					{
+						node.ToolTipText = text;
+						node.Parent.Nodes.Insert(node.Index, (FileNode)node.Clone());
+						node.Remove();
+					}));
 				}
 				catch
 				{

@@ -54,6 +54,16 @@ namespace DbStudio.FileBrowser
 		}
 
 		/// <summary>
+		/// The copy keeps the file name, which TreeNode's own Clone can't create.
+		/// </summary>
+		public override object Clone()
+		{
+			FileNode node = new FileNode(Text, _fileName);
+			node.ToolTipText = ToolTipText;
+			return node;
+		}
+
+		/// <summary>
 		/// A file has no children, so filling it only leaves it empty.
 		/// </summary>
 		public override void PopulateChildren()
