@@ -15,18 +15,21 @@ namespace DbStudio.Tests
     {
         private readonly int _previewRows;
         private readonly Font _font;
+        private readonly int _commandTimeout;
 
         public OptionsTests()
         {
             TestEnvironment.Start();
             _previewRows = DashboardOptions.PreviewRows;
             _font = EditorOptions.Font;
+            _commandTimeout = ConnectionOptions.CommandTimeout;
         }
 
         public void Dispose()
         {
             DashboardOptions.PreviewRows = _previewRows;
             EditorOptions.Font = _font;
+            ConnectionOptions.CommandTimeout = _commandTimeout;
             PropertyService.Save();
         }
 
@@ -67,9 +70,12 @@ namespace DbStudio.Tests
                 Assert.Equal(DashboardOptions.PreviewRows, (int)Control<NumericUpDown>(form, "numPreviewRows").Value);
                 Control<NumericUpDown>(form, "numPreviewRows").Value = rows;
                 Control<ComboBox>(form, "cboFontSize").Text = "14";
+                // One digit typed over the box's text.
+                Control<NumericUpDown>(form, "numCommandTimeout").Controls.OfType<TextBox>().Single().Text = "3";
             }, "OK");
 
             Assert.Equal(rows, Saved("DashboardOptions").Get("PreviewRows", 0));
+            Assert.Equal(3, Saved("ConnectionOptions").Get("CommandTimeout", 0));
             Assert.Equal(14f, Saved("EditorOptions").Get<Font>("Font", null).Size);
             Assert.Equal(14f, TestEnvironment.Invoke(() => { using (QueryForm query = new QueryForm(null)) return query.Editor.TextEditorProperties.Font.Size; }));
 

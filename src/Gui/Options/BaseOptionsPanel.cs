@@ -44,6 +44,18 @@ namespace DbStudio.Gui.Options
 			}
 		}
 
+		/// <summary>
+		/// The number typed into the box, kept within its limits. Under Mono a first digit typed
+		/// after the box was filled doesn't reach Value, so the text is read.
+		/// </summary>
+		protected static int TypedValue(NumericUpDown box) {
+			decimal typed;
+			if (decimal.TryParse(box.Text, out typed)) {
+				box.Value = System.Math.Max(box.Minimum, System.Math.Min(box.Maximum, typed));
+			}
+			return (int)box.Value;
+		}
+
 		public virtual void SetActive() {
 		}
 		public virtual void LoadContents() {

@@ -33,7 +33,7 @@ namespace DbStudio.Gui.Options
 		}
 		
 		public override void SaveContents() {
-			ConnectionOptions.CommandTimeout = (int)this.numCommandTimeout.Value;
+			ConnectionOptions.CommandTimeout = TypedValue(this.numCommandTimeout);
 			ConnectionOptions.RetainServerTreeState = this.chkRetainServerTreeState.Checked;
 			ConnectionOptions.ConnectAllAtStartup = this.chkConnectAllAtStartup.Checked;
 		}

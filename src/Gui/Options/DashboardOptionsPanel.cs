@@ -32,7 +32,7 @@ namespace DbStudio.Gui.Options
 		}
 
 		public override void SaveContents() {
-			DashboardOptions.PreviewRows = (int)this.numPreviewRows.Value;
+			DashboardOptions.PreviewRows = TypedValue(this.numPreviewRows);
 			DashboardOptions.ShowObjectDefinition = this.chkShowDefinition.Checked;
 		}
 		
