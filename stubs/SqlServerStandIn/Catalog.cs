@@ -7,125 +7,283 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
-namespace SqlServerStandIn;
-
-class Col
+namespace SqlServerStandIn
 {
-    public string Name, Type = "nvarchar";
-    public int Len, Prec, Scale;
-    public bool Null = true, Ident, Pk;
-    public Col Named(string n) { var c = (Col)MemberwiseClone(); c.Name = n ?? Name; return c; }
-
-    /// <summary>From "nvarchar(100)", "decimal(10,2)", "int", "varchar(max)".</summary>
-    public static Col Parse(string name, string type)
+    internal class Column
     {
-        var m = Regex.Match(type, @"^(\w+)(?:\((\w+)(?:,(\d+))?\))?$");
-        var c = new Col { Name = name, Type = m.Success ? m.Groups[1].Value.ToLowerInvariant() : throw new FormatException("column type " + type) };
-        string a = m.Groups[2].Value, b = m.Groups[3].Value;
-        if (c.Type == "decimal" || c.Type == "numeric") { c.Prec = a == "" ? 18 : int.Parse(a); c.Scale = b == "" ? 0 : int.Parse(b); }
-        else if (a != "") c.Len = a.Equals("max", StringComparison.OrdinalIgnoreCase) ? -1 : int.Parse(a);
-        return c;
-    }
-}
+        public string Name;
+        public string Type = "nvarchar";
 
-class Idx { public int Id; public string Name, Keys; public bool Unique, Pk; }
+        /// <summary>
+        /// Characters (bytes for binary types) of a sized type; -1 for max.
+        /// </summary>
+        public int Length;
+        public int Precision;
+        public int Scale;
+        public bool IsNullable = true;
+        public bool IsIdentity;
+        public bool IsPrimaryKey;
 
-/// <summary>Kind: U table, V view, P procedure, FN function, TR trigger.</summary>
-class Obj
-{
-    public int Id;
-    public string Kind, Schema, Name, Def, Returns;
-    public List<Col> Cols = new List<Col>(), Params = new List<Col>();
-    public List<object[]> Rows = new List<object[]>();
-    public List<Idx> Indexes = new List<Idx>();
-    public List<Obj> Triggers = new List<Obj>();
-    public Obj Parent;
-    public string TypeDesc => Kind == "U" ? "USER_TABLE" : Kind == "V" ? "VIEW" : Kind == "P" ? "SQL_STORED_PROCEDURE" : Kind == "FN" ? "SQL_SCALAR_FUNCTION" : "SQL_TRIGGER";
-}
-
-class Db
-{
-    public int Id; public string Name;
-    public List<string> Schemas = new List<string>();
-    public List<Obj> Objs = new List<Obj>();
-    public IEnumerable<Obj> All => Objs.Concat(Objs.SelectMany(o => o.Triggers));
-
-    const string Fixed = "dbo:1 guest:2 INFORMATION_SCHEMA:3 sys:4 db_owner:16384 db_accessadmin:16385 db_securityadmin:16386 db_ddladmin:16387 " +
-        "db_backupoperator:16389 db_datareader:16390 db_datawriter:16391 db_denydatareader:16392 db_denydatawriter:16393";
-
-    /// <summary>The built-in schemas plus the catalog's own (ids from 5).</summary>
-    public IEnumerable<(string name, int id)> AllSchemas => Fixed.Split(' ').Select(f => (f.Split(':')[0], int.Parse(f.Split(':')[1])))
-        .Concat(Schemas.Select((s, i) => (s, 5 + i))).OrderBy(s => s.Item2);
-
-    public int SchemaId(string s) => AllSchemas.FirstOrDefault(x => x.name.Equals(s, StringComparison.OrdinalIgnoreCase)).id;
-}
-
-class SqlType { public string Name; public int SysId, UserId, MaxLen, Prec, Scale; }
-
-class Catalog
-{
-    public string Server, Version, Level, Edition, Created, User, Password, DefaultDb;
-    public int[] VersionParts;
-    public List<SqlType> Types = new List<SqlType>();
-    public List<Db> Dbs = new List<Db>();
-
-    public Db Db(string name) => Dbs.FirstOrDefault(d => d.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
-    public SqlType Type(string name) => Types.FirstOrDefault(t => t.Name == name) ?? new SqlType { Name = name };
-
-    /// <summary>Storage length in bytes as sp_help shows it; -1 for max.</summary>
-    public int Bytes(Col c) =>
-        c.Type == "nvarchar" || c.Type == "nchar" ? (c.Len < 0 ? -1 : c.Len * 2) :
-        c.Type.EndsWith("char") || c.Type.EndsWith("binary") ? c.Len :
-        c.Prec > 0 ? (c.Prec <= 9 ? 5 : c.Prec <= 19 ? 9 : c.Prec <= 28 ? 13 : 17) : Type(c.Type).MaxLen;
-    public int Prec(Col c) => c.Prec > 0 ? c.Prec : Type(c.Type).Prec;
-    public int Scale(Col c) => c.Prec > 0 ? c.Scale : Type(c.Type).Scale;
-
-    static string A(XElement e, string n) => (string)e.Attribute(n);
-
-    public static Catalog Load(string path)
-    {
-        var x = XDocument.Load(path).Root;
-        var l = x.Element("login");
-        var c = new Catalog { Server = A(x, "name"), Version = A(x, "version"), Level = A(x, "level"), Edition = A(x, "edition"), Created = A(x, "created"),
-                              User = A(l, "user"), Password = A(l, "password"), DefaultDb = A(l, "database") };
-        c.VersionParts = c.Version.Split('.').Select(int.Parse).ToArray();
-        foreach (var f in x.Element("types").Value.Split('\n').Select(s => s.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)).Where(f => f.Length == 6))
-            c.Types.Add(new SqlType { Name = f[0], SysId = int.Parse(f[1]), UserId = int.Parse(f[2]), MaxLen = int.Parse(f[3]), Prec = int.Parse(f[4]), Scale = int.Parse(f[5]) });
-        int oid = 581577110;
-        var kinds = new Dictionary<string, string> { ["table"] = "U", ["view"] = "V", ["procedure"] = "P", ["function"] = "FN" };
-        foreach (var dx in x.Elements("database"))
+        public Column WithName(string name)
         {
-            var d = new Db { Name = A(dx, "name"), Id = c.Dbs.Count + 1 };
-            c.Dbs.Add(d);
-            d.Schemas.AddRange(dx.Elements("schema").Select(s => A(s, "name")));
-            foreach (var ox in dx.Elements().Where(e => kinds.ContainsKey(e.Name.LocalName)))
+            Column copy = (Column)MemberwiseClone();
+            copy.Name = name ?? Name;
+            return copy;
+        }
+
+        /// <summary>
+        /// From "nvarchar(100)", "decimal(10,2)", "int", "varchar(max)".
+        /// </summary>
+        public static Column Parse(string name, string type)
+        {
+            Match match = Regex.Match(type, @"^(\w+)(?:\((\w+)(?:,(\d+))?\))?$");
+            if (!match.Success)
+                throw new FormatException("column type " + type);
+            Column column = new Column { Name = name, Type = match.Groups[1].Value.ToLowerInvariant() };
+            string first = match.Groups[2].Value;
+            string second = match.Groups[3].Value;
+            if (column.Type == "decimal" || column.Type == "numeric")
             {
-                var o = new Obj { Id = oid += 16, Kind = kinds[ox.Name.LocalName], Schema = A(ox, "schema") ?? "dbo", Name = A(ox, "name"), Returns = A(ox, "returns") };
-                if (d.SchemaId(o.Schema) == 0) throw new FormatException($"schema {o.Schema} of {o.Name} is not declared in {d.Name}");
-                d.Objs.Add(o);
-                o.Def = (o.Kind == "U" ? null : o.Kind == "V" ? ox.Value : (string)ox.Element("text"))?.Trim();
-                foreach (var cx in ox.Elements("column"))
+                column.Precision = first == "" ? 18 : int.Parse(first);
+                column.Scale = second == "" ? 0 : int.Parse(second);
+            }
+            else if (first != "")
+            {
+                column.Length = first.Equals("max", StringComparison.OrdinalIgnoreCase) ? -1 : int.Parse(first);
+            }
+            return column;
+        }
+    }
+
+    internal enum ObjectKind
+    {
+        Table,
+        View,
+        Procedure,
+        Function
+    }
+
+    internal class CatalogObject
+    {
+        public int Id;
+        public ObjectKind Kind;
+        public string Schema;
+        public string Name;
+
+        /// <summary>
+        /// The CREATE text of a view, procedure or function.
+        /// </summary>
+        public string Definition;
+        public List<Column> Columns = new List<Column>();
+        public List<object[]> Rows = new List<object[]>();
+
+        /// <summary>
+        /// Index names, the primary key's (PK_table) first.
+        /// </summary>
+        public List<string> Indexes = new List<string>();
+        public List<string> Triggers = new List<string>();
+    }
+
+    internal class Database
+    {
+        /// <summary>
+        /// The schemas every database has, before the catalog's own.
+        /// </summary>
+        private const string BuiltInSchemas = "dbo guest INFORMATION_SCHEMA sys db_owner db_accessadmin db_securityadmin db_ddladmin "
+            + "db_backupoperator db_datareader db_datawriter db_denydatareader db_denydatawriter";
+
+        public string Name;
+        public List<string> Schemas = BuiltInSchemas.Split(' ').ToList();
+        public List<CatalogObject> Objects = new List<CatalogObject>();
+
+        /// <summary>
+        /// 1 for the first schema, and so on; 0 for an unknown name.
+        /// </summary>
+        public int SchemaId(string schema)
+        {
+            return Schemas.FindIndex(name => name.Equals(schema, StringComparison.OrdinalIgnoreCase)) + 1;
+        }
+    }
+
+    /// <summary>
+    /// A row of sys.types.
+    /// </summary>
+    internal class SqlType
+    {
+        public string Name;
+        public int SystemTypeId;
+        public int UserTypeId;
+        public int MaxLength;
+        public int Precision;
+        public int Scale;
+    }
+
+    internal class Catalog
+    {
+        public string ServerName;
+        public string Version;
+        public string Created;
+        public string User;
+        public string Password;
+        public string DefaultDatabase;
+        public List<SqlType> Types = new List<SqlType>();
+        public List<Database> Databases = new List<Database>();
+
+        public Database FindDatabase(string name)
+        {
+            return Databases.FirstOrDefault(database => database.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public SqlType FindType(string name)
+        {
+            return Types.FirstOrDefault(type => type.Name == name) ?? new SqlType { Name = name };
+        }
+
+        /// <summary>
+        /// The version as TDS sends it: major, minor, build (two bytes, high first).
+        /// </summary>
+        public byte[] VersionBytes()
+        {
+            int[] parts = Version.Split('.').Select(int.Parse).ToArray();
+            return new[] { (byte)parts[0], (byte)parts[1], (byte)(parts[2] >> 8), (byte)parts[2] };
+        }
+
+        /// <summary>
+        /// Storage length in bytes as sp_help shows it; -1 for max.
+        /// </summary>
+        public int StorageLength(Column column)
+        {
+            if (column.Type == "nvarchar" || column.Type == "nchar")
+                return column.Length < 0 ? -1 : column.Length * 2;
+            if (column.Type.EndsWith("char") || column.Type.EndsWith("binary"))
+                return column.Length;
+            if (column.Precision == 0)
+                return FindType(column.Type).MaxLength;
+            if (column.Precision <= 9)
+                return 5;
+            if (column.Precision <= 19)
+                return 9;
+            return column.Precision <= 28 ? 13 : 17;
+        }
+
+        public int Precision(Column column)
+        {
+            return column.Precision > 0 ? column.Precision : FindType(column.Type).Precision;
+        }
+
+        public int Scale(Column column)
+        {
+            return column.Precision > 0 ? column.Scale : FindType(column.Type).Scale;
+        }
+
+        private static string Attribute(XElement element, string name)
+        {
+            return (string)element.Attribute(name);
+        }
+
+        public static Catalog Load(string path)
+        {
+            XElement server = XDocument.Load(path).Root;
+            XElement login = server.Element("login");
+            Catalog catalog = new Catalog
+            {
+                ServerName = Attribute(server, "name"),
+                Version = Attribute(server, "version"),
+                Created = Attribute(server, "created"),
+                User = Attribute(login, "user"),
+                Password = Attribute(login, "password"),
+                DefaultDatabase = Attribute(login, "database")
+            };
+            foreach (string line in server.Element("types").Value.Split('\n'))
+            {
+                string[] fields = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length != 6)
+                    continue;
+                catalog.Types.Add(new SqlType
                 {
-                    var col = Col.Parse(A(cx, "name"), A(cx, "type"));
-                    col.Null = A(cx, "null") == "1"; col.Ident = A(cx, "identity") == "1"; col.Pk = A(cx, "pk") == "1";
-                    o.Cols.Add(col);
+                    Name = fields[0],
+                    SystemTypeId = int.Parse(fields[1]),
+                    UserTypeId = int.Parse(fields[2]),
+                    MaxLength = int.Parse(fields[3]),
+                    Precision = int.Parse(fields[4]),
+                    Scale = int.Parse(fields[5])
+                });
+            }
+            foreach (XElement databaseElement in server.Elements("database"))
+                catalog.Databases.Add(LoadDatabase(databaseElement));
+            if (catalog.FindDatabase(catalog.DefaultDatabase) == null)
+                throw new FormatException("the login's database is not in the catalog");
+            return catalog;
+        }
+
+        private static Database LoadDatabase(XElement element)
+        {
+            Dictionary<string, ObjectKind> kinds = new Dictionary<string, ObjectKind>
+            {
+                ["table"] = ObjectKind.Table,
+                ["view"] = ObjectKind.View,
+                ["procedure"] = ObjectKind.Procedure,
+                ["function"] = ObjectKind.Function
+            };
+            Database database = new Database { Name = Attribute(element, "name") };
+            database.Schemas.AddRange(element.Elements("schema").Select(schema => Attribute(schema, "name")));
+            foreach (XElement objectElement in element.Elements().Where(e => kinds.ContainsKey(e.Name.LocalName)))
+            {
+                CatalogObject item = new CatalogObject
+                {
+                    Id = database.Objects.Count + 1,
+                    Kind = kinds[objectElement.Name.LocalName],
+                    Schema = Attribute(objectElement, "schema") ?? "dbo",
+                    Name = Attribute(objectElement, "name")
+                };
+                if (database.SchemaId(item.Schema) == 0)
+                    throw new FormatException($"schema {item.Schema} of {item.Name} is not declared in {database.Name}");
+                if (item.Kind != ObjectKind.Table)
+                    item.Definition = objectElement.Value.Trim();
+                foreach (XElement columnElement in objectElement.Elements("column"))
+                {
+                    Column column = Column.Parse(Attribute(columnElement, "name"), Attribute(columnElement, "type"));
+                    column.IsNullable = Attribute(columnElement, "null") == "1";
+                    column.IsIdentity = Attribute(columnElement, "identity") == "1";
+                    column.IsPrimaryKey = Attribute(columnElement, "pk") == "1";
+                    item.Columns.Add(column);
                 }
-                o.Params.AddRange(ox.Elements("param").Select(px => Col.Parse(A(px, "name"), A(px, "type"))));
-                o.Rows.AddRange(ox.Elements("row").Select(rx => o.Cols.Select(col => Conv(A(rx, col.Name), col)).ToArray()));
-                if (o.Cols.Any(k => k.Pk))
-                    o.Indexes.Add(new Idx { Id = 1, Name = "PK_" + o.Name, Keys = string.Join(", ", o.Cols.Where(k => k.Pk).Select(k => k.Name)), Unique = true, Pk = true });
-                o.Indexes.AddRange(ox.Elements("index").Select((ix, i) => new Idx { Id = i + 2, Name = A(ix, "name"), Keys = A(ix, "columns"), Unique = A(ix, "unique") == "1" }));
-                o.Triggers.AddRange(ox.Elements("trigger").Select(tx => new Obj { Id = oid += 16, Kind = "TR", Schema = o.Schema, Name = A(tx, "name"), Def = tx.Value.Trim(), Parent = o }));
+                foreach (XElement rowElement in objectElement.Elements("row"))
+                    item.Rows.Add(item.Columns.Select(column => ParseValue(Attribute(rowElement, column.Name), column)).ToArray());
+                if (item.Columns.Any(column => column.IsPrimaryKey))
+                    item.Indexes.Add("PK_" + item.Name);
+                item.Indexes.AddRange(objectElement.Elements("index").Select(index => Attribute(index, "name")));
+                item.Triggers.AddRange(objectElement.Elements("trigger").Select(trigger => Attribute(trigger, "name")));
+                database.Objects.Add(item);
+            }
+            return database;
+        }
+
+        /// <summary>
+        /// A row attribute as a value: long for integers, bool for bit, decimal for exact numerics,
+        /// else text; absent is NULL.
+        /// </summary>
+        private static object ParseValue(string value, Column column)
+        {
+            if (value == null)
+                return null;
+            switch (column.Type)
+            {
+                case "int":
+                case "bigint":
+                case "smallint":
+                case "tinyint":
+                    return long.Parse(value);
+                case "bit":
+                    return value == "1" || value.Equals("true", StringComparison.OrdinalIgnoreCase);
+                case "decimal":
+                case "numeric":
+                case "money":
+                case "smallmoney":
+                    return decimal.Parse(value, CultureInfo.InvariantCulture);
+                default:
+                    return value;
             }
         }
-        if (c.Db(c.DefaultDb) == null) throw new FormatException("the login's database is not in the catalog");
-        return c;
     }
-
-    /// <summary>A row attribute as a value: long for integers, bool for bit, decimal for exact numerics, else text; absent is NULL.</summary>
-    static object Conv(string v, Col c) =>
-        v == null ? null :
-        c.Type == "int" || c.Type == "bigint" || c.Type == "smallint" || c.Type == "tinyint" ? long.Parse(v) :
-        c.Type == "bit" ? v == "1" || v.Equals("true", StringComparison.OrdinalIgnoreCase) :
-        c.Type == "decimal" || c.Type == "numeric" || c.Type.EndsWith("money") ? decimal.Parse(v, CultureInfo.InvariantCulture) : (object)v;
 }

@@ -10,168 +10,404 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
-namespace SqlServerStandIn;
-
-static class Program
+namespace SqlServerStandIn
 {
-    static int Main(string[] args)
+    internal static class Program
     {
-        int port = 1433;
-        string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "catalog.xml");
-        for (int i = 0; i < args.Length; i++)
-            if (args[i] == "--port" && i + 1 < args.Length) port = int.Parse(args[++i]);
-            else if (args[i] == "--catalog" && i + 1 < args.Length) file = args[++i];
-            else { Console.Error.WriteLine("usage: mono SqlServerStandIn.exe [--port N] [--catalog file]"); return 2; }
-        var cat = Catalog.Load(file);
-        var listener = new TcpListener(IPAddress.Loopback, port);
-        listener.Start();
-        Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{port}, catalog {file}");
-        for (int spid = 52; ; spid++)
+        private static int Main(string[] args)
         {
-            var s = new Session(listener.AcceptTcpClient(), cat, spid);
-            new Thread(s.Run) { IsBackground = true }.Start();
-        }
-    }
-}
-
-/// <summary>One client connection; requests are answered in order.</summary>
-class Session
-{
-    public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 }; // SQL_Latin1_General_CP1_CI_AS
-    readonly TcpClient tcp; readonly Catalog cat; readonly int spid; readonly Engine eng;
-    NetworkStream ns; byte packetId;
-
-    public Session(TcpClient t, Catalog c, int id) { tcp = t; cat = c; spid = id; eng = new Engine(c, id); }
-
-    public void Run()
-    {
-        try
-        {
-            using (tcp)
+            int port = 1433;
+            string catalogFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "catalog.xml");
+            for (int i = 0; i < args.Length; i++)
             {
-                ns = tcp.GetStream();
-                while (Read(out int type, out int status) is byte[] m)
+                if (args[i] == "--port" && i + 1 < args.Length)
                 {
-                    if ((status & 0x18) != 0) eng.Db = eng.LoginDb;   // a pooled connection is reset
-                    var w = new W();
-                    if (type == 0x12) { Send(PreLogin()); continue; }
-                    if (type == 0x10 && !Login(m, w)) { Send(w.Finish()); return; }
-                    if (type == 0x01) { int h = m.Length >= 4 ? BitConverter.ToInt32(m, 0) : 0; eng.Run(Encoding.Unicode.GetString(m, h, m.Length - h), w); }
-                    if (type == 0x06) w.Done(0x20, -1);   // attention acknowledged
-                    if (type == 0x03 || type == 0x0E) { w.Msg(0xAA, 50000, 16, "The SQL Server stand-in takes no RPC or transaction-manager requests.", cat.Server); w.Done(2, -1); }
-                    Send(w.Finish());
+                    port = int.Parse(args[++i]);
+                }
+                else if (args[i] == "--catalog" && i + 1 < args.Length)
+                {
+                    catalogFile = args[++i];
+                }
+                else
+                {
+                    Console.Error.WriteLine("usage: mono SqlServerStandIn.exe [--port N] [--catalog file]");
+                    return 2;
                 }
             }
-        }
-        catch (IOException) { }
-        catch (Exception e) { Console.Error.WriteLine(e); }
-    }
-
-    byte[] ReadN(int n)
-    {
-        var b = new byte[n];
-        for (int o = 0; o < n;) { int r = ns.Read(b, o, n - o); if (r <= 0) return null; o += r; }
-        return b;
-    }
-
-    /// <summary>One request message, joined from its packets (the last has status bit 0x01).</summary>
-    byte[] Read(out int type, out int status)
-    {
-        var ms = new MemoryStream(); type = 0; status = -1;
-        while (true)
-        {
-            var h = ReadN(8); if (h == null) return null;
-            type = h[0]; if (status < 0) status = h[1];
-            var p = ReadN((h[2] << 8 | h[3]) - 8); if (p == null) return null;
-            ms.Write(p, 0, p.Length);
-            if ((h[1] & 1) != 0) return ms.ToArray();
+            Catalog catalog = Catalog.Load(catalogFile);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{port}, catalog {catalogFile}");
+            for (int sessionId = 52; ; sessionId++)
+            {
+                Session session = new Session(listener.AcceptTcpClient(), catalog, sessionId);
+                new Thread(session.Run) { IsBackground = true }.Start();
+            }
         }
     }
 
-    /// <summary>Reply packets: type 0x04, big-endian length, status 0x01 on the last.</summary>
-    void Send(byte[] data)
+    /// <summary>
+    /// One client connection; requests are answered in order.
+    /// </summary>
+    internal class Session
     {
-        var ms = new MemoryStream(); int off = 0;
-        do
-        {
-            int n = Math.Min(4088, data.Length - off);
-            ms.Write(new byte[] { 4, (byte)(off + n >= data.Length ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), (byte)(spid >> 8), (byte)spid, ++packetId, 0 }, 0, 8);
-            ms.Write(data, off, n); off += n;
-        } while (off < data.Length);
-        ms.WriteTo(ns);
-    }
+        /// <summary>
+        /// SQL_Latin1_General_CP1_CI_AS, as TDS gives a collation.
+        /// </summary>
+        public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
-    byte[] PreLogin()
-    {
-        var v = cat.VersionParts;   // VERSION, ENCRYPTION 2 (not supported: clear text), INSTOPT, THREADID, MARS
-        var opts = new[] { new byte[] { (byte)v[0], (byte)v[1], (byte)(v[2] >> 8), (byte)v[2], 0, 0 }, new byte[] { 2 }, new byte[1], new byte[4], new byte[1] };
-        var w = new W(); int off = opts.Length * 5 + 1;
-        for (int i = 0; i < opts.Length; i++) { w.B(i); w.B(off >> 8); w.B(off); w.B(0); w.B(opts[i].Length); off += opts[i].Length; }
-        w.B(0xFF);
-        foreach (var o in opts) w.Raw(o);
-        return w.M.ToArray();
-    }
+        private const int SqlBatchPacket = 0x01;
+        private const int RpcPacket = 0x03;
+        private const int AttentionPacket = 0x06;
+        private const int TransactionManagerPacket = 0x0E;
+        private const int LoginPacket = 0x10;
+        private const int PreLoginPacket = 0x12;
 
-    /// <summary>LOGIN7: user, obfuscated password (nibbles swapped, XOR 0xA5) and database are checked against the catalog.</summary>
-    bool Login(byte[] m, W w)
-    {
-        int U(int at) => BitConverter.ToUInt16(m, at);
-        string Str(int at) => Encoding.Unicode.GetString(m, U(at), U(at + 2) * 2);
-        var pw = new byte[U(46) * 2];
-        for (int i = 0; i < pw.Length; i++) { int b = m[U(44) + i] ^ 0xA5; pw[i] = (byte)(b >> 4 | b << 4); }
-        string user = Str(40), db = Str(68), failed = $"Login failed for user '{user}'.";
-        var d = cat.Db(db == "" ? cat.DefaultDb : db);
-        if (!user.Equals(cat.User, StringComparison.OrdinalIgnoreCase) || Encoding.Unicode.GetString(pw) != cat.Password) w.Msg(0xAA, 18456, 14, failed, cat.Server);
-        else if (d == null) { w.Msg(0xAA, 4060, 11, $"Cannot open database \"{db}\" requested by the login. The login failed.", cat.Server); w.Msg(0xAA, 18456, 14, failed, cat.Server); }
-        else
+        private readonly TcpClient _client;
+        private readonly Catalog _catalog;
+        private readonly int _sessionId;
+        private readonly Engine _engine;
+        private NetworkStream _stream;
+        private byte _packetNumber;
+
+        public Session(TcpClient client, Catalog catalog, int sessionId)
         {
-            eng.Db = eng.LoginDb = d.Name;
-            w.Env(1, d.Name, "master");
-            w.Tok(0xE3, x => { x.B(7); x.B(5); x.Raw(Collation); x.B(0); });
-            w.Env(4, BitConverter.ToInt32(m, 8).ToString(), "4096");
-            var v = cat.VersionParts;
-            w.Tok(0xAD, x => { x.B(1); x.Raw(new byte[] { 0x74, 0, 0, 4 }); x.BVar("Microsoft SQL Server"); x.Raw(new[] { (byte)v[0], (byte)v[1], (byte)(v[2] >> 8), (byte)v[2] }); });
-            w.Done(0, -1);
+            _client = client;
+            _catalog = catalog;
+            _sessionId = sessionId;
+            _engine = new Engine(catalog);
+        }
+
+        public void Run()
+        {
+            try
+            {
+                using (_client)
+                {
+                    _stream = _client.GetStream();
+                    while (Answer())
+                    {
+                    }
+                }
+            }
+            catch (IOException)
+            {
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e);
+            }
+        }
+
+        /// <summary>
+        /// Reads one request and sends the reply; false when the client has gone or its login failed.
+        /// </summary>
+        private bool Answer()
+        {
+            byte[] message = ReadMessage(out int type, out int status);
+            if (message == null)
+                return false;
+            // Status bits 0x08 and 0x10: a pooled connection is reset.
+            if ((status & 0x18) != 0)
+                _engine.DatabaseName = _engine.LoginDatabaseName;
+            ReplyWriter reply = new ReplyWriter();
+            if (type == PreLoginPacket)
+            {
+                Send(PreLogin());
+                return true;
+            }
+            if (type == LoginPacket && !Login(message, reply))
+            {
+                Send(reply.Finish());
+                return false;
+            }
+            if (type == SqlBatchPacket)
+            {
+                // The batch text follows the ALL_HEADERS block, which starts with its length.
+                int headersLength = message.Length >= 4 ? BitConverter.ToInt32(message, 0) : 0;
+                _engine.Run(Encoding.Unicode.GetString(message, headersLength, message.Length - headersLength), reply);
+            }
+            if (type == AttentionPacket)
+                reply.WriteDone(ReplyWriter.DoneAttention, -1);
+            if (type == RpcPacket || type == TransactionManagerPacket)
+            {
+                string refusal = "The SQL Server stand-in takes no RPC or transaction-manager requests.";
+                reply.WriteMessage(ReplyWriter.ErrorToken, 50000, 16, refusal, _catalog.ServerName);
+                reply.WriteDone(ReplyWriter.DoneError, -1);
+            }
+            Send(reply.Finish());
             return true;
         }
-        w.Done(2, -1);
-        return false;
+
+        private byte[] ReadExactly(int count)
+        {
+            byte[] buffer = new byte[count];
+            int offset = 0;
+            while (offset < count)
+            {
+                int read = _stream.Read(buffer, offset, count - offset);
+                if (read <= 0)
+                    return null;
+                offset += read;
+            }
+            return buffer;
+        }
+
+        /// <summary>
+        /// One request message, joined from its packets (the last has status bit 0x01); null when
+        /// the client has gone.
+        /// </summary>
+        private byte[] ReadMessage(out int type, out int status)
+        {
+            MemoryStream message = new MemoryStream();
+            type = 0;
+            status = -1;
+            while (true)
+            {
+                byte[] header = ReadExactly(8);
+                if (header == null)
+                    return null;
+                type = header[0];
+                if (status < 0)
+                    status = header[1];
+                byte[] payload = ReadExactly((header[2] << 8 | header[3]) - 8);
+                if (payload == null)
+                    return null;
+                message.Write(payload, 0, payload.Length);
+                if ((header[1] & 0x01) != 0)
+                    return message.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Reply packets: type 0x04, big-endian length, status 0x01 on the last.
+        /// </summary>
+        private void Send(byte[] data)
+        {
+            MemoryStream packets = new MemoryStream();
+            int offset = 0;
+            do
+            {
+                int length = Math.Min(4088, data.Length - offset);
+                byte status = (byte)(offset + length >= data.Length ? 1 : 0);
+                byte[] header = { 4, status, (byte)((length + 8) >> 8), (byte)(length + 8), (byte)(_sessionId >> 8), (byte)_sessionId, ++_packetNumber, 0 };
+                packets.Write(header, 0, header.Length);
+                packets.Write(data, offset, length);
+                offset += length;
+            }
+            while (offset < data.Length);
+            packets.WriteTo(_stream);
+        }
+
+        /// <summary>
+        /// The PRELOGIN answer: VERSION, ENCRYPTION 2 (not supported: clear text), INSTOPT,
+        /// THREADID and MARS, each given by its offset and length, then their data.
+        /// </summary>
+        private byte[] PreLogin()
+        {
+            byte[][] options = { _catalog.VersionBytes().Concat(new byte[2]).ToArray(), new byte[] { 2 }, new byte[1], new byte[4], new byte[1] };
+            ReplyWriter reply = new ReplyWriter();
+            int offset = options.Length * 5 + 1;
+            for (int i = 0; i < options.Length; i++)
+            {
+                reply.WriteByte(i);
+                reply.WriteByte(offset >> 8);
+                reply.WriteByte(offset);
+                reply.WriteByte(0);
+                reply.WriteByte(options[i].Length);
+                offset += options[i].Length;
+            }
+            reply.WriteByte(0xFF);
+            foreach (byte[] option in options)
+                reply.WriteBytes(option);
+            return reply.ToArray();
+        }
+
+        /// <summary>
+        /// LOGIN7: user, obfuscated password (nibbles swapped, XOR 0xA5) and database are checked
+        /// against the catalog.
+        /// </summary>
+        private bool Login(byte[] message, ReplyWriter reply)
+        {
+            int Number(int at) => BitConverter.ToUInt16(message, at);
+            string Text(int at) => Encoding.Unicode.GetString(message, Number(at), Number(at + 2) * 2);
+            byte[] password = new byte[Number(46) * 2];
+            for (int i = 0; i < password.Length; i++)
+            {
+                int unmasked = message[Number(44) + i] ^ 0xA5;
+                password[i] = (byte)(unmasked >> 4 | unmasked << 4);
+            }
+            string user = Text(40);
+            string databaseName = Text(68);
+            string failed = $"Login failed for user '{user}'.";
+            Database database = _catalog.FindDatabase(databaseName == "" ? _catalog.DefaultDatabase : databaseName);
+            if (!user.Equals(_catalog.User, StringComparison.OrdinalIgnoreCase) || Encoding.Unicode.GetString(password) != _catalog.Password)
+            {
+                reply.WriteMessage(ReplyWriter.ErrorToken, 18456, 14, failed, _catalog.ServerName);
+                reply.WriteDone(ReplyWriter.DoneError, -1);
+                return false;
+            }
+            if (database == null)
+            {
+                string cannotOpen = $"Cannot open database \"{databaseName}\" requested by the login. The login failed.";
+                reply.WriteMessage(ReplyWriter.ErrorToken, 4060, 11, cannotOpen, _catalog.ServerName);
+                reply.WriteMessage(ReplyWriter.ErrorToken, 18456, 14, failed, _catalog.ServerName);
+                reply.WriteDone(ReplyWriter.DoneError, -1);
+                return false;
+            }
+            _engine.DatabaseName = database.Name;
+            _engine.LoginDatabaseName = database.Name;
+            reply.WriteEnvChange(ReplyWriter.DatabaseChange, database.Name, "master");
+            reply.WriteToken(ReplyWriter.EnvChangeToken, token =>
+            {
+                token.WriteByte(ReplyWriter.CollationChange);
+                token.WriteByte(Collation.Length);
+                token.WriteBytes(Collation);
+                token.WriteByte(0);
+            });
+            reply.WriteEnvChange(ReplyWriter.PacketSizeChange, BitConverter.ToInt32(message, 8).ToString(), "4096");
+            reply.WriteToken(ReplyWriter.LoginAckToken, token =>
+            {
+                token.WriteByte(1);
+                token.WriteBytes(new byte[] { 0x74, 0, 0, 4 });
+                token.WriteByteLengthString("Microsoft SQL Server");
+                token.WriteBytes(_catalog.VersionBytes());
+            });
+            reply.WriteDone(0, -1);
+            return true;
+        }
     }
-}
 
-/// <summary>Builds a reply message: little-endian values and tokens.</summary>
-class W
-{
-    public MemoryStream M = new MemoryStream();
-    readonly List<long> dones = new List<long>();
-
-    public void B(int b) => M.WriteByte((byte)b);
-    public void U16(int v) { B(v); B(v >> 8); }
-    public void I32(int v) => Raw(BitConverter.GetBytes(v));
-    public void Raw(byte[] b) => M.Write(b, 0, b.Length);
-    public void Uni(string s) => Raw(Encoding.Unicode.GetBytes(s));
-    public void BVar(string s) { B(s.Length); Uni(s); }
-    public void Tok(int t, Action<W> body) { var x = new W(); body(x); B(t); U16((int)x.M.Length); x.M.WriteTo(M); }
-    public void Env(int type, string nv, string ov) => Tok(0xE3, x => { x.B(type); x.BVar(nv); x.BVar(ov); });
-
-    /// <summary>ERROR (0xAA) or INFO (0xAB).</summary>
-    public void Msg(int tok, int num, int cls, string text, string server) =>
-        Tok(tok, x => { x.I32(num); x.B(1); x.B(cls); x.U16(text.Length); x.Uni(text); x.BVar(server); x.B(0); x.I32(1); });
-
-    /// <summary>DONE; a count of -1 leaves the count bit (0x10) off.</summary>
-    public void Done(int status, long count)
+    /// <summary>
+    /// Builds a reply message: little-endian values and tokens.
+    /// </summary>
+    internal class ReplyWriter
     {
-        B(0xFD); dones.Add(M.Position);
-        U16(status | (count >= 0 ? 0x10 : 0)); U16(count >= 0 ? 0xC1 : 0);
-        Raw(BitConverter.GetBytes(Math.Max(count, 0)));
-    }
+        public const int ErrorToken = 0xAA;
+        public const int InfoToken = 0xAB;
+        public const int LoginAckToken = 0xAD;
+        public const int EnvChangeToken = 0xE3;
+        public const int DoneToken = 0xFD;
 
-    /// <summary>Ends with a DONE and sets the "more" bit (0x01) on every DONE but the last.</summary>
-    public byte[] Finish()
-    {
-        if (dones.Count == 0 || dones.Last() + 12 != M.Length) Done(0, -1);
-        var b = M.ToArray();
-        for (int i = 0; i < dones.Count - 1; i++) b[dones[i]] |= 1;
-        return b;
+        public const int DatabaseChange = 1;
+        public const int PacketSizeChange = 4;
+        public const int CollationChange = 7;
+
+        public const int DoneMore = 0x01;
+        public const int DoneError = 0x02;
+        public const int DoneCount = 0x10;
+        public const int DoneAttention = 0x20;
+
+        private readonly MemoryStream _stream = new MemoryStream();
+
+        /// <summary>
+        /// Where the status of each DONE token is.
+        /// </summary>
+        private readonly List<long> _dones = new List<long>();
+
+        public void WriteByte(int value)
+        {
+            _stream.WriteByte((byte)value);
+        }
+
+        public void WriteUInt16(int value)
+        {
+            WriteByte(value);
+            WriteByte(value >> 8);
+        }
+
+        public void WriteInt32(int value)
+        {
+            WriteBytes(BitConverter.GetBytes(value));
+        }
+
+        public void WriteBytes(byte[] bytes)
+        {
+            _stream.Write(bytes, 0, bytes.Length);
+        }
+
+        public void WriteUnicode(string text)
+        {
+            WriteBytes(Encoding.Unicode.GetBytes(text));
+        }
+
+        /// <summary>
+        /// B_VARCHAR: the length in characters as one byte, then the text.
+        /// </summary>
+        public void WriteByteLengthString(string text)
+        {
+            WriteByte(text.Length);
+            WriteUnicode(text);
+        }
+
+        /// <summary>
+        /// A token with a two-byte length: the token byte, the length, then what body writes.
+        /// </summary>
+        public void WriteToken(int token, Action<ReplyWriter> body)
+        {
+            ReplyWriter content = new ReplyWriter();
+            body(content);
+            WriteByte(token);
+            WriteUInt16((int)content._stream.Length);
+            content._stream.WriteTo(_stream);
+        }
+
+        public void WriteEnvChange(int type, string newValue, string oldValue)
+        {
+            WriteToken(EnvChangeToken, token =>
+            {
+                token.WriteByte(type);
+                token.WriteByteLengthString(newValue);
+                token.WriteByteLengthString(oldValue);
+            });
+        }
+
+        /// <summary>
+        /// ERROR (ErrorToken) or INFO (InfoToken).
+        /// </summary>
+        public void WriteMessage(int token, int number, int severity, string text, string serverName)
+        {
+            WriteToken(token, message =>
+            {
+                message.WriteInt32(number);
+                message.WriteByte(1);
+                message.WriteByte(severity);
+                message.WriteUInt16(text.Length);
+                message.WriteUnicode(text);
+                message.WriteByteLengthString(serverName);
+                message.WriteByte(0);
+                message.WriteInt32(1);
+            });
+        }
+
+        /// <summary>
+        /// DONE; a count of -1 leaves the count bit off.
+        /// </summary>
+        public void WriteDone(int status, long count)
+        {
+            WriteByte(DoneToken);
+            _dones.Add(_stream.Position);
+            WriteUInt16(count >= 0 ? status | DoneCount : status);
+            WriteUInt16(count >= 0 ? 0xC1 : 0);
+            WriteBytes(BitConverter.GetBytes(Math.Max(count, 0)));
+        }
+
+        public byte[] ToArray()
+        {
+            return _stream.ToArray();
+        }
+
+        /// <summary>
+        /// Ends with a DONE and sets the "more" bit on every DONE but the last.
+        /// </summary>
+        public byte[] Finish()
+        {
+            if (_dones.Count == 0 || _dones.Last() + 12 != _stream.Length)
+                WriteDone(0, -1);
+            byte[] message = _stream.ToArray();
+            for (int i = 0; i < _dones.Count - 1; i++)
+                message[_dones[i]] |= DoneMore;
+            return message;
+        }
     }
 }

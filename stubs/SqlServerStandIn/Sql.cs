@@ -6,222 +6,579 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 
-namespace SqlServerStandIn;
-
-class SqlError : Exception
+namespace SqlServerStandIn
 {
-    public int Num, Cls; public bool Abort;   // Abort: the rest of the batch is not run
-    public SqlError(int num, int cls, string msg, bool abort = false) : base(msg) { Num = num; Cls = cls; Abort = abort; }
-}
-
-enum K { Word, Id, Str, Num, Sym }
-class Tok { public K K; public string S; public Tok(K k, string s) { K = k; S = s; } }
-
-abstract class Expr { }
-class Lit : Expr { public object V; }
-class ColRef : Expr { public List<string> P; public int Src = -1, Idx; }
-class Fn : Expr { public string Name; public bool Star; public List<Expr> Args = new List<Expr>(); }
-class Pred { public string Op; public Expr A, B; public List<Expr> List; public bool Not; }
-class Src { public List<string> Name; public string Alias; public List<List<Pred>> On; }
-class Sel
-{
-    public long Top = -1;
-    public List<(Expr e, string alias, string star)> Items = new List<(Expr, string, string)>();
-    public List<Src> From = new List<Src>();
-    public List<List<Pred>> Where;   // OR of ANDs
-    public List<(Expr e, bool desc)> Order = new List<(Expr, bool)>();
-}
-class Stmt { public string Verb; public Sel Sel; public Expr Arg; public List<string> Name; public List<Expr> Args = new List<Expr>(); }
-
-static class Lexer
-{
-    public static List<Tok> Lex(string s)
+    /// <summary>
+    /// An error sent to the client as SQL Server sends it: number, class (severity) and text.
+    /// </summary>
+    internal class SqlError : Exception
     {
-        var r = new List<Tok>();
-        for (int i = 0; i < s.Length;)
+        public readonly int Number;
+        public readonly int Severity;
+
+        /// <summary>
+        /// The rest of the batch is not run.
+        /// </summary>
+        public readonly bool AbortsBatch;
+
+        public SqlError(int number, int severity, string message, bool abortsBatch = false) : base(message)
         {
-            char c = s[i];
-            bool Next(char ch) => i + 1 < s.Length && s[i + 1] == ch;
-            int Scan(Func<char, bool> ok) { int j = i; while (j < s.Length && ok(s[j])) j++; return j; }
-            if (char.IsWhiteSpace(c)) i++;
-            else if (c == '-' && Next('-')) i = Scan(ch => ch != '\n');
-            else if (c == '/' && Next('*')) { int j = s.IndexOf("*/", i + 2); i = j < 0 ? s.Length : j + 2; }
-            else if (c == '\'' || (c == 'N' || c == 'n') && Next('\'')) { if (c != '\'') i++; r.Add(new Tok(K.Str, Quoted(s, ref i, '\''))); }
-            else if (c == '[' || c == '"') r.Add(new Tok(K.Id, Quoted(s, ref i, c == '[' ? ']' : '"')));
-            else if (char.IsDigit(c)) { int j = Scan(ch => char.IsDigit(ch) || ch == '.'); r.Add(new Tok(K.Num, s.Substring(i, j - i))); i = j; }
-            else if (char.IsLetter(c) || "_@#".IndexOf(c) >= 0) { int j = Scan(ch => char.IsLetterOrDigit(ch) || "_@#$".IndexOf(ch) >= 0); r.Add(new Tok(K.Word, s.Substring(i, j - i))); i = j; }
+            Number = number;
+            Severity = severity;
+            AbortsBatch = abortsBatch;
+        }
+    }
+
+    internal enum TokenKind
+    {
+        Word,
+        Identifier,
+        String,
+        Number,
+        Symbol
+    }
+
+    internal class Token
+    {
+        public readonly TokenKind Kind;
+        public readonly string Text;
+
+        public Token(TokenKind kind, string text)
+        {
+            Kind = kind;
+            Text = text;
+        }
+    }
+
+    internal abstract class Expression
+    {
+    }
+
+    internal class Literal : Expression
+    {
+        public object Value;
+    }
+
+    /// <summary>
+    /// A column name; bound on first use to a source of the query and a column of that source.
+    /// </summary>
+    internal class ColumnReference : Expression
+    {
+        public List<string> Parts;
+        public int SourceIndex = -1;
+        public int ColumnIndex;
+    }
+
+    internal class FunctionCall : Expression
+    {
+        public string Name;
+        public bool HasStar;
+        public List<Expression> Arguments = new List<Expression>();
+    }
+
+    /// <summary>
+    /// Operator is =, &lt;&gt;, !=, &lt;, &gt;, &lt;=, &gt;=, LIKE, IN or NULL (for IS [NOT] NULL).
+    /// </summary>
+    internal class Predicate
+    {
+        public string Operator;
+        public Expression Left;
+        public Expression Right;
+        public List<Expression> List;
+        public bool IsNegated;
+    }
+
+    /// <summary>
+    /// A condition is an OR of ANDs: any inner list whose predicates all hold.
+    /// </summary>
+    internal class Condition : List<List<Predicate>>
+    {
+    }
+
+    internal class TableSource
+    {
+        public List<string> Name;
+        public string Alias;
+        public Condition JoinCondition;
+    }
+
+    /// <summary>
+    /// An expression with its alias, or a star: Star is "" for *, the qualifier for x.*, null for an expression.
+    /// </summary>
+    internal class SelectItem
+    {
+        public Expression Expression;
+        public string Alias;
+        public string Star;
+    }
+
+    internal class OrderItem
+    {
+        public Expression Expression;
+        public bool Descending;
+    }
+
+    internal class SelectStatement
+    {
+        public long Top = -1;
+        public List<SelectItem> Items = new List<SelectItem>();
+        public List<TableSource> From = new List<TableSource>();
+        public Condition Where;
+        public List<OrderItem> OrderBy = new List<OrderItem>();
+    }
+
+    internal class Statement
+    {
+        public string Verb;
+        public SelectStatement Select;
+        public Expression Argument;
+        public List<string> Name;
+        public List<Expression> Arguments = new List<Expression>();
+    }
+
+    internal static class Lexer
+    {
+        public static List<Token> Tokenize(string text)
+        {
+            List<Token> tokens = new List<Token>();
+            int i = 0;
+            bool NextIs(char next) => i + 1 < text.Length && text[i + 1] == next;
+            int EndOf(Func<char, bool> belongs)
+            {
+                int end = i;
+                while (end < text.Length && belongs(text[end]))
+                    end++;
+                return end;
+            }
+
+            while (i < text.Length)
+            {
+                char c = text[i];
+                if (char.IsWhiteSpace(c))
+                {
+                    i++;
+                }
+                else if (c == '-' && NextIs('-'))
+                {
+                    i = EndOf(ch => ch != '\n');
+                }
+                else if (c == '/' && NextIs('*'))
+                {
+                    int end = text.IndexOf("*/", i + 2);
+                    i = end < 0 ? text.Length : end + 2;
+                }
+                else if (c == '\'' || (c == 'N' || c == 'n') && NextIs('\''))
+                {
+                    if (c != '\'')
+                        i++;
+                    tokens.Add(new Token(TokenKind.String, Quoted(text, ref i, '\'')));
+                }
+                else if (c == '[' || c == '"')
+                {
+                    tokens.Add(new Token(TokenKind.Identifier, Quoted(text, ref i, c == '[' ? ']' : '"')));
+                }
+                else if (char.IsDigit(c))
+                {
+                    int end = EndOf(ch => char.IsDigit(ch) || ch == '.');
+                    tokens.Add(new Token(TokenKind.Number, text.Substring(i, end - i)));
+                    i = end;
+                }
+                else if (char.IsLetter(c) || "_@#".IndexOf(c) >= 0)
+                {
+                    int end = EndOf(ch => char.IsLetterOrDigit(ch) || "_@#$".IndexOf(ch) >= 0);
+                    tokens.Add(new Token(TokenKind.Word, text.Substring(i, end - i)));
+                    i = end;
+                }
+                else
+                {
+                    string two = i + 1 < text.Length ? text.Substring(i, 2) : "";
+                    string symbol = two == "<=" || two == ">=" || two == "<>" || two == "!=" ? two : c.ToString();
+                    tokens.Add(new Token(TokenKind.Symbol, symbol));
+                    i += symbol.Length;
+                }
+            }
+            return tokens;
+        }
+
+        /// <summary>
+        /// The text between the quote at i and its closing quote, a doubled closing quote standing for one.
+        /// </summary>
+        private static string Quoted(string text, ref int i, char close)
+        {
+            StringBuilder value = new StringBuilder();
+            for (i++; ; i++)
+            {
+                if (i >= text.Length)
+                    throw new SqlError(105, 15, $"Unclosed quotation mark after the character string '{value}'.", true);
+                if (text[i] == close)
+                {
+                    if (i + 1 < text.Length && text[i + 1] == close)
+                    {
+                        i++;
+                    }
+                    else
+                    {
+                        i++;
+                        return value.ToString();
+                    }
+                }
+                value.Append(text[i]);
+            }
+        }
+
+        private static readonly HashSet<string> StatementKeywords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "SELECT", "PRINT", "USE", "EXEC", "EXECUTE", "SET", "DECLARE", "INSERT", "UPDATE", "DELETE", "MERGE", "CREATE", "ALTER",
+            "DROP", "TRUNCATE", "BEGIN", "COMMIT", "ROLLBACK", "IF", "WHILE", "RAISERROR", "THROW", "GRANT", "DENY", "REVOKE", "DBCC"
+        };
+
+        /// <summary>
+        /// Statements that are recognized and refused: the catalog is read-only.
+        /// </summary>
+        public static readonly HashSet<string> Unsupported = new HashSet<string>(
+            StatementKeywords.Where(word => !"SELECT PRINT USE EXEC EXECUTE SET".Split(' ').Contains(word)), StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// A statement ends at ';' or where a statement keyword starts outside parentheses (a SELECT
+        /// inside an unsupported statement, as in INSERT … SELECT, does not start one).
+        /// </summary>
+        public static List<List<Token>> SplitStatements(List<Token> tokens)
+        {
+            List<List<Token>> statements = new List<List<Token>> { new List<Token>() };
+            int depth = 0;
+            foreach (Token token in tokens)
+            {
+                List<Token> current = statements.Last();
+                if (token.Kind == TokenKind.Symbol && token.Text == "(")
+                    depth++;
+                if (token.Kind == TokenKind.Symbol && token.Text == ")")
+                    depth--;
+                bool isSemicolon = token.Kind == TokenKind.Symbol && token.Text == ";" && depth == 0;
+                bool startsStatement = depth == 0 && token.Kind == TokenKind.Word && StatementKeywords.Contains(token.Text) && current.Count > 0
+                    && !(token.Text.Equals("SELECT", StringComparison.OrdinalIgnoreCase) && Unsupported.Contains(current[0].Text));
+                if ((isSemicolon || startsStatement) && current.Count > 0)
+                {
+                    current = new List<Token>();
+                    statements.Add(current);
+                }
+                if (!isSemicolon)
+                    current.Add(token);
+            }
+            return statements.Where(statement => statement.Count > 0).ToList();
+        }
+    }
+
+    internal class Parser
+    {
+        private static readonly HashSet<string> Reserved = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "FROM", "WHERE", "ORDER", "GROUP", "BY", "INNER", "JOIN", "LEFT", "RIGHT", "FULL", "CROSS", "OUTER", "ON", "AND", "OR", "NOT", "AS",
+            "UNION", "HAVING", "SELECT", "TOP", "IS", "NULL", "IN", "LIKE", "ASC", "DESC", "DISTINCT", "WITH", "INTO"
+        };
+
+        private static readonly string[] Comparisons = { "=", "<>", "!=", "<", ">", "<=", ">=" };
+
+        private readonly List<Token> _tokens;
+        private int _position;
+
+        public Parser(List<Token> tokens)
+        {
+            _tokens = tokens;
+        }
+
+        private Token Peek(int ahead = 0)
+        {
+            return _position + ahead < _tokens.Count ? _tokens[_position + ahead] : null;
+        }
+
+        /// <summary>
+        /// The token ahead is the word or symbol (not a string or a quoted identifier).
+        /// </summary>
+        private bool Is(string text, int ahead = 0)
+        {
+            Token token = Peek(ahead);
+            return token != null && token.Kind != TokenKind.String && token.Kind != TokenKind.Identifier
+                && token.Text.Equals(text, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private bool Accept(string text)
+        {
+            if (!Is(text))
+                return false;
+            _position++;
+            return true;
+        }
+
+        private void Expect(string text)
+        {
+            if (!Accept(text))
+                throw SyntaxError();
+        }
+
+        public void ExpectEnd()
+        {
+            if (_position < _tokens.Count)
+                throw SyntaxError();
+        }
+
+        private SqlError SyntaxError()
+        {
+            Token near = Peek() ?? _tokens.LastOrDefault();
+            return new SqlError(102, 15, $"Incorrect syntax near '{near?.Text}'.", true);
+        }
+
+        private bool IsIdentifier(int ahead = 0)
+        {
+            Token token = Peek(ahead);
+            return token != null && (token.Kind == TokenKind.Identifier
+                || token.Kind == TokenKind.Word && !Reserved.Contains(token.Text) && !token.Text.StartsWith("@"));
+        }
+
+        private string Identifier()
+        {
+            if (!IsIdentifier())
+                throw SyntaxError();
+            return _tokens[_position++].Text;
+        }
+
+        /// <summary>
+        /// A multi-part name; "db..name" gives an empty schema part.
+        /// </summary>
+        public List<string> MultiPartName()
+        {
+            List<string> parts = new List<string> { Identifier() };
+            while (Accept("."))
+                parts.Add(Is(".") ? "" : Identifier());
+            return parts;
+        }
+
+        /// <summary>
+        /// One statement; a bare procedure name (no EXEC) is taken only as the first of a batch.
+        /// </summary>
+        public Statement Statement(bool isFirst)
+        {
+            Statement statement = new Statement { Verb = _tokens[0].Kind == TokenKind.Word ? _tokens[0].Text.ToUpperInvariant() : "" };
+            if (statement.Verb == "SELECT")
+            {
+                statement.Select = Select();
+            }
+            else if (statement.Verb == "PRINT")
+            {
+                _position++;
+                statement.Argument = ParseExpression();
+                ExpectEnd();
+            }
+            else if (statement.Verb == "USE")
+            {
+                _position++;
+                statement.Name = new List<string> { Identifier() };
+                ExpectEnd();
+            }
+            else if (statement.Verb != "SET" && !Lexer.Unsupported.Contains(statement.Verb))
+            {
+                if (statement.Verb == "EXEC" || statement.Verb == "EXECUTE")
+                    _position++;
+                else if (!isFirst || !IsIdentifier())
+                    throw SyntaxError();
+                statement.Verb = "EXEC";
+                statement.Name = MultiPartName();
+                if (_position < _tokens.Count)
+                {
+                    do
+                    {
+                        // A named argument: @name = value.
+                        if (Peek().Kind == TokenKind.Word && Peek().Text.StartsWith("@") && Is("=", 1))
+                            _position += 2;
+                        statement.Arguments.Add(ParseExpression());
+                    }
+                    while (Accept(","));
+                }
+                ExpectEnd();
+            }
+            return statement;
+        }
+
+        public SelectStatement Select()
+        {
+            Expect("SELECT");
+            SelectStatement select = new SelectStatement();
+            if (Accept("TOP"))
+            {
+                bool inParentheses = Accept("(");
+                if (Peek()?.Kind != TokenKind.Number)
+                    throw SyntaxError();
+                select.Top = long.Parse(_tokens[_position++].Text);
+                if (inParentheses)
+                    Expect(")");
+            }
+            do
+            {
+                select.Items.Add(SelectItem());
+            }
+            while (Accept(","));
+            if (Accept("FROM"))
+            {
+                select.From.Add(Source());
+                while (AcceptJoin())
+                {
+                    TableSource joined = Source();
+                    Expect("ON");
+                    joined.JoinCondition = ParseCondition();
+                    select.From.Add(joined);
+                }
+            }
+            if (Accept("WHERE"))
+                select.Where = ParseCondition();
+            if (Accept("ORDER"))
+            {
+                Expect("BY");
+                do
+                {
+                    OrderItem item = new OrderItem { Expression = ParseExpression() };
+                    item.Descending = Accept("DESC");
+                    if (!item.Descending)
+                        Accept("ASC");
+                    select.OrderBy.Add(item);
+                }
+                while (Accept(","));
+            }
+            ExpectEnd();
+            return select;
+        }
+
+        /// <summary>
+        /// JOIN or INNER JOIN.
+        /// </summary>
+        private bool AcceptJoin()
+        {
+            if (!Accept("INNER"))
+                return Accept("JOIN");
+            Expect("JOIN");
+            return true;
+        }
+
+        private SelectItem SelectItem()
+        {
+            if (Accept("*"))
+                return new SelectItem { Star = "" };
+            if (IsIdentifier() && Is(".", 1) && Is("*", 2))
+            {
+                SelectItem star = new SelectItem { Star = _tokens[_position].Text };
+                _position += 3;
+                return star;
+            }
+            SelectItem item = new SelectItem { Expression = ParseExpression() };
+            if (Accept("AS"))
+                item.Alias = Peek()?.Kind == TokenKind.String ? _tokens[_position++].Text : Identifier();
+            else if (IsIdentifier() || Peek()?.Kind == TokenKind.String)
+                item.Alias = _tokens[_position++].Text;
+            return item;
+        }
+
+        private TableSource Source()
+        {
+            TableSource source = new TableSource { Name = MultiPartName() };
+            if (Accept("AS") || IsIdentifier())
+                source.Alias = Identifier();
+            return source;
+        }
+
+        private Condition ParseCondition()
+        {
+            Condition condition = new Condition { new List<Predicate> { ParsePredicate() } };
+            while (Is("AND") || Is("OR"))
+            {
+                if (Accept("OR"))
+                    condition.Add(new List<Predicate>());
+                else
+                    _position++;
+                condition.Last().Add(ParsePredicate());
+            }
+            return condition;
+        }
+
+        private Predicate ParsePredicate()
+        {
+            Predicate predicate = new Predicate { Left = ParseExpression() };
+            if (Accept("IS"))
+            {
+                predicate.Operator = "NULL";
+                predicate.IsNegated = Accept("NOT");
+                Expect("NULL");
+                return predicate;
+            }
+            predicate.IsNegated = Accept("NOT");
+            Token next = Peek();
+            if (Accept("IN"))
+            {
+                predicate.Operator = "IN";
+                predicate.List = new List<Expression>();
+                Expect("(");
+                do
+                {
+                    predicate.List.Add(ParseExpression());
+                }
+                while (Accept(","));
+                Expect(")");
+            }
+            else if (Accept("LIKE"))
+            {
+                predicate.Operator = "LIKE";
+                predicate.Right = ParseExpression();
+            }
+            else if (!predicate.IsNegated && next != null && next.Kind == TokenKind.Symbol && Comparisons.Contains(next.Text))
+            {
+                _position++;
+                predicate.Operator = next.Text;
+                predicate.Right = ParseExpression();
+            }
             else
             {
-                string two = i + 1 < s.Length ? s.Substring(i, 2) : "";
-                bool op2 = two == "<=" || two == ">=" || two == "<>" || two == "!=";
-                r.Add(new Tok(K.Sym, op2 ? two : c.ToString())); i += op2 ? 2 : 1;
+                throw SyntaxError();
             }
+            return predicate;
         }
-        return r;
-    }
 
-    static string Quoted(string s, ref int i, char close)
-    {
-        var sb = new StringBuilder();
-        for (i++; ; sb.Append(s[i++]))
+        public Expression ParseExpression()
         {
-            if (i >= s.Length) throw new SqlError(105, 15, $"Unclosed quotation mark after the character string '{sb}'.", true);
-            if (s[i] != close) continue;
-            if (i + 1 < s.Length && s[i + 1] == close) i++;
-            else { i++; return sb.ToString(); }
-        }
-    }
-
-    static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase) {
-        "SELECT", "PRINT", "USE", "EXEC", "EXECUTE", "SET", "DECLARE", "INSERT", "UPDATE", "DELETE", "MERGE", "CREATE", "ALTER",
-        "DROP", "TRUNCATE", "BEGIN", "COMMIT", "ROLLBACK", "IF", "WHILE", "RAISERROR", "THROW", "GRANT", "DENY", "REVOKE", "DBCC" };
-    public static readonly HashSet<string> Unsupported = new HashSet<string>(Starters.Where(w => !"SELECT PRINT USE EXEC EXECUTE SET".Split(' ').Contains(w)), StringComparer.OrdinalIgnoreCase);
-
-    /// <summary>A statement ends at ';' or where a statement keyword starts outside parentheses.</summary>
-    public static List<List<Tok>> Split(List<Tok> toks)
-    {
-        var all = new List<List<Tok>> { new List<Tok>() }; int depth = 0;
-        foreach (var t in toks)
-        {
-            var cur = all.Last();
-            if (t.K == K.Sym) depth += t.S == "(" ? 1 : t.S == ")" ? -1 : 0;
-            bool semi = t.K == K.Sym && t.S == ";" && depth == 0;
-            bool start = depth == 0 && t.K == K.Word && Starters.Contains(t.S) && cur.Count > 0
-                         && !(t.S.Equals("SELECT", StringComparison.OrdinalIgnoreCase) && Unsupported.Contains(cur[0].S));
-            if ((semi || start) && cur.Count > 0) all.Add(cur = new List<Tok>());
-            if (!semi) cur.Add(t);
-        }
-        return all.Where(x => x.Count > 0).ToList();
-    }
-}
-
-class Parser
-{
-    readonly List<Tok> t; int i;
-    public Parser(List<Tok> toks) { t = toks; }
-
-    static readonly HashSet<string> Reserved = new HashSet<string>(StringComparer.OrdinalIgnoreCase) {
-        "FROM", "WHERE", "ORDER", "GROUP", "BY", "INNER", "JOIN", "LEFT", "RIGHT", "FULL", "CROSS", "OUTER", "ON", "AND", "OR", "NOT", "AS",
-        "UNION", "HAVING", "SELECT", "TOP", "IS", "NULL", "IN", "LIKE", "ASC", "DESC", "DISTINCT", "WITH", "INTO" };
-
-    Tok At(int n = 0) => i + n < t.Count ? t[i + n] : null;
-    bool Is(string s, int n = 0) => At(n) is Tok k && k.K != K.Str && k.K != K.Id && k.S.Equals(s, StringComparison.OrdinalIgnoreCase);
-    bool Eat(string s) { if (!Is(s)) return false; i++; return true; }
-    bool Need(string s) => Eat(s) ? true : throw Bad();
-    public void End() { if (i < t.Count) throw Bad(); }
-    SqlError Bad() => new SqlError(102, 15, $"Incorrect syntax near '{(At() ?? t.Last()).S}'.", true);
-    bool IsIdent(int n = 0) => At(n) is Tok k && (k.K == K.Id || k.K == K.Word && !Reserved.Contains(k.S) && !k.S.StartsWith("@"));
-    string Ident() => IsIdent() ? t[i++].S : throw Bad();
-
-    /// <summary>A multi-part name; "db..name" gives an empty schema part.</summary>
-    public List<string> Name()
-    {
-        var p = new List<string> { Ident() };
-        while (Eat(".")) p.Add(Is(".") ? "" : Ident());
-        return p;
-    }
-
-    public Stmt Statement(bool first)
-    {
-        var s = new Stmt { Verb = t[0].K == K.Word ? t[0].S.ToUpperInvariant() : "" };
-        if (s.Verb == "SELECT") s.Sel = Select();
-        else if (s.Verb == "PRINT") { i++; s.Arg = Expr(); End(); }
-        else if (s.Verb == "USE") { i++; s.Name = new List<string> { Ident() }; End(); }
-        else if (s.Verb == "SET" || Lexer.Unsupported.Contains(s.Verb)) { }
-        else
-        {
-            if (s.Verb == "EXEC" || s.Verb == "EXECUTE") i++;
-            else if (!first || !IsIdent()) throw Bad();   // a bare procedure name may start a batch
-            s.Verb = "EXEC"; s.Name = Name();
-            if (i < t.Count)
-                do { if (At().K == K.Word && At().S.StartsWith("@") && Is("=", 1)) i += 2; s.Args.Add(Expr()); } while (Eat(","));
-            End();
-        }
-        return s;
-    }
-
-    public Sel Select()
-    {
-        Need("SELECT");
-        var s = new Sel();
-        if (Eat("TOP"))
-        {
-            bool paren = Eat("(");
-            s.Top = At()?.K == K.Num ? long.Parse(t[i++].S) : throw Bad();
-            if (paren) Need(")");
-        }
-        do
-        {
-            if (Eat("*")) s.Items.Add((null, null, ""));
-            else if (IsIdent() && Is(".", 1) && Is("*", 2)) { s.Items.Add((null, null, t[i].S)); i += 3; }
-            else
+            Token token = Peek() ?? throw SyntaxError();
+            if (token.Kind == TokenKind.String)
             {
-                var e = Expr(); string alias = null;
-                if (Eat("AS")) alias = At()?.K == K.Str ? t[i++].S : Ident();
-                else if (IsIdent() || At()?.K == K.Str) alias = t[i++].S;
-                s.Items.Add((e, alias, null));
+                _position++;
+                return new Literal { Value = token.Text };
             }
-        } while (Eat(","));
-        if (Eat("FROM"))
-            for (s.From.Add(Source()); Eat("INNER") ? Need("JOIN") : Eat("JOIN");)
+            if (token.Kind == TokenKind.Number || Is("-") && Peek(1)?.Kind == TokenKind.Number)
             {
-                var j = Source(); Need("ON"); j.On = Cond(); s.From.Add(j);
+                int sign = Accept("-") ? -1 : 1;
+                string number = _tokens[_position++].Text;
+                if (number.Contains("."))
+                    return new Literal { Value = decimal.Parse(number, CultureInfo.InvariantCulture) * sign };
+                return new Literal { Value = long.Parse(number) * sign };
             }
-        if (Eat("WHERE")) s.Where = Cond();
-        if (Eat("ORDER"))
-        {
-            Need("BY");
-            do { var e = Expr(); bool d = Eat("DESC"); if (!d) Eat("ASC"); s.Order.Add((e, d)); } while (Eat(","));
+            if (Accept("NULL"))
+                return new Literal();
+            if (Accept("("))
+            {
+                Expression inner = ParseExpression();
+                Expect(")");
+                return inner;
+            }
+            if (token.Kind == TokenKind.Word && token.Text.StartsWith("@"))
+                throw new SqlError(137, 15, $"Must declare the scalar variable \"{token.Text}\".", true);
+            if (token.Kind != TokenKind.Word || !Is("(", 1) || Reserved.Contains(token.Text))
+                return new ColumnReference { Parts = MultiPartName() };
+            _position += 2;
+            FunctionCall call = new FunctionCall { Name = token.Text.ToUpperInvariant(), HasStar = Accept("*") };
+            if (!call.HasStar && !Is(")"))
+            {
+                do
+                {
+                    call.Arguments.Add(ParseExpression());
+                }
+                while (Accept(","));
+            }
+            Expect(")");
+            return call;
         }
-        End();
-        return s;
-    }
-
-    Src Source() => new Src { Name = Name(), Alias = Eat("AS") || IsIdent() ? Ident() : null };
-
-    List<List<Pred>> Cond()
-    {
-        var or = new List<List<Pred>> { new List<Pred>() };
-        for (or[0].Add(Pred()); Is("AND") || Is("OR"); or.Last().Add(Pred()))
-            if (Eat("OR")) or.Add(new List<Pred>()); else i++;
-        return or;
-    }
-
-    Pred Pred()
-    {
-        var p = new Pred { A = Expr() };
-        if (Eat("IS")) { p.Op = "NULL"; p.Not = Eat("NOT"); Need("NULL"); return p; }
-        p.Not = Eat("NOT");
-        if (Eat("IN"))
-        {
-            p.Op = "IN"; p.List = new List<Expr>(); Need("(");
-            do p.List.Add(Expr()); while (Eat(","));
-            Need(")");
-        }
-        else if (Eat("LIKE")) { p.Op = "LIKE"; p.B = Expr(); }
-        else if (!p.Not && At() is Tok k && k.K == K.Sym && "= <> != < > <= >=".Split(' ').Contains(k.S)) { i++; p.Op = k.S; p.B = Expr(); }
-        else throw Bad();
-        return p;
-    }
-
-    public Expr Expr()
-    {
-        var k = At() ?? throw Bad();
-        if (k.K == K.Str) { i++; return new Lit { V = k.S }; }
-        if (k.K == K.Num || Is("-") && At(1)?.K == K.Num)
-        {
-            int sign = Eat("-") ? -1 : 1; string n = t[i++].S;
-            return new Lit { V = n.Contains(".") ? decimal.Parse(n, CultureInfo.InvariantCulture) * sign : (object)(long.Parse(n) * sign) };
-        }
-        if (Eat("NULL")) return new Lit();
-        if (Eat("(")) { var e = Expr(); Need(")"); return e; }
-        if (k.K == K.Word && k.S.StartsWith("@@")) { i++; return new Fn { Name = k.S.ToUpperInvariant() }; }
-        if (k.K == K.Word && k.S.StartsWith("@")) throw new SqlError(137, 15, $"Must declare the scalar variable \"{k.S}\".", true);
-        if (k.K != K.Word || !Is("(", 1) || Reserved.Contains(k.S)) return new ColRef { P = Name() };
-        i += 2;
-        var f = new Fn { Name = k.S.ToUpperInvariant(), Star = Eat("*") };
-        if (!f.Star && !Is(")")) do f.Args.Add(Expr()); while (Eat(","));
-        Need(")");
-        return f;
     }
 }
