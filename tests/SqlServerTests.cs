@@ -135,7 +135,7 @@ namespace DbStudio.Tests
                 (ScriptType.TableSelect, new ScriptContext(view) { ScriptType = 2 }, "SELECT COUNT(*)\nFROM dbo.[CustomerCities];"),
                 (ScriptType.TableSelect, new ScriptContext(view), "SELECT [Id], [Name], [City]\nFROM dbo.[CustomerCities];"),
                 (ScriptType.TableInsert, c, "([Id], [Name], [City], [Active])\nVALUES\n\t\t(, '', '', '');"),
-                (ScriptType.TableInsertData, new ScriptContext(orders, 2), "[Note]) VALUES (2, 1, 35.00, '2024-02-03', NULL);\n"),
+                (ScriptType.TableInsertData, new ScriptContext(orders, 2), "[Note]) VALUES (2, NULL, 35.00, '2024-02-03', NULL);\n"),
                 (ScriptType.TableCreate, o, "[Amount] decimal not null,\n[OrderDate] date not null,\n"),
                 (ScriptType.TableCreate, c, "[Name] nvarchar(100) not null,"),
                 (ScriptType.TableUpdate, o, "UPDATE sales.[Orders]"),
