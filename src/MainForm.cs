@@ -89,26 +89,6 @@ namespace DbStudio
             get { return _errorForm; }
         }
 
-        internal DashboardForm DashboardForm
-        {
-            get { return _dashboardForm; }
-        }
-
-        internal ServerExplorerView ServerExplorerView
-        {
-            get { return _serverExplorerView; }
-        }
-
-        internal FileBrowserView FileBrowserView
-        {
-            get { return _fileBrowserView; }
-        }
-
-        internal DockPanel DockPanel
-        {
-            get { return dockPanel; }
-        }
-
         internal QueryForm ActiveQueryForm
         {
             get { return dockPanel.ActiveDocument as QueryForm; }

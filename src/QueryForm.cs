@@ -93,22 +93,6 @@ namespace DbStudio
             get { return _filePath; }
         }
 
-        internal string Messages
-        {
-            get { return _txtMessages.Text; }
-        }
-
-        internal DataGridView[] Grids
-        {
-            get
-            {
-                DataGridView[] grids = new DataGridView[_pnlGrids.Controls.Count];
-                for (int i = 0; i < grids.Length; i++)
-                    grids[i] = (DataGridView)_pnlGrids.Controls[grids.Length - 1 - i];
-                return grids;
-            }
-        }
-
         /// <summary>
         /// Sets the text as loaded, so the window starts unchanged.
         /// </summary>
@@ -220,13 +204,13 @@ namespace DbStudio
         }
 
         /// <summary>
-        /// Runs the selection, or all the text when nothing is selected, and returns the worker
-        /// thread. Each result set gets a grid; notices and errors go to the messages.
+        /// Runs the selection, or all the text when nothing is selected, on a worker thread. Each
+        /// result set gets a grid; notices and errors go to the messages.
         /// </summary>
-        internal Thread Execute()
+        internal void Execute()
         {
             if (IsExecuting || Server == null)
-                return null;
+                return;
 
             string queryText = _editor.SelectedText;
             if (string.IsNullOrEmpty(queryText))
@@ -264,7 +248,6 @@ namespace DbStudio
             });
             thread.IsBackground = true;
             thread.Start();
-            return thread;
         }
 
         /// <summary>

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DbStudio.Core;
 using DbStudio.Data;
-using DbStudio.TextEditor;
-using ICSharpCode.TextEditor.Gui.CompletionWindow;
 using Xunit;
 
 namespace DbStudio.Tests
@@ -13,23 +10,13 @@ namespace DbStudio.Tests
     /// <summary>Job 6: code completion in a query window on the test PostgreSQL, typed through the editor's key handling.</summary>
     public class CompletionTests : IDisposable
     {
-        static Server _server;
-        static readonly MethodInfo KeyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance);
-        static readonly MethodInfo KeyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
         QueryForm _form;
 
         public CompletionTests()
         {
             TestEnvironment.Start();
-            TestEnvironment.Invoke(() =>
-            {
-                if (_server == null)
-                {
-                    _server = new Server(TestEnvironment.PostgreSqlConnection());
-                    _server.Connect();
-                }
-                _form = new QueryForm(_server);
-            });
+            Server server = TestEnvironment.PostgreSqlServer;
+            TestEnvironment.Invoke(() => _form = new QueryForm(server));
         }
 
         public void Dispose()
@@ -42,25 +29,7 @@ namespace DbStudio.Tests
             });
         }
 
-        /// <summary>Puts text before the caret, then types keys the way the text area gets them; returns the list shown.</summary>
-        string[] After(string text, string typed, Keys key = Keys.None)
-        {
-            return TestEnvironment.Invoke(() =>
-            {
-                DbStudioEditorControl editor = _form.Editor;
-                Control textArea = editor.ActiveTextAreaControl.TextArea;
-                editor.CloseCodeCompletionWindow(this, EventArgs.Empty);
-                editor.Text = text;
-                editor.ActiveTextAreaControl.Caret.Offset = text.Length;
-                foreach (char ch in typed)
-                    KeyPress.Invoke(textArea, new object[] { new KeyPressEventArgs(ch) });
-                if (key != Keys.None)
-                    KeyDown.Invoke(textArea, new object[] { new KeyEventArgs(key) });
-                var window = TestEnvironment.Field<CodeCompletionWindow>(editor, "_codeCompletionWindow");
-                return window == null ? new string[0]
-                    : TestEnvironment.Field<ListBox>(window, "listBox").Items.Cast<ICompletionData>().Select(d => d.Text).ToArray();
-            });
-        }
+        string[] After(string text, string typed, Keys key = Keys.None) => TestEnvironment.CompletionAfter(_form, text, typed, key);
 
         string Text { get { return TestEnvironment.Invoke(() => _form.Editor.Text); } }
 

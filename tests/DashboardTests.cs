@@ -12,19 +12,14 @@ namespace DbStudio.Tests
     /// <summary>Job 7: the dashboard of the selected object, checked on the HTML the form renders.</summary>
     public class DashboardTests : IDisposable
     {
-        private static IServer _server;
+        private readonly IServer _server;
         private readonly int _previewRows;
         private readonly bool _showDefinition;
 
         public DashboardTests()
         {
             TestEnvironment.Start();
-            if (_server == null)
-            {
-                IServer server = new Server(TestEnvironment.PostgreSqlConnection());
-                server.Connect();
-                _server = server;
-            }
+            _server = TestEnvironment.PostgreSqlServer;
             _previewRows = DashboardOptions.PreviewRows;
             _showDefinition = DashboardOptions.ShowObjectDefinition;
         }
@@ -55,7 +50,7 @@ namespace DbStudio.Tests
             }
         }
 
-        private static ISchema Schema(string name)
+        private ISchema Schema(string name)
         {
             return _server.GetDatabase("testdb").GetSchema(name);
         }
@@ -67,7 +62,7 @@ namespace DbStudio.Tests
             IDatabase database = _server.GetDatabase("testdb");
             ISchema schema = Schema("public");
             View view = schema.GetView("big_orders");
-            DashboardForm form = TestEnvironment.MainForm.DashboardForm;
+            DashboardForm form = TestEnvironment.Field<DashboardForm>(TestEnvironment.MainForm, "_dashboardForm");
             foreach (IServerChild child in new IServerChild[] { _server, database, schema, view })
             {
                 TestEnvironment.Invoke(() => form.InspectObject(child));

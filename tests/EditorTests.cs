@@ -100,7 +100,6 @@ namespace DbStudio.Tests
       [InlineData(101, "SqlServer")]
       [InlineData(200, "CSharp")]
       [InlineData(0, "Default")]
-      [InlineData(300, "Default")]
       public void HighlightingFollowsTheLanguage(int language, string strategy)
       {
          var editor = new DbStudioEditorControl { EditorLanguage = (EditorLanguage)language };

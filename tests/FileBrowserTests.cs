@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DbStudio.Core;
 using DbStudio.FileBrowser;
 using DbStudio.Gui.Options;
+using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
 
 namespace DbStudio.Tests
@@ -34,7 +35,7 @@ namespace DbStudio.Tests
         public void ExpandedFolderShowsSubfoldersAndOnlySqlFilesAndHoverShowsTheText()
         {
             string folder = MakeFolder();
-            FileBrowserView view = TestEnvironment.MainForm.FileBrowserView;
+            FileBrowserView view = TestEnvironment.Field<FileBrowserView>(TestEnvironment.MainForm, "_fileBrowserView");
             DirectoryNode node = TestEnvironment.Invoke(() =>
             {
                 DirectoryNode n = new DirectoryNode("temp", folder);
@@ -80,13 +81,13 @@ namespace DbStudio.Tests
             {
                 QueryForm opened = TestEnvironment.Invoke(() =>
                 {
-                    mainForm.FileBrowserView.Nodes.Add(file);
+                    TestEnvironment.Field<FileBrowserView>(mainForm, "_fileBrowserView").Nodes.Add(file);
                     file.ContextMenuStrip.Items[0].PerformClick();
                     return mainForm.QueryForms.Single(q => q.FilePath == file.FileName);
                 });
                 Assert.Equal("select 0;", TestEnvironment.Invoke(() => opened.Editor.Text));
 
-                TestEnvironment.Invoke(() => typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mainForm.DockPanel,
+                TestEnvironment.Invoke(() => typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(TestEnvironment.Field<DockPanel>(mainForm, "dockPanel"),
                     new object[] { new DragEventArgs(new DataObject(dir.DragDropData), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) }));
                 string[] paths = TestEnvironment.Invoke(() => mainForm.QueryForms.Select(q => q.FilePath).Where(p => p != null && p.StartsWith(folder)).OrderBy(p => p).ToArray());
                 Assert.Equal(new[] { Path.Combine(folder, "a.sql"), Path.Combine(folder, "b.sql"), file.FileName }, paths);
@@ -106,7 +107,7 @@ namespace DbStudio.Tests
         [Fact]
         public void FixedDrivesOptionRebuildsTheTreeWithExistingFoldersAndMatchingDrives()
         {
-            FileBrowserView view = TestEnvironment.MainForm.FileBrowserView;
+            FileBrowserView view = TestEnvironment.Field<FileBrowserView>(TestEnvironment.MainForm, "_fileBrowserView");
             bool original = FileBrowserOptions.ShowFixedDrivesOnly;
             try
             {

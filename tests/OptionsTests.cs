@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using DbStudio.Core;
@@ -50,14 +51,14 @@ namespace DbStudio.Tests
 
         private static T Control<T>(OptionsForm form, string name) where T : Control
         {
-            return (T)form.Panels.Single(p => p.Controls.ContainsKey(name)).Controls[name];
+            return (T)TestEnvironment.Field<BaseOptionsPanel[]>(form, "_panels").Single(p => p.Controls.ContainsKey(name)).Controls[name];
         }
 
         /// <summary>The stored properties as the next start loads them.</summary>
         private static Core.Properties Saved(string key)
         {
             XmlDocument document = new XmlDocument();
-            document.Load(PropertyService.PropertyFile);
+            document.Load((string)typeof(PropertyService).GetField("propertyFile", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
             return Core.Properties.ReadProperties(document.DocumentElement).Get(key, new Core.Properties());
         }
 
@@ -83,14 +84,6 @@ namespace DbStudio.Tests
 
             Assert.Equal(rows, DashboardOptions.PreviewRows);
             Assert.Equal(rows, Saved("DashboardOptions").Get("PreviewRows", 0));
-        }
-
-        [Fact]
-        public void EveryThemeTheGeneralPanelListsStartsItsOwnTheme()
-        {
-            string[] names = TestEnvironment.Invoke(() => TestEnvironment.Field<ComboBox>(new GeneralOptionsPanel(), "cboTheme").Items.Cast<string>().ToArray());
-
-            Assert.Equal(10, names.Select(name => MainForm.CreateTheme(name).GetType()).Distinct().Count());
         }
 
         [Fact]

@@ -25,8 +25,7 @@ namespace DbStudio.Tests
         {
             TestEnvironment.Start();
             _mainForm = TestEnvironment.MainForm;
-            _server = new Server(TestEnvironment.PostgreSqlConnection());
-            _server.Connect();
+            _server = TestEnvironment.PostgreSqlServer;
             _database = _server.GetDatabases().First(d => d.Name == "testdb");
             _public = (Schema)_database.GetSchemas().First(s => s.Name == "public");
             _customers = _public.Tables.First(t => t.Name == "customers");
@@ -54,8 +53,8 @@ namespace DbStudio.Tests
             ConnectionInfo connection = TestEnvironment.PostgreSqlConnection();
             ServerNode serverNode = TestEnvironment.Invoke(() =>
             {
-                _mainForm.ServerExplorerView.AddServer(connection, false);
-                ServerNode node = _mainForm.ServerExplorerView.ServerNodes.First(n => n.Server.Connection.Equals(connection));
+                TestEnvironment.ServerExplorerView.AddServer(connection, false);
+                ServerNode node = TestEnvironment.ServerExplorerView.ServerNodes.First(n => n.Server.Connection.Equals(connection));
                 if (!node.IsConnected)
                     node.Connect();
                 return node;
@@ -63,7 +62,7 @@ namespace DbStudio.Tests
             TestEnvironment.WaitUntil(() => serverNode.Nodes.OfType<DatabaseFolderNode>().Any());
             TestEnvironment.Invoke(() =>
             {
-                _mainForm.ServerExplorerView.AsyncExpand = false;
+                TestEnvironment.ServerExplorerView.AsyncExpand = false;
                 BaseNode node = serverNode;
                 foreach (string text in new[] { "Databases", "testdb", "Schemas", "public", "Functions" })
                 {
@@ -102,7 +101,7 @@ namespace DbStudio.Tests
                 }).ToArray());
                 QueryForm newQuery = TestEnvironment.Invoke(() =>
                 {
-                    _mainForm.ServerExplorerView.SelectedNode = customers;
+                    TestEnvironment.ServerExplorerView.SelectedNode = customers;
                     TestEnvironment.MenuItem("&File", "&New Query").PerformClick();
                     return _mainForm.ActiveQueryForm;
                 });
@@ -112,9 +111,9 @@ namespace DbStudio.Tests
                 {
                     Assert.Equal("testdb", window.Server.Connection.DatabaseName);
                     TestEnvironment.Execute(window, window == newQuery ? "select count(*) as n from customers" : null);
-                    TestEnvironment.Invoke(() => Assert.StartsWith("Query executed", window.Messages));
+                    TestEnvironment.Invoke(() => Assert.StartsWith("Query executed", TestEnvironment.Messages(window)));
                 }
-                TestEnvironment.Invoke(() => Assert.Equal(25, ((System.Data.DataTable)windows[0].Grids[0].DataSource).Rows.Count));
+                TestEnvironment.Invoke(() => Assert.Equal(25, ((System.Data.DataTable)TestEnvironment.Grids(windows[0])[0].DataSource).Rows.Count));
             }
             finally
             {

@@ -51,17 +51,17 @@ namespace DbStudio.Tests
             Execute(queryForm, "select * from customers order by id; select 1 as x;");
             UI(() =>
             {
-                Assert.Equal(2, queryForm.Grids.Length);
-                Assert.Equal("Customer 1", ((DataTable)queryForm.Grids[0].DataSource).Rows[0]["name"]);
-                Assert.Equal(1, ((DataTable)queryForm.Grids[1].DataSource).Rows[0]["x"]);
+                Assert.Equal(2, Grids(queryForm).Length);
+                Assert.Equal("Customer 1", ((DataTable)Grids(queryForm)[0].DataSource).Rows[0]["name"]);
+                Assert.Equal(1, ((DataTable)Grids(queryForm)[1].DataSource).Rows[0]["x"]);
             });
             Execute(queryForm, "DO $$ BEGIN RAISE NOTICE 'hello from the server'; END $$;");
-            UI(() => Assert.Contains("hello from the server", queryForm.Messages));
+            UI(() => Assert.Contains("hello from the server", Messages(queryForm)));
             Execute(queryForm, "select * from no_such_table;");
             UI(() =>
             {
-                Assert.Empty(queryForm.Grids);
-                Assert.Contains("relation \"no_such_table\" does not exist", queryForm.Messages);
+                Assert.Empty(Grids(queryForm));
+                Assert.Contains("relation \"no_such_table\" does not exist", Messages(queryForm));
                 ListView errors = TestEnvironment.Field<ListView>(MainForm.ErrorForm, "lvwErrors");
                 Assert.Contains("no_such_table", errors.Items[errors.Items.Count - 1].Text);
                 queryForm.Close();
@@ -74,7 +74,7 @@ namespace DbStudio.Tests
             QueryForm queryForm = NewQuery("select 1 as a;\nselect 2 as b;");
             UI(() => queryForm.Editor.Select(15, 14));
             Execute(queryForm, null);
-            UI(() => Assert.Equal("b", Assert.Single(queryForm.Grids).Columns[0].Name));
+            UI(() => Assert.Equal("b", Assert.Single(Grids(queryForm)).Columns[0].Name));
 
             ConnectionOptions.CommandTimeout = 1;
             DateTime start = DateTime.Now;

@@ -22,7 +22,7 @@ namespace DbStudio.Tests
 
         static ServerExplorerView View
         {
-            get { return TestEnvironment.MainForm.ServerExplorerView; }
+            get { return TestEnvironment.ServerExplorerView; }
         }
 
         [Fact]

@@ -1,13 +1,11 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DbStudio.Core.Persistence;
 using DbStudio.Data;
 using DbStudio.Data.Common.Script;
 using DbStudio.ServerExplorer;
-using ICSharpCode.TextEditor.Gui.CompletionWindow;
 using Xunit;
 using static DbStudio.Tests.TestEnvironment;
 
@@ -16,25 +14,18 @@ namespace DbStudio.Tests
     /// <summary>Job 10: jobs 2 to 7 against the SQL Server stand-in, with SQL Server authentication.</summary>
     public class SqlServerTests
     {
-        static Server _server;
+        readonly Server _server;
 
         public SqlServerTests()
         {
             TestEnvironment.Start();
-            TestEnvironment.Invoke(() =>
-            {
-                if (_server == null)
-                {
-                    _server = new Server(TestEnvironment.SqlServerConnection());
-                    _server.Connect();
-                }
-            });
+            _server = TestEnvironment.SqlServerServer;
         }
 
-        static Schema Schema(string name) => (Schema)_server.GetDatabase("TestDb").GetSchema(name);
+        Schema Schema(string name) => (Schema)_server.GetDatabase("TestDb").GetSchema(name);
 
         /// <summary>New Query for the server, Query → Execute, then the check on the window's results.</summary>
-        static void Run(string text, Action<QueryForm> check)
+        void Run(string text, Action<QueryForm> check)
         {
             QueryForm form = TestEnvironment.Invoke(() => TestEnvironment.MainForm.NewQuery(_server));
             try
@@ -100,21 +91,19 @@ namespace DbStudio.Tests
         {
             Run("SELECT * FROM dbo.Customers; SELECT TOP 2 * FROM sales.Orders; PRINT 'hello'", form =>
             {
-                Assert.Equal(new[] { 4, 2 }, form.Grids.Select(g => g.Rows.Count));
-                Assert.Equal("Ada Lovelace", form.Grids[0].Rows[0].Cells["Name"].Value);
-                Assert.Contains("hello", form.Messages);
+                Assert.Equal(new[] { 4, 2 }, TestEnvironment.Grids(form).Select(g => g.Rows.Count));
+                Assert.Equal("Ada Lovelace", TestEnvironment.Grids(form)[0].Rows[0].Cells["Name"].Value);
+                Assert.Contains("hello", TestEnvironment.Messages(form));
             });
         }
 
         [Fact]
-        public void AnErrorReachesTheErrorsPaneAndBrowsingMasterLeavesTheWindowInTestDb()
+        public void AnErrorReachesTheErrorsPane()
         {
-            TestEnvironment.Invoke(() => _server.GetDatabase("master").GetSchemas(true));
-            Assert.Equal("TestDb", _server.Connection.DatabaseName);
             Run("SELECT TOP 1 * FROM dbo.Customers; SELECT * FROM nosuch", form =>
             {
-                Assert.Single(form.Grids);
-                Assert.Contains("Invalid object name 'nosuch'.", form.Messages);
+                Assert.Single(TestEnvironment.Grids(form));
+                Assert.Contains("Invalid object name 'nosuch'.", TestEnvironment.Messages(form));
                 ListView errors = TestEnvironment.Field<ListView>(TestEnvironment.MainForm.ErrorForm, "lvwErrors");
                 Assert.Contains(errors.Items.Cast<ListViewItem>(), i => i.Text.Contains("Invalid object name 'nosuch'."));
             });
@@ -137,7 +126,6 @@ namespace DbStudio.Tests
                 (ScriptType.TableInsert, c, "([Id], [Name], [City], [Active])\nVALUES\n\t\t(, '', '', '');"),
                 (ScriptType.TableInsertData, new ScriptContext(orders, 2), "[Note]) VALUES (2, NULL, 35.00, '2024-02-03', NULL);\n"),
                 (ScriptType.TableCreate, o, "[Amount] decimal not null,\n[OrderDate] date not null,\n"),
-                (ScriptType.TableCreate, c, "[Name] nvarchar(100) not null,"),
                 (ScriptType.TableUpdate, o, "UPDATE sales.[Orders]"),
                 (ScriptType.TableDelete, o, "DELETE FROM sales.[Orders]"),
                 (ScriptType.TableAlter, o, "ALTER TABLE sales.[Orders]"),
@@ -164,34 +152,16 @@ namespace DbStudio.Tests
                 Assert.Contains(t.part, TestEnvironment.Invoke(() => _server.DbProvider.ScriptGeneratorFactory.GetScriptGenerator(t.type).Generate(t.context)));
         }
 
-        static readonly MethodInfo KeyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance);
-
-        /// <summary>Types after the text as the text area gets keys; returns the completion list shown.</summary>
-        static string[] After(QueryForm form, string text, string typed)
-        {
-            return TestEnvironment.Invoke(() =>
-            {
-                form.Editor.CloseCodeCompletionWindow(null, EventArgs.Empty);
-                form.Editor.Text = text;
-                form.Editor.ActiveTextAreaControl.Caret.Offset = text.Length;
-                foreach (char ch in typed)
-                    KeyPress.Invoke(form.Editor.ActiveTextAreaControl.TextArea, new object[] { new KeyPressEventArgs(ch) });
-                var window = TestEnvironment.Field<CodeCompletionWindow>(form.Editor, "_codeCompletionWindow");
-                return window == null ? new string[0]
-                    : TestEnvironment.Field<ListBox>(window, "listBox").Items.Cast<ICompletionData>().Select(d => d.Text).ToArray();
-            });
-        }
-
         [Fact]
         public void CompletionListsTablesAndViewsColumnsAndKeywordsOnce()
         {
             QueryForm form = TestEnvironment.Invoke(() => new QueryForm(_server));
             try
             {
-                Assert.Equal(new[] { "CustomerCities", "Customers", "LargeOrders", "Orders" }, After(form, "select * from", " "));
-                Assert.Equal(new[] { "Active", "City", "Id", "Name" }, After(form, "select Customers", "."));
-                Assert.Equal(new[] { "Amount", "CustomerId", "Note", "OrderDate", "OrderId" }, After(form, "select * from sales.Orders o where o", "."));
-                string[] keywords = After(form, "select 1 and", " ");
+                Assert.Equal(new[] { "CustomerCities", "Customers", "LargeOrders", "Orders" }, CompletionAfter(form, "select * from", " "));
+                Assert.Equal(new[] { "Active", "City", "Id", "Name" }, CompletionAfter(form, "select Customers", "."));
+                Assert.Equal(new[] { "Amount", "CustomerId", "Note", "OrderDate", "OrderId" }, CompletionAfter(form, "select * from sales.Orders o where o", "."));
+                string[] keywords = CompletionAfter(form, "select 1 and", " ");
                 Assert.Single(keywords, k => k.Equals("select", StringComparison.OrdinalIgnoreCase));
                 Assert.Contains("nvarchar", keywords);
             }

@@ -9,6 +9,8 @@ using DbStudio.Data;
 using DbStudio.Core.Persistence;
 using DbStudio.Data.Common;
 using DbStudio.ServerExplorer;
+using DbStudio.TextEditor;
+using ICSharpCode.TextEditor.Gui.CompletionWindow;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -129,12 +131,56 @@ namespace DbStudio.Tests
         /// <summary>What Server → Connect… does with the form's connection; waits for the Databases folder.</summary>
         internal static ServerNode Connect(ConnectionInfo connection)
         {
-            ServerExplorerView view = MainForm.ServerExplorerView;
+            ServerExplorerView view = ServerExplorerView;
             Invoke(() => view.AddServer(connection, true));
             ServerNode node = Invoke(() => view.ServerNodes.First(n => n.Server.Connection.Equals(connection)));
             WaitUntil(() => node.IsConnected && node.IsExpanded && node.Nodes.OfType<DatabaseFolderNode>().Any());
             return node;
         }
+
+        private static Server _postgreSqlServer, _sqlServerServer;
+
+        /// <summary>Connected servers, made once and shared by the tests that don't go through the tree.</summary>
+        internal static Server PostgreSqlServer => _postgreSqlServer ?? (_postgreSqlServer = Connected(PostgreSqlConnection()));
+
+        internal static Server SqlServerServer => _sqlServerServer ?? (_sqlServerServer = Connected(SqlServerConnection()));
+
+        private static Server Connected(ConnectionInfo connection)
+        {
+            Server server = new Server(connection);
+            Invoke(() => server.Connect());
+            return server;
+        }
+
+        private static readonly MethodInfo KeyPress = typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly MethodInfo KeyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        /// <summary>Puts text before the caret, then types keys the way the text area gets them; returns the completion list shown.</summary>
+        internal static string[] CompletionAfter(QueryForm form, string text, string typed, Keys key = Keys.None)
+        {
+            return Invoke(() =>
+            {
+                DbStudioEditorControl editor = form.Editor;
+                Control textArea = editor.ActiveTextAreaControl.TextArea;
+                editor.CloseCodeCompletionWindow(null, EventArgs.Empty);
+                editor.Text = text;
+                editor.ActiveTextAreaControl.Caret.Offset = text.Length;
+                foreach (char ch in typed)
+                    KeyPress.Invoke(textArea, new object[] { new KeyPressEventArgs(ch) });
+                if (key != Keys.None)
+                    KeyDown.Invoke(textArea, new object[] { new KeyEventArgs(key) });
+                var window = Field<CodeCompletionWindow>(editor, "_codeCompletionWindow");
+                return window == null ? new string[0]
+                    : Field<ListBox>(window, "listBox").Items.Cast<ICompletionData>().Select(d => d.Text).ToArray();
+            });
+        }
+
+        internal static ServerExplorerView ServerExplorerView => Field<ServerExplorerView>(MainForm, "_serverExplorerView");
+
+        internal static string Messages(QueryForm queryForm) => Field<TextBox>(queryForm, "_txtMessages").Text;
+
+        /// <summary>The window's result grids, the first result set's first.</summary>
+        internal static DataGridView[] Grids(QueryForm queryForm) => Field<Panel>(queryForm, "_pnlGrids").Controls.Cast<DataGridView>().Reverse().ToArray();
 
         internal static ToolStripMenuItem MenuItem(string menu, string item) =>
             MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(m => m.Text == menu)

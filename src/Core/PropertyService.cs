@@ -13,11 +13,6 @@ namespace DbStudio.Core
 		static string propertyFile;
 		static Properties properties = new Properties();
 
-		internal static string PropertyFile
-		{
-			get { return propertyFile; }
-		}
-
 		/// <summary>
 		/// A missing or unreadable file gives empty settings, so every value takes its default.
 		/// </summary>

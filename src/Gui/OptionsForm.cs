@@ -57,11 +57,6 @@ namespace DbStudio.Gui
             ShowPanel(_panels[0]);
         }
 
-        internal BaseOptionsPanel[] Panels
-        {
-            get { return _panels; }
-        }
-
         private void ShowPanel(BaseOptionsPanel panel)
         {
             _pnlContent.Controls.Clear();
