@@ -141,8 +141,9 @@ namespace DbStudio.Tests
             AssertNames("FUNCTION public.add_one(i integer)\n RETURNS integer", addOne, FunctionCreate);
             AssertNames("DROP FUNCTION IF EXISTS public.add_one (i integer);", addOne, FunctionDrop);
             AssertNames("CREATE OR REPLACE PROCEDURE public.add_customer(", new ScriptContext(_public, "add_customer"), FunctionFamilyCreate);
-            AssertNames("public.order_total (p_customer integer, p_min numeric);\nDROP FUNCTION IF EXISTS public.order_total (p_customer integer);",
-                new ScriptContext(_public, "order_total"), FunctionFamilyDrop);
+            // The overloads come in the catalog's order.
+            foreach (string fragment in new[] { "public.order_total (p_customer integer, p_min numeric);", "public.order_total (p_customer integer);", ";\nDROP FUNCTION IF EXISTS public.order_total (" })
+                AssertNames(fragment, new ScriptContext(_public, "order_total"), FunctionFamilyDrop);
             AssertNames("SELECT code, title\nFROM public.remote_regions LIMIT 10;", new ScriptContext(_public.ForeignTables.First(), 10), TableSelect);
             AssertNames("INSERT INTO sales.regions (code, title) VALUES ('NO', 'North');\n", new ScriptContext(sales.Tables.First(), 1), TableInsertData);
 
