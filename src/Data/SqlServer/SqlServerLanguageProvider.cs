@@ -76,7 +76,6 @@ namespace DbStudio.Data.SqlServer
 		{
 			switch (dataType.ToLower())
 			{
-				case "tinyint":
 				case "smallint":
 				case "int":
 				case "integer":
@@ -87,7 +86,6 @@ namespace DbStudio.Data.SqlServer
 				case "double precision":
 				case "float":
 				case "money":
-				case "smallmoney":
 				case "smallserial":
 				case "serial":
 				case "bigserial":
