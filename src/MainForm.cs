@@ -52,7 +52,6 @@ namespace DbStudio
             this.Text = ApplicationEx.ProductTitle;
             this.Size = new Size(1100, 750);
             this.StartPosition = FormStartPosition.CenterScreen;
-            this.IsMdiContainer = true;
 
             dockPanel = new DockPanel();
             dockPanel.Dock = DockStyle.Fill;

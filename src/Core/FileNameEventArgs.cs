@@ -3,15 +3,10 @@ using System;
 namespace DbStudio.Core
 {
     /// <summary>
-    /// Event data naming one file.
+    /// The event data that FileNameEventHandler names. Nothing raises that event, so it carries
+    /// no data.
     /// </summary>
     internal class FileNameEventArgs : EventArgs
     {
-        public string FileName { get; private set; }
-
-        public FileNameEventArgs(string fileName)
-        {
-            this.FileName = fileName;
-        }
     }
 }

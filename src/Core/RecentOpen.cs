@@ -13,8 +13,6 @@ namespace DbStudio.Core
 
 		readonly List<string> recentFiles = new List<string>();
 
-		internal event EventHandler RecentFileChanged;
-
 		internal IList<string> RecentFiles
 		{
 			get { return recentFiles.AsReadOnly(); }
@@ -29,8 +27,6 @@ namespace DbStudio.Core
 			recentFiles.Insert(0, fileName);
 			if (recentFiles.Count > MaxLength)
 				recentFiles.RemoveRange(MaxLength, recentFiles.Count - MaxLength);
-			if (RecentFileChanged != null)
-				RecentFileChanged(this, EventArgs.Empty);
 		}
 
 		internal static RecentOpen FromXmlElement(Properties properties)
