@@ -1,4 +1,3 @@
-
 namespace DbStudio.Data.Common.Script
 {
     /// <summary>

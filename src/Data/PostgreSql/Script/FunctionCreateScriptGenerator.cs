@@ -16,10 +16,12 @@ namespace DbStudio.Data.PostgreSql.Script
             string sql = string.Format("select pg_get_functiondef(oid) from pg_proc where oid = {0}", context.Function.Oid);
             PostgreSqlDataProvider dataProvider = new PostgreSqlDataProvider(context.Database.ConnectionString);
             using (IDataReader reader = dataProvider.ExecuteReader(sql))
-            // If no row matches the oid, an empty string is returned.
-            if (reader.Read())
             {
-                sbOut.Append(reader[0].ToString());
+                // If no row matches the oid, an empty string is returned.
+                if (reader.Read())
+                {
+                    sbOut.Append(reader[0].ToString());
+                }
             }
 
             return sbOut.ToString();

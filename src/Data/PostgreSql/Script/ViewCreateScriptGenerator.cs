@@ -20,10 +20,12 @@ namespace DbStudio.Data.PostgreSql.Script
 
             PostgreSqlDataProvider dataProvider = new PostgreSqlDataProvider(context.Selectable.Database.ConnectionString);
             using (IDataReader reader = dataProvider.ExecuteReader(sql))
-            if (reader.Read())
             {
-                sbOut.Append(reader[0].ToString());
-            }            
+                if (reader.Read())
+                {
+                    sbOut.Append(reader[0].ToString());
+                }
+            }
 
             // The header is inserted at position zero after the read, so it comes first even when
             // no definition was found.

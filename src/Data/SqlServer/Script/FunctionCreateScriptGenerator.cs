@@ -17,9 +17,11 @@ namespace DbStudio.Data.SqlServer.Script
 			
 			SqlServerDataProvider p = new SqlServerDataProvider(context.Database.ConnectionString);
 			using (System.Data.IDataReader reader = p.ExecuteReader(sql))
-			while (reader.Read())
 			{
-				builder.Append(reader[0].ToString());
+				while (reader.Read())
+				{
+					builder.Append(reader[0].ToString());
+				}
 			}
 
 			return builder.ToString();

@@ -21,9 +21,11 @@ namespace DbStudio.Data.SqlServer.Script
 			// sp_helptext returns the body split across rows; appending them in order rebuilds the
 			// text.
 			using (System.Data.IDataReader reader = p.ExecuteReader(sql))
-			while (reader.Read())
 			{
-				builder.Append(reader[0].ToString());
+				while (reader.Read())
+				{
+					builder.Append(reader[0].ToString());
+				}
 			}
 
 			return builder.ToString();
