@@ -27,7 +27,8 @@ namespace DbStudio.Tests
         /// <summary>New Query for the server, Query → Execute, then the check on the window's results.</summary>
         void Run(string text, Action<QueryForm> check)
         {
-            QueryForm form = TestEnvironment.Invoke(() => TestEnvironment.MainForm.NewQuery(_server));
+            MainForm mainForm = TestEnvironment.MainForm;
+            QueryForm form = TestEnvironment.Invoke(() => mainForm.NewQuery(_server));
             try
             {
                 TestEnvironment.Execute(form, text);
