@@ -52,33 +52,18 @@ namespace DbStudio.ServerExplorer
 
         private ServerNode SelectedServerNode
         {
-            get { return GetServerNode(this.SelectedNode); }
+            get { return FindNode<ServerNode>(this.SelectedNode); }
         }
 
-        private static ServerNode GetServerNode(TreeNode node)
+        /// <summary>
+        /// The node itself or its nearest parent of type T; null when there is none.
+        /// </summary>
+        private static T FindNode<T>(TreeNode node) where T : TreeNode
         {
-            if (node == null) return null;
-
-            while (!(node is ServerNode) && node.Parent != null )
+            while (node != null && !(node is T))
                 node = node.Parent;
 
-            if (node is ServerNode)
-                return (ServerNode)node;
-
-            return null;
-        }
-
-        private static DatabaseNode GetDatabaseNode(TreeNode node)
-        {
-            if (node == null) return null;
-
-            while (!(node is DatabaseNode) && node.Parent != null)
-                node = node.Parent;
-
-            if (node is DatabaseNode)
-                return (DatabaseNode)node;
-
-            return null;
+            return node as T;
         }
 
         /// <summary>
@@ -97,8 +82,8 @@ namespace DbStudio.ServerExplorer
         /// </summary>
         internal static IServer GetServer(TreeNode node)
         {
-            ServerNode server = GetServerNode(node);
-            DatabaseNode database = GetDatabaseNode(node);
+            ServerNode server = FindNode<ServerNode>(node);
+            DatabaseNode database = FindNode<DatabaseNode>(node);
 
             if (server == null)
                 return null;
