@@ -1,7 +1,5 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
-using System.Windows.Forms;
 using DbStudio.Data;
 using DbStudio.Data.Common.Script;
 using DbStudio.ServerExplorer;
@@ -38,15 +36,6 @@ namespace DbStudio.Tests
             return _server.DbProvider.ScriptGeneratorFactory.GetScriptGenerator(scriptType).Generate(context);
         }
 
-        private static void ClickScript(BaseNode node, params string[] path)
-        {
-            node.ContextMenu_Opening(node, new CancelEventArgs());
-            ToolStripMenuItem item = node.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Script");
-            foreach (string text in path)
-                item = item.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == text);
-            item.PerformClick();
-        }
-
         [Fact]
         public void ScriptEntriesOfTheTreeOpenAQueryWindowWithTheirOwnScript()
         {
@@ -69,9 +58,9 @@ namespace DbStudio.Tests
                     node.ExpandSync();
                     node = node.Nodes.OfType<BaseNode>().First(n => n.Text == text);
                 }
-                ClickScript(node, "New Function (returns Integer)");
+                TestEnvironment.ClickScript(node, "New Function (returns Integer)");
                 QueryForm integerWindow = _mainForm.ActiveQueryForm;
-                ClickScript(node, "New Function (returns Table)");
+                TestEnvironment.ClickScript(node, "New Function (returns Table)");
                 QueryForm tableWindow = _mainForm.ActiveQueryForm;
 
                 Assert.Same(serverNode.Server, integerWindow.Server);
@@ -94,9 +83,9 @@ namespace DbStudio.Tests
                 QueryForm[] windows = TestEnvironment.Invoke(() => new[] { "Select", "Insert", "Create" }.Select(script =>
                 {
                     if (script == "Create")
-                        ClickScript(orderTotal, script);
+                        TestEnvironment.ClickScript(orderTotal, script);
                     else
-                        ClickScript(customers, script, "All Rows");
+                        TestEnvironment.ClickScript(customers, script, "All Rows");
                     return _mainForm.ActiveQueryForm;
                 }).ToArray());
                 QueryForm newQuery = TestEnvironment.Invoke(() =>

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using DbStudio.Core.Persistence;
@@ -64,9 +63,7 @@ namespace DbStudio.Tests
                 // Script → Select → 10 Rows opens a query window holding the generated script.
                 string text = TestEnvironment.Invoke(() =>
                 {
-                    customers.ContextMenu_Opening(customers.ContextMenuStrip, new CancelEventArgs());
-                    var select = (ToolStripMenuItem)((ToolStripMenuItem)customers.ContextMenuStrip.Items[0]).DropDownItems[0];
-                    select.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "10 Rows").PerformClick();
+                    ClickScript(customers, "Select", "10 Rows");
                     QueryForm form = TestEnvironment.MainForm.ActiveQueryForm;
                     form.Close();
                     return form.Editor.Text;

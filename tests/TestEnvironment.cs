@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -181,6 +182,16 @@ namespace DbStudio.Tests
 
         /// <summary>The window's result grids, the first result set's first.</summary>
         internal static DataGridView[] Grids(QueryForm queryForm) => Field<Panel>(queryForm, "_pnlGrids").Controls.Cast<DataGridView>().Reverse().ToArray();
+
+        /// <summary>Clicks the node's context menu Script → path, as the user does.</summary>
+        internal static void ClickScript(BaseNode node, params string[] path)
+        {
+            node.ContextMenu_Opening(node, new CancelEventArgs());
+            ToolStripMenuItem item = node.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Script");
+            foreach (string text in path)
+                item = item.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == text);
+            item.PerformClick();
+        }
 
         internal static ToolStripMenuItem MenuItem(string menu, string item) =>
             MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(m => m.Text == menu)
