@@ -96,14 +96,14 @@ namespace DbStudio.Tests
         }
 
         [Fact]
-        public void AnErrorReachesTheErrorsPane()
+        public void AUserErrorIsAServerMessageNotAnError()
         {
             Run("SELECT TOP 1 * FROM dbo.Customers; SELECT * FROM nosuch", form =>
             {
                 Assert.Single(TestEnvironment.Grids(form));
                 Assert.Contains("Invalid object name 'nosuch'.", TestEnvironment.Messages(form));
                 ListView errors = TestEnvironment.Field<ListView>(TestEnvironment.MainForm.ErrorForm, "lvwErrors");
-                Assert.Contains(errors.Items.Cast<ListViewItem>(), i => i.Text.Contains("Invalid object name 'nosuch'."));
+                Assert.DoesNotContain(errors.Items.Cast<ListViewItem>(), i => i.Text.Contains("nosuch"));
             });
         }
 

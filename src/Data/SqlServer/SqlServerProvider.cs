@@ -144,6 +144,10 @@ namespace DbStudio.Data.SqlServer
         {
             using (SqlConnection connection = new SqlConnection(_connectionString))
             {
+                // With this set, errors of low severity arrive as InfoMessage events instead of
+                // exceptions, so the user sees them as server messages.
+                connection.FireInfoMessageEventOnUserErrors = true;
+
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
@@ -162,6 +166,8 @@ namespace DbStudio.Data.SqlServer
         {
             using (SqlConnection connection = new SqlConnection(_connectionString))
             {
+                connection.FireInfoMessageEventOnUserErrors = true;
+
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
@@ -181,6 +187,8 @@ namespace DbStudio.Data.SqlServer
         {
             SqlConnection connection = new SqlConnection(_connectionString);
 
+            connection.FireInfoMessageEventOnUserErrors = true;
+
             connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
             connection.Open();
 
@@ -193,6 +201,8 @@ namespace DbStudio.Data.SqlServer
         {
             using (SqlConnection connection = new SqlConnection(_connectionString))
             {
+                connection.FireInfoMessageEventOnUserErrors = true;
+
                 connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
                 connection.Open();
 
