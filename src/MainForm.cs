@@ -157,10 +157,10 @@ namespace DbStudio
             AddItem(fileMenu, "E&xit", null, Keys.None, (s, e) => this.Close());
 
             ToolStripMenuItem editMenu = AddMenu("&Edit");
-            AddItem(editMenu, "Cu&t", Properties.Resources.EditCut, Keys.Control | Keys.X, (s, e) => OnEditor(ed => ed.Cut()));
-            AddItem(editMenu, "&Copy", Properties.Resources.EditCopy, Keys.Control | Keys.C, (s, e) => OnEditor(ed => ed.Copy()));
-            AddItem(editMenu, "&Paste", Properties.Resources.EditPaste, Keys.Control | Keys.V, (s, e) => OnEditor(ed => ed.Paste()));
-            AddItem(editMenu, "Select &All", null, Keys.Control | Keys.A, (s, e) => OnEditor(ed => ed.SelectAll()));
+            AddItem(editMenu, "Cu&t", Properties.Resources.EditCut, Keys.None, (s, e) => OnEditor(ed => ed.Cut()));
+            AddItem(editMenu, "&Copy", Properties.Resources.EditCopy, Keys.None, (s, e) => OnEditor(ed => ed.Copy()));
+            AddItem(editMenu, "&Paste", Properties.Resources.EditPaste, Keys.None, (s, e) => OnEditor(ed => ed.Paste()));
+            AddItem(editMenu, "Select &All", null, Keys.None, (s, e) => OnEditor(ed => ed.SelectAll()));
             editMenu.DropDownItems.Add(new ToolStripSeparator());
             AddItem(editMenu, "&Find...", null, Keys.None, (s, e) => OnEditor(ed => ed.ShowFindDialog()));
             AddItem(editMenu, "Find &Next", null, Keys.None, (s, e) => OnEditor(ed => ed.FindNext()));

@@ -64,6 +64,9 @@ namespace DbStudio.Tests
                 Assert.Contains("relation \"no_such_table\" does not exist", Messages(queryForm));
                 ListView errors = TestEnvironment.Field<ListView>(MainForm.ErrorForm, "lvwErrors");
                 Assert.Contains("no_such_table", errors.Items[errors.Items.Count - 1].Text);
+                // Ctrl+X/C/V/A copy from the focused pane (the editor takes its own); no menu shortcut takes them first.
+                var items = MainForm.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>());
+                Assert.DoesNotContain(items, i => new[] { Keys.X, Keys.C, Keys.V, Keys.A }.Contains(i.ShortcutKeys & ~Keys.Control));
                 queryForm.Close();
             });
         }

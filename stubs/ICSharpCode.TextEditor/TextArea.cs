@@ -470,6 +470,24 @@ namespace ICSharpCode.TextEditor
          switch (key)
          {
             case Keys.Z: Undo(); return true;
+            case Keys.A:
+               SelectionManager.SetSelection(new TextLocation(0, 0), Document.OffsetToPosition(Document.TextLength));
+               return true;
+            case Keys.C:
+            case Keys.X:
+               int start, length;
+               bool wholeLine;
+               if (!GetCopyRange(out start, out length, out wholeLine)) return true;
+               Clipboard.SetText(Document.GetText(start, length));
+               if (key == Keys.X && editable)
+               {
+                  SelectionManager.SetSelection(Document.OffsetToPosition(start), Document.OffsetToPosition(start + length));
+                  RemoveSelection();
+               }
+               return true;
+            case Keys.V:
+               if (Clipboard.ContainsText()) InsertString(Clipboard.GetText());
+               return true;
          }
          return false;
       }
