@@ -82,6 +82,9 @@ namespace DbStudio.Tests
             string message;
             Assert.False(TestEnvironment.SqlServerConnection("wrong").CheckConnection(out message));
             Assert.Contains("Login failed for user 'sa'.", message);
+            // A semicolon in the password stays part of the password, so the server refuses the login.
+            Assert.False(TestEnvironment.SqlServerConnection("wrong;pass").CheckConnection(out message));
+            Assert.Contains("Login failed for user 'sa'.", message);
         }
 
         [Fact]

@@ -17,18 +17,20 @@ namespace DbStudio.Data.SqlServer.Connection
                 connection.DatabaseName = "master";
             }
 
+            // The builder quotes each value, so a semicolon or equals sign in a name or password
+            // stays part of that value.
+            var builder = new SqlConnectionStringBuilder { DataSource = connection.ServerName };
             if (connection.IntegratedSecurity)
             {
-                connectionString = string.Format(
-                    "Data Source={0};Integrated Security=true;Database={1}",
-                    connection.ServerName, connection.DatabaseName);
+                builder.IntegratedSecurity = true;
             }
             else
             {
-                connectionString = string.Format(
-                    "Data Source={0};User ID={1};Password={2};Database={3}",
-                    connection.ServerName, connection.UserName, connection.Password, connection.DatabaseName);
+                builder.UserID = connection.UserName;
+                builder.Password = connection.Password;
             }
+            builder.InitialCatalog = connection.DatabaseName;
+            connectionString = builder.ConnectionString;
 
             return connectionString;
         }
