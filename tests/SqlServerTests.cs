@@ -173,6 +173,26 @@ namespace DbStudio.Tests
         }
 
         [Fact]
+        public void KeywordsHoldWhileAnotherThreadMakesProviders()
+        {
+            // Background jobs such as loading the tree make language providers while the editor reads the keywords.
+            var lp = _server.DbProvider.LanguageProvider;
+            var stop = new System.Threading.ManualResetEventSlim();
+            var maker = new System.Threading.Thread(() => { while (!stop.IsSet) { var p = _server.DbProvider.LanguageProvider; } });
+            maker.Start();
+            try
+            {
+                for (int i = 0; i < 100000; i++)
+                    Assert.True(lp.IsKeyword("select"));
+            }
+            finally
+            {
+                stop.Set();
+                maker.Join();
+            }
+        }
+
+        [Fact]
         public void TableDashboardShowsCountsColumnsAndRows()
         {
             string html = TestEnvironment.Invoke(() => _server.DbProvider.DashboardMakerFactory.GetDashboardMaker(Schema("dbo").GetTable("Customers")).MakeDashboard());

@@ -13,6 +13,11 @@ namespace DbStudio.Data.SqlServer
 		public SqlServerLanguageProvider(string connectionString)
 		{
 			_connectionString = connectionString;
+		}
+
+		// The keyword list is fixed, so it is filled once for all instances, before first use.
+		static SqlServerLanguageProvider()
+		{
 			InitializeKeywords();
 		}
 
@@ -32,8 +37,9 @@ namespace DbStudio.Data.SqlServer
 		{
 			get
 			{
-				// Word boundaries keep GO inside a name such as GOTO or CATEGORY from matching.
-				return @"\bGO\b";
+				// GO counts only on a line of its own, in any case, so GO inside a name such as GOTO
+				// or within a line of text or comment does not match.
+				return @"(?im)^[ \t]*GO\s*$";
 			}
 		}
 
@@ -76,6 +82,7 @@ namespace DbStudio.Data.SqlServer
 		{
 			switch (dataType.ToLower())
 			{
+				case "tinyint":
 				case "smallint":
 				case "int":
 				case "integer":
@@ -145,13 +152,14 @@ namespace DbStudio.Data.SqlServer
 		}
 
 		/// <summary>
-		/// Only a single outer pair is stripped: "[dbo].[Orders]" becomes "dbo].[Orders".
+		/// The outer pair and the pairs around each dot are stripped: "[dbo].[Orders]" becomes
+		/// "dbo.Orders".
 		/// </summary>
 		public string GetUnSafeObjectName(string strObjectName)
 		{
 			strObjectName = strObjectName.Trim();
 			if (strObjectName.StartsWith("[") && strObjectName.EndsWith("]"))
-				return strObjectName.Substring(1, strObjectName.Length - 2);
+				return strObjectName.Substring(1, strObjectName.Length - 2).Replace("].[", ".");
 
 			return strObjectName;
 		}
@@ -166,7 +174,7 @@ namespace DbStudio.Data.SqlServer
 		}
 
 		/// <summary>
-		/// Static and shared by all instances; every constructor call refills it.
+		/// Static and shared by all instances; the static constructor fills it once.
 		/// </summary>
 		static List<string> _keywords = new List<string>();
 		public string[] Keywords
@@ -232,7 +240,7 @@ namespace DbStudio.Data.SqlServer
 		#endregion
 
 		#region Private Methods
-		private void InitializeKeywords()
+		private static void InitializeKeywords()
 		{
 			// Transact-SQL reserved keywords
 			_keywords.Clear();
@@ -248,7 +256,7 @@ namespace DbStudio.Data.SqlServer
 												"authorization", "backup", "browse", "bulk", "checkpoint", "contains", "containstable", "cross",
 												"current", "current_date", "current_time", "current_timestamp", "current_user", "dbcc", "deny", "disk",
 												"distributed", "double", "dummy", "dump", "errlvl", "escape", "file", "fillfactor", "freetext", "freetexttable",
-												"grant", "holdlock", "identitycol", "kill", "lineno", "load", "national ", "offsets", "opendatasource", "openquery",
+												"grant", "holdlock", "identitycol", "kill", "lineno", "load", "national", "offsets", "opendatasource", "openquery",
 												"openrowset", "openxml", "option", "over", "plan", "precision", "read", "readtext", "reconfigure", "replication",
 												"restore", "restrict", "revoke", "rowguidcol", "rule", "save", "schema", "session_user", "setuser", "shutdown",
 												"statistics", "system_user", "textsize", "tsequal", "updatetext", "varying", "waitfor", "writetext"});
