@@ -9,7 +9,7 @@ namespace DbStudio.Data.SqlServer.Script
         /// </summary>
         public override string Generate(ScriptContext context)
         {
-            return $"ALTER TABLE {context.Selectable.SafeNameWithSchema} SET SCHEMA /* enter new schema name here */;";
+            return $"ALTER SCHEMA /* enter new schema name here */ TRANSFER {context.Selectable.SafeNameWithSchema};";
         }
     }
 }

@@ -9,7 +9,7 @@ namespace DbStudio.Data.SqlServer.Script
         /// </summary>
         public override string Generate(ScriptContext context)
         {
-            return $"ALTER TABLE {context.Selectable.SafeNameWithSchema} RENAME TO /* enter new name here */;";
+            return $"EXEC sp_rename '{context.Selectable.SafeNameWithSchema.Replace("'", "''")}', /* enter new name here */;";
         }
     }
 }
