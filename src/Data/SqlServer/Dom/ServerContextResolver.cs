@@ -7,8 +7,7 @@ namespace DbStudio.Data.SqlServer.Dom
 		{
 			/// <summary>
 			/// Returns null for a null or empty input. Each dotted part is checked for a server
-			/// name; the last part decides, and any non-server part resets the server to
-			/// currentServer.
+			/// name; a part naming a server sets it, and a name without one keeps currentServer.
 			/// </summary>
 			internal static ServerContext Resolve(string input, IServer currentServer)
 			{
@@ -32,18 +31,18 @@ namespace DbStudio.Data.SqlServer.Dom
 					{
 						server = ServerManager.GetServer(unsafedName);
 					}
-					else
+					else if (server == null)
 					{
 						server = currentServer;
 					}
 				}
 
-				// Only true if the loop set nothing, falling back to the current server and its
-				// default database.
-				if (server == null && database == null && user == null && dbObject == null)
+				// With no database, user or object resolved, the context takes the server's default
+				// database.
+				if (database == null && user == null && dbObject == null)
 				{
-					server = currentServer;
-					database = currentServer.DefaultDatabase;
+					server = server ?? currentServer;
+					database = server.DefaultDatabase;
 				}
 				return new ServerContext(server, database, user, dbObject);
 			}
