@@ -180,21 +180,29 @@ namespace DbStudio.Data.SqlServer
         }
 
         /// <summary>
-        /// The connection is not disposed here; CloseConnection makes disposing the reader close
-        /// it, so callers must dispose the reader.
+        /// The connection is not disposed here once the reader is returned; CloseConnection makes
+        /// disposing the reader close it, so callers must dispose the reader. If opening or
+        /// executing throws, the connection is disposed before the exception goes on.
         /// </summary>
         public IDataReader ExecuteReader(String queryText)
         {
             SqlConnection connection = new SqlConnection(_connectionString);
+            try
+            {
+                connection.FireInfoMessageEventOnUserErrors = true;
 
-            connection.FireInfoMessageEventOnUserErrors = true;
+                connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
+                connection.Open();
 
-            connection.InfoMessage += new SqlInfoMessageEventHandler(Connection_InfoMessage);
-            connection.Open();
+                SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
 
-            SqlCommand command = new SqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
-
-            return command.ExecuteReader(CommandBehavior.CloseConnection);
+                return command.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
         }
 
         public T ExecuteScalar<T>(String queryText)

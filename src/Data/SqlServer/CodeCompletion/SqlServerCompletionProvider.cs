@@ -49,7 +49,7 @@ namespace DbStudio.Data.SqlServer.CodeCompletion
             switch (_token)
             {
                 case "database":
-                    this.FillServerItems(CompletionType.Table);
+                    this.FillServerItems(CompletionType.Database);
                     break;
                 case "from":
                 case "join":
