@@ -145,6 +145,17 @@ namespace DbStudio.Tests
             {
                 Remove(server);
             }
+
+            ServerNode sqlServer = Connect(TestEnvironment.SqlServerConnection());
+            try
+            {
+                BaseNode procedures = Child(sqlServer, "Databases", "TestDb", "Schemas", "sales", "Procedures");
+                Assert.Equal("[GetCustomerOrders] ()" + Environment.NewLine, TestEnvironment.Invoke(() => procedures.DragDropData));
+            }
+            finally
+            {
+                Remove(sqlServer);
+            }
         }
 
         [Fact]
@@ -185,19 +196,25 @@ namespace DbStudio.Tests
                 Assert.Equal(saved.Password, ConnectionInfoPersistor.GetConnection(saved.DisplayName).Password);
                 Assert.Equal(string.Empty, ConnectionInfoPersistor.GetConnection(other.DisplayName).Password);
 
-                ConnectionInfo connected = TestEnvironment.Invoke(() =>
+                Func<bool, ConnectionInfo> connectFromForm = remember => TestEnvironment.Invoke(() =>
                 {
                     using (Gui.ConnectForm form = new Gui.ConnectForm())
                     {
                         form.Show();
                         TestEnvironment.Field<ComboBox>(form, "cboSavedConnections").Text = saved.DisplayName;
                         Assert.Equal(saved.Port, (int)TestEnvironment.Field<NumericUpDown>(form, "numPort").Value);
+                        TestEnvironment.Field<CheckBox>(form, "chkRememberPassword").Checked = remember;
                         TestEnvironment.Field<Button>(form, "btnConnect").PerformClick();
                         Assert.Equal(DialogResult.OK, form.DialogResult);
                         return form.Connection;
                     }
                 });
-                Assert.True(connected.Equals(saved));
+                Assert.True(connectFromForm(true).Equals(saved));
+
+                // Remember password unchecked, Save connection checked: the profile is saved without it.
+                connectFromForm(false);
+                load.Invoke(null, null);
+                Assert.Equal(string.Empty, ConnectionInfoPersistor.GetConnection(saved.DisplayName).Password);
             }
             finally
             {
