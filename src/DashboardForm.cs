@@ -12,6 +12,7 @@ namespace DbStudio
 
         private const string DEFAULT_DOCTEXT = "<HTML></HTML>\0";
         private IServerChild _objectToInspect = null;
+        private string _tempFilePath = null;
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Panel panel1;
@@ -126,10 +127,12 @@ namespace DbStudio
 
             // If DocumentText still reads back as the empty stub, the assigned HTML did not take.
             // The page is then written to a new temp file, such as "<guid>.html" in the temp
-            // folder, and loaded by navigating to that file.
+            // folder, and loaded by navigating to that file; the previous render's file is deleted.
             if (webDashboard.DocumentText.Equals(DEFAULT_DOCTEXT, StringComparison.OrdinalIgnoreCase))
             {
-                string filePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".html");
+                if (_tempFilePath != null)
+                    File.Delete(_tempFilePath);
+                string filePath = _tempFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".html");
                 File.AppendAllText(filePath, templateText);
                 webDashboard.Navigate(filePath);
             }

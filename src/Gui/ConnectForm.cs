@@ -258,8 +258,8 @@ namespace DbStudio.Gui {
           }
         }
       }
-      catch {
-        // do nothing
+      catch (Exception ex) {
+        MessageBox.Show(ex.Message, "DbStudio (Beta)", MessageBoxButtons.OK, MessageBoxIcon.Error);
       }
     }
 

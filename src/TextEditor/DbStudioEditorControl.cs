@@ -206,8 +206,8 @@ namespace DbStudio.TextEditor
       {
          get
          {
-            // The bindings are built once and cached. If Server or its provider fails here, an
-            // empty array is cached, and setting Server later does not rebuild it.
+            // The bindings are built once and cached until Server is set again. If Server or its
+            // provider fails here, an empty array is cached.
             if (codeCompletionBindings == null)
             {
                try
@@ -230,7 +230,7 @@ namespace DbStudio.TextEditor
       public IServer Server
       {
          get { return _server; }
-         set { _server = value; }
+         set { _server = value; codeCompletionBindings = null; }
       }
 
       public bool IsBusy

@@ -48,11 +48,11 @@ namespace DbStudio.Core.Persistence
 		{
 			List<int>	index = new List<int>();
 
-			foreach (ConnectionInfo conn in _connections)
+			for (int i = 0; i < _connections.Count; i++)
 			{
-				if (connection.Equals(conn))
+				if (connection.Equals(_connections[i]))
 				{
-					index.Add(_connections.IndexOf(conn));
+					index.Add(i);
 				}
 			}
 

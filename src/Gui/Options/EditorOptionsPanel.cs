@@ -57,6 +57,7 @@ namespace DbStudio.Gui.Options
       for(int i=0; i<families.Length; i++) {
       	this.cboFontName.Items.Add(families[i].Name);
       }
+			installedFonts.Dispose();
 			
 			this.cboFontSize.Items.Clear();
 			for(int i=8; i<=24; i++) {
