@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Text;
 
 namespace DbStudio.Data.Common.Dashboard
@@ -19,9 +20,9 @@ namespace DbStudio.Data.Common.Dashboard
         protected override string GetDashboardBody()
         {
             StringBuilder sbOut= new StringBuilder();
-            // The server name and version go into the HTML without encoding.
-            sbOut.AppendFormat("<h2>Server: {0}</h2><p/>", _server.Name);
-            sbOut.AppendFormat("<h3>Version: {0}</h3><p/>", _server.Version);
+            // The server name and version are encoded, as on the other pages.
+            sbOut.AppendFormat("<h2>Server: {0}</h2><p/>", WebUtility.HtmlEncode(_server.Name));
+            sbOut.AppendFormat("<h3>Version: {0}</h3><p/>", WebUtility.HtmlEncode(_server.Version));
             sbOut.Append("<hr/>");
             sbOut.Append("<div class=\"sections\">");
             // Shows the number of databases; GetDatabases is called with false.
