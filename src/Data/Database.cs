@@ -204,9 +204,8 @@ namespace DbStudio.Data
 				schemaName = items[0];
 				tableName = items[1];
 
-				// An unknown schema gives null from GetSchema, so this throws rather than
-				// returning false.
-				return GetSchema(schemaName).IsTable(tableName);
+				// An unknown schema gives null from GetSchema, and so false.
+				return GetSchema(schemaName)?.IsTable(tableName) ?? false;
 			}
 
 			return false;
@@ -235,7 +234,7 @@ namespace DbStudio.Data
 				schemaName = items[0];
 				viewName = items[1];
 
-				return GetSchema(schemaName).IsView(viewName);
+				return GetSchema(schemaName)?.IsView(viewName) ?? false;
 			}
 
 			return false;
@@ -278,7 +277,7 @@ namespace DbStudio.Data
 				schemaName = items[0];
 				tableName = items[1];
 
-				return GetSchema(schemaName).GetTable(tableName);
+				return GetSchema(schemaName)?.GetTable(tableName);
 			}
 
 			return null;
@@ -307,7 +306,7 @@ namespace DbStudio.Data
 				schemaName = items[0];
 				viewName = items[1];
 
-				return GetSchema(schemaName).GetView(viewName);
+				return GetSchema(schemaName)?.GetView(viewName);
 			}
 
 			return null;
