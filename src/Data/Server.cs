@@ -205,7 +205,8 @@ namespace DbStudio.Data
 
         /// <summary>
         /// Raises ConnectionStatusChanging before Initialize runs, so listeners see it even if
-        /// initialization then throws; ConnectionStatusChanged follows once it is connected.
+        /// initialization then throws; ConnectionStatusChanged follows once it is connected, or
+        /// with IsConnected false before the failure is thrown on.
         /// </summary>
         public Boolean Connect()
         {
@@ -216,7 +217,15 @@ namespace DbStudio.Data
                     IsConnected = true
                 });
 
-                this.Initialize();
+                try
+                {
+                    this.Initialize();
+                }
+                catch
+                {
+                    this.IsConnected = false;
+                    throw;
+                }
 
                 return true;
             }
