@@ -112,6 +112,25 @@ namespace DbStudio.Tests
         }
 
         [Fact]
+        public void ATableInAMixedCaseSchemaShowsItsRows()
+        {
+            IDatabase postgres = _server.GetDatabase("postgres");
+            var provider = new Data.PostgreSql.PostgreSqlDataProvider(postgres.ConnectionString);
+            provider.ExecuteDataSet("CREATE SCHEMA \"Mixed\"; CREATE TABLE \"Mixed\".t (id int); INSERT INTO \"Mixed\".t VALUES (1), (2);", new System.Data.DataSet());
+            try
+            {
+                DashboardOptions.ShowObjectDefinition = false;
+                string html = Html(postgres.GetSchema("Mixed").GetTable("t"));
+                Assert.Contains("<h3>Rows</h3><p>2</p>", html);
+                Assert.Equal(2, Rows(html, "tData"));
+            }
+            finally
+            {
+                provider.ExecuteDataSet("DROP SCHEMA \"Mixed\" CASCADE", new System.Data.DataSet());
+            }
+        }
+
+        [Fact]
         public void AnEmptyTableShowsOneNoRowsCellSpanningEveryColumn()
         {
             // pg_seclabel is an empty catalog table of five columns.

@@ -1,5 +1,6 @@
 using DbStudio.Data.Common;
 using System;
+using System.Text.RegularExpressions;
 
 namespace DbStudio.Data
 {
@@ -23,10 +24,11 @@ namespace DbStudio.Data
         }
 
         /// <summary>
-        /// Unlike FullName, the schema part here uses the raw Name, so a schema needing quoting is
-        /// emitted unquoted.
+        /// The schema part stays bare when it is a plain lower-case word and no keyword, e.g. "dbo";
+        /// any other schema name is quoted by the engine, as in FullName.
         /// </summary>
-        public string SafeNameWithSchema => $"{_schema.Name}.{SafeName}";
+        public string SafeNameWithSchema => (Regex.IsMatch(_schema.Name, "^[a-z_][a-z0-9_]*$")
+            && !Server.DbProvider.LanguageProvider.IsKeyword(_schema.Name) ? _schema.Name : _schema.SafeName) + "." + SafeName;
 
         public ISchema Schema
         {
