@@ -68,7 +68,7 @@ namespace DbStudio.Tests
                     form.Close();
                     return form.Editor.Text;
                 });
-                Assert.Equal("SELECT TOP 10 [Id], [Name], [City], [Active]\nFROM dbo.[Customers];", text);
+                Assert.Equal("SELECT TOP 10 [Id], [Name], [City], [Active]\nFROM [dbo].[Customers];", text);
             }
             finally
             {
@@ -121,24 +121,24 @@ namespace DbStudio.Tests
             ScriptContext o = new ScriptContext(orders), c = new ScriptContext(customers);
             var cases = new (ScriptType type, ScriptContext context, string part)[]
             {
-                (ScriptType.TableSelect, new ScriptContext(customers) { ScriptType = 1 }, "SELECT COUNT(1)\nFROM dbo.[Customers];"),
-                (ScriptType.TableSelect, new ScriptContext(view) { ScriptType = 2 }, "SELECT COUNT(*)\nFROM dbo.[CustomerCities];"),
-                (ScriptType.TableSelect, new ScriptContext(view), "SELECT [Id], [Name], [City]\nFROM dbo.[CustomerCities];"),
+                (ScriptType.TableSelect, new ScriptContext(customers) { ScriptType = 1 }, "SELECT COUNT(1)\nFROM [dbo].[Customers];"),
+                (ScriptType.TableSelect, new ScriptContext(view) { ScriptType = 2 }, "SELECT COUNT(*)\nFROM [dbo].[CustomerCities];"),
+                (ScriptType.TableSelect, new ScriptContext(view), "SELECT [Id], [Name], [City]\nFROM [dbo].[CustomerCities];"),
                 (ScriptType.TableInsert, c, "([Id], [Name], [City], [Active])\nVALUES\n\t\t(, '', '', '');"),
                 (ScriptType.TableInsertData, new ScriptContext(orders, 2), "[Note]) VALUES (2, NULL, 35.00, '2024-02-03', NULL);\n"),
                 (ScriptType.TableCreate, o, "[Amount] decimal not null,\n[OrderDate] date not null,\n"),
-                (ScriptType.TableUpdate, o, "UPDATE sales.[Orders]"),
-                (ScriptType.TableDelete, o, "DELETE FROM sales.[Orders]"),
-                (ScriptType.TableAlter, o, "ALTER TABLE sales.[Orders]"),
-                (ScriptType.TableDrop, o, "DROP TABLE sales.[Orders];"),
-                (ScriptType.TableRename, o, "EXEC sp_rename 'sales.[Orders]', /*"),
-                (ScriptType.TableChangeSchema, o, "ALTER SCHEMA /* enter new schema name here */ TRANSFER sales.[Orders];"),
+                (ScriptType.TableUpdate, o, "UPDATE [sales].[Orders]"),
+                (ScriptType.TableDelete, o, "DELETE FROM [sales].[Orders]"),
+                (ScriptType.TableAlter, o, "ALTER TABLE [sales].[Orders]"),
+                (ScriptType.TableDrop, o, "DROP TABLE [sales].[Orders];"),
+                (ScriptType.TableRename, o, "EXEC sp_rename '[sales].[Orders]', /*"),
+                (ScriptType.TableChangeSchema, o, "ALTER SCHEMA /* enter new schema name here */ TRANSFER [sales].[Orders];"),
                 (ScriptType.ViewCreate, new ScriptContext(sales.GetView("LargeOrders")), "CREATE VIEW sales.LargeOrders AS\nSELECT OrderId, CustomerId, Amount\n"),
-                (ScriptType.ViewDrop, new ScriptContext(view), "DROP VIEW dbo.[CustomerCities];"),
+                (ScriptType.ViewDrop, new ScriptContext(view), "DROP VIEW [dbo].[CustomerCities];"),
                 (ScriptType.ProcedureCreate, new ScriptContext(procedure), "CREATE PROCEDURE sales.GetCustomerOrders @CustomerId int, @Since date\nAS\n"),
-                (ScriptType.ProcedureDrop, new ScriptContext(procedure), "DROP PROCEDURE sales.[GetCustomerOrders];"),
+                (ScriptType.ProcedureDrop, new ScriptContext(procedure), "DROP PROCEDURE [sales].[GetCustomerOrders];"),
                 (ScriptType.FunctionCreate, new ScriptContext(function), "CREATE FUNCTION sales.fn_CustomerTotal (@CustomerId int)\n"),
-                (ScriptType.FunctionDrop, new ScriptContext(function), "DROP FUNCTION sales.[fn_CustomerTotal];"),
+                (ScriptType.FunctionDrop, new ScriptContext(function), "DROP FUNCTION [sales].[fn_CustomerTotal];"),
                 (ScriptType.DatabaseCreate, new ScriptContext(_server.GetDatabase("TestDb")), "CREATE DATABASE [TestDb]\nGO"),
                 (ScriptType.SchemaCreate, new ScriptContext(sales), "CREATE SCHEMA sales;"),
                 (ScriptType.SchemaDrop, new ScriptContext(sales), "DROP SCHEMA sales;"),

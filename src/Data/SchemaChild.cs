@@ -1,6 +1,5 @@
 using DbStudio.Data.Common;
 using System;
-using System.Text.RegularExpressions;
 
 namespace DbStudio.Data
 {
@@ -24,11 +23,9 @@ namespace DbStudio.Data
         }
 
         /// <summary>
-        /// The schema part stays bare when it is a plain lower-case word and no keyword, e.g. "dbo";
-        /// any other schema name is quoted by the engine, as in FullName.
+        /// The schema part is quoted by the engine, as in FullName.
         /// </summary>
-        public string SafeNameWithSchema => (Regex.IsMatch(_schema.Name, "^[a-z_][a-z0-9_]*$")
-            && !Server.DbProvider.LanguageProvider.IsKeyword(_schema.Name) ? _schema.Name : _schema.SafeName) + "." + SafeName;
+        public string SafeNameWithSchema => $"{_schema.SafeName}.{SafeName}";
 
         public ISchema Schema
         {
