@@ -17,7 +17,7 @@ namespace DbStudio.Data.SqlServer.Script
                     builder.AppendFormat(@"CREATE OR REPLACE FUNCTION {0}.increment(i integer) RETURNS integer AS 
 BEGIN
     RETURN i + 1;
-END;", context.Schema.Name);
+END;", context.Schema.SafeName);
                     break;
                 case DbObjectScriptType.SimpleTableFunction:
                     builder.AppendFormat(@"CREATE OR REPLACE FUNCTION {0}.get_table (p_pattern VARCHAR) 
@@ -30,7 +30,7 @@ BEGIN
  RETURN QUERY 
  SELECT col1, col2 FROM table1
  WHERE title ILIKE p_pattern ;
-END;", context.Schema.Name);
+END;", context.Schema.SafeName);
                     break;
             }
             return builder.ToString();

@@ -13,7 +13,7 @@ namespace DbStudio.Data.SqlServer.Script
         public override string Generate(ScriptContext context)
         {
             var builder = new StringBuilder();
-            builder.AppendFormat("CREATE TABLE {0}./* Enter table name here */ (\n", context.Schema.Name);
+            builder.AppendFormat("CREATE TABLE {0}./* Enter table name here */ (\n", context.Schema.SafeName);
             builder.AppendLine("col1 int,");
             builder.AppendLine("col2 varchar(10),");
             builder.AppendLine("col3 datetime,");

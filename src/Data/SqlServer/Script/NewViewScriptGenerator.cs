@@ -12,8 +12,8 @@ namespace DbStudio.Data.SqlServer.Script
         public override string Generate(ScriptContext context)
         {
             var builder = new StringBuilder();
-            builder.AppendFormat("CREATE VIEW {0}./* Enter view name here */ AS\n", context.Schema.Name);
-            builder.AppendFormat("SELECT * FROM {0}./* Enter table name here */;", context.Schema.Name);
+            builder.AppendFormat("CREATE VIEW {0}./* Enter view name here */ AS\n", context.Schema.SafeName);
+            builder.AppendFormat("SELECT * FROM {0}./* Enter table name here */;", context.Schema.SafeName);
             return builder.ToString();
         }
     }

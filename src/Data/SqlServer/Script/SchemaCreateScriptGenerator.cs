@@ -9,7 +9,7 @@ namespace DbStudio.Data.SqlServer.Script
         /// </summary>
         public override string Generate(ScriptContext context)
         {
-            return $"CREATE SCHEMA {context.Schema.Name};";
+            return $"CREATE SCHEMA {context.Schema.SafeName};";
         }
     }
 }

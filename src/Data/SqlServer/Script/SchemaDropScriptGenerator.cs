@@ -9,13 +9,13 @@ namespace DbStudio.Data.SqlServer.Script
 	class SchemaDropScriptGenerator: AbstractScriptGenerator
 	{
 		/// <summary>
-		/// Schema name is written unbracketed, between the disclaimer lines.
+		/// Schema name is written bracketed, between the disclaimer lines.
 		/// </summary>
 		public override string Generate(ScriptContext context)
 		{
 			StringBuilder builder = new StringBuilder();
 			builder.AppendLine(DisclaimerHeader);
-			builder.AppendFormat("DROP SCHEMA {0};",context.Schema.Name);
+			builder.AppendFormat("DROP SCHEMA {0};",context.Schema.SafeName);
 			builder.AppendLine(DisclaimerFooter);
 			return builder.ToString();
 		}
