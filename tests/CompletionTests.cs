@@ -47,12 +47,14 @@ namespace DbStudio.Tests
             Assert.Equal(new[] { "created", "email", "id", "name" }, After("select customers", "."));
             Assert.Equal(new[] { "amount", "customer_id", "id", "note" }, After("select * from orders o where o", "."));
             Assert.Empty(After("select nosuchtable", "."));
+            Assert.Empty(After("select * from .", "", Keys.Control | Keys.Space));
         }
 
         [Fact]
         public void WhereOffersTheAliasesOfTheFromClauseOrTheColumnsOfItsOnlyTable()
         {
             Assert.Equal(new[] { "c", "o" }, After("select * from customers c join orders o where", " "));
+            Assert.Equal(new[] { "cu", "o" }, After("select * from customers as cu join orders o where", " "));
             Assert.Equal(new[] { "created", "email", "id", "name" }, After("select * from customers where", " "));
         }
 

@@ -53,7 +53,7 @@ namespace DbStudio.Data.PostgreSql.CodeCompletion
             switch (_token)
             {
                 case "database":
-                    FillServerItems(CompletionType.Table);
+                    FillServerItems(CompletionType.Database);
                     break;
                 case "from":
                 case "join":
@@ -373,19 +373,20 @@ namespace DbStudio.Data.PostgreSql.CodeCompletion
                                 string alias = tokens[iIndex + 1];
 
                                 // The next word counts as an alias only when it is neither a join
-                                // word nor a keyword. For example, in "users u join" the alias is
-                                // "u", while in "users join" no alias is set.
-                                if (!langProvider.IsJoinToken(alias) && !langProvider.IsKeyword(alias))
+                                // word nor a keyword other than "as". For example, in "users u join"
+                                // the alias is "u", while in "users join" no alias is set.
+                                if (!langProvider.IsJoinToken(alias) && (!langProvider.IsKeyword(alias) || alias.ToLower() == "as"))
                                 {
                                     iIndex++;
                                     // consider the "as" keyword
                                     if (alias.ToLower() == "as")
                                     {
-                                        // After "as" the real alias is one word further on. If
-                                        // "as" is the last word, the alias stays "as".
+                                        // After "as" the real alias is one word further on, where
+                                        // the index now points. If "as" is the last word, the alias
+                                        // stays "as".
                                         iIndex++;
-                                        if (iIndex < tokens.Length - 1)
-                                            alias = tokens[iIndex + 1];
+                                        if (iIndex < tokens.Length)
+                                            alias = tokens[iIndex];
 
                                     }
                                         // The alias is stored on the object returned by
@@ -478,9 +479,12 @@ namespace DbStudio.Data.PostgreSql.CodeCompletion
             int eIndx = sTxt.IndexOf(sWhere, sIndx, StringComparison.InvariantCultureIgnoreCase);
 
             // A "where" past the caret, or none at all, belongs to another statement. In that case
-            // the slice ends before the token and the space in front of it.
+            // the slice ends before the token and the space in front of it; a token right after
+            // "from" leaves nothing between them.
             if (eIndx < 0 || eIndx > textArea.Caret.Offset)
                 eIndx = textArea.Caret.Offset - _token.Length - 1;
+            if (eIndx < sIndx)
+                return string.Empty;
 
             return sTxt.Substring(sIndx, eIndx - sIndx);
 
