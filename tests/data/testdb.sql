@@ -30,7 +30,7 @@ BEGIN
     RETURN NEW;
 END;
 $$;
-CREATE TRIGGER customers_touch BEFORE UPDATE ON public.customers
+CREATE TRIGGER customers_touch BEFORE INSERT OR UPDATE ON public.customers
     FOR EACH ROW EXECUTE FUNCTION public.touch_customer();
 
 CREATE VIEW public.big_orders AS

@@ -94,7 +94,7 @@ namespace DbStudio.Data.PostgreSql
         public List<Trigger> GetTriggers(ISelectable selectable)
         {
             List<Trigger> triggers = new List<Trigger>();
-            string queryText = string.Format("SELECT trigger_name FROM information_schema.triggers WHERE trigger_schema = '{0}' AND event_object_table = '{1}' ORDER BY trigger_name;", EscapeLiteral(selectable.Schema.Name), EscapeLiteral(selectable.Name));
+            string queryText = string.Format("SELECT DISTINCT trigger_name FROM information_schema.triggers WHERE trigger_schema = '{0}' AND event_object_table = '{1}' ORDER BY trigger_name;", EscapeLiteral(selectable.Schema.Name), EscapeLiteral(selectable.Name));
             IDataProvider provider = new PostgreSqlDataProvider(selectable.Schema.ConnectionString);
             
             using (IDataReader reader = provider.ExecuteReader(queryText))
@@ -151,9 +151,9 @@ namespace DbStudio.Data.PostgreSql
         public List<ISchema> GetSchemas(IDatabase database)
         {
             List<ISchema> schemas = new List<ISchema>();
-            // System schemas, those starting with pg_ plus information_schema, are hidden. In LIKE
-            // the underscore matches any single character.
-            string queryText = string.Format("SELECT nspname FROM pg_namespace WHERE nspname NOT LIKE 'pg_%' AND nspname != 'information_schema';");
+            // System schemas, those starting with pg_ plus information_schema, are hidden. The
+            // underscore is escaped, since in LIKE it matches any single character.
+            string queryText = string.Format("SELECT nspname FROM pg_namespace WHERE nspname NOT LIKE 'pg\\_%' AND nspname != 'information_schema';");
             IDataProvider provider = new PostgreSqlDataProvider(database.ConnectionString);
 
             using (IDataReader reader = provider.ExecuteReader(queryText))
@@ -245,21 +245,15 @@ namespace DbStudio.Data.PostgreSql
         public List<string> GetKeywords(IDatabase database)
         {
             List<string> keywords = new List<string>();
-            // This returns type names, not keywords, because the query text is the same as in
-            // GetDataTypes.
-            string queryText = string.Format(@"SELECT     t.typname as type 
-                                            FROM        pg_type t
-                                            LEFT JOIN   pg_catalog.pg_namespace n ON n.oid = t.typnamespace
-                                            WHERE(t.typrelid = 0 OR(SELECT c.relkind = 'c' FROM pg_catalog.pg_class c WHERE c.oid = t.typrelid))
-                                            AND     NOT EXISTS(SELECT 1 FROM pg_catalog.pg_type el WHERE el.oid = t.typelem AND el.typarray = t.oid)
-                                            AND     n.nspname IN ('pg_catalog', 'information_schema'); ");
+            // The server's own keyword list, as the language provider reads it.
+            string queryText = "select word from pg_get_keywords() order by word;";
 
             IDataProvider provider = new PostgreSqlDataProvider(database.ConnectionString);
 
             using (IDataReader reader = provider.ExecuteReader(queryText))
             {
                 while (reader.Read())
-                    keywords.Add(reader["type"].ToString());
+                    keywords.Add(reader["word"].ToString());
             }
             return keywords;
         }
