@@ -62,14 +62,22 @@ namespace DbStudio.Data.PostgreSql
         /// <see cref="DbStudio.Data.Common.IDataProvider.ExecuteReader(string)"/>
         public IDataReader ExecuteReader(string queryText)
         {
-            // The connection is not disposed here. It closes only when the caller disposes the
-            // returned reader, so callers must wrap it in using. No notice handlers are attached
-            // on this path.
+            // Once the reader is returned, the connection closes only when the caller disposes the
+            // reader, so callers must wrap it in using; if the query fails, it is disposed here. No
+            // notice handlers are attached on this path.
             NpgsqlConnection connection = new NpgsqlConnection(_connectionString);
-            connection.Open();
+            try
+            {
+                connection.Open();
 
-            NpgsqlCommand command = new NpgsqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
-            return command.ExecuteReader(CommandBehavior.CloseConnection);
+                NpgsqlCommand command = new NpgsqlCommand(queryText, connection) { CommandTimeout = ConnectionOptions.CommandTimeout };
+                return command.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
         }
 
         /// <see cref="DbStudio.Data.Common.IDataProvider.ExecuteScalar{T}(string)"/>

@@ -39,9 +39,8 @@ namespace DbStudio.Data.PostgreSql
         /// <see cref="IBatchSeparator.BatchSeparatorRegex"/>
         public string BatchSeparatorRegex
         {
-            // \b on both sides means a semicolon counts only when it sits between word characters,
-            // so "a;b" matches but ";\n" does not.
-            get { return @"\b;\b"; }
+            // A semicolon that ends a line, as the separator above does; "a;b" does not match.
+            get { return @";\r?\n"; }
         }
 
         /// <see cref="ILanguageProvider.IsFixedLengthDataType(string)"/>
@@ -58,6 +57,9 @@ namespace DbStudio.Data.PostgreSql
                 case "float":
                 case "image":
                 case "int":
+                case "integer":
+                case "boolean":
+                case "double precision":
                 case "money":
                 case "numeric":
                 case "real":
@@ -199,7 +201,7 @@ namespace DbStudio.Data.PostgreSql
                     dbType = NpgsqlDbType.Bytea;
                     break;
                 case "System.DateTime":
-                    dbType = NpgsqlDbType.Date;
+                    dbType = NpgsqlDbType.Timestamp;
                     break;
                 case "System.Int16":
                     dbType = NpgsqlDbType.Smallint;

@@ -29,16 +29,18 @@ namespace DbStudio.Data.PostgreSql.Connection
             }
 
             string connectionString;
-            // With integrated security the user name and password are left out of the string.
+            // The builder quotes values that hold a semicolon or an equals sign. With integrated
+            // security the user name and password are left out of the string; the setting itself
+            // is appended as text, so the connection still reads it only when it opens.
             if (connection.IntegratedSecurity)
             {
-                connectionString = string.Format("Host={0};Port={1};Integrated Security=true;Database={2}",
-                             connection.ServerName, connection.Port, connection.DatabaseName);
+                connectionString = new NpgsqlConnectionStringBuilder { Host = connection.ServerName, Port = connection.Port,
+                             Database = connection.DatabaseName }.ConnectionString + ";Integrated Security=true";
             }
             else
             {
-                connectionString = string.Format("Host={0};Port={1};User ID={2};Password={3};Database={4}",
-                            connection.ServerName, connection.Port, connection.UserName, connection.Password, connection.DatabaseName);
+                connectionString = new NpgsqlConnectionStringBuilder { Host = connection.ServerName, Port = connection.Port,
+                            Username = connection.UserName, Password = connection.Password, Database = connection.DatabaseName }.ConnectionString;
             }
 
             return connectionString;
