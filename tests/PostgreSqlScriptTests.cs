@@ -125,6 +125,7 @@ namespace DbStudio.Tests
             AssertNames(" public.big_orders", bigOrders, ViewCreate, ViewDrop);
             AssertNames(" sales", new ScriptContext(sales), SchemaCreate, SchemaDrop, NewTable, NewView);
             AssertNames(" hstore", new ScriptContext(_database.GetExtensions().First(e => e.Name == "hstore")), ExtensionCreate, ExtensionAlter, ExtensionDrop);
+            AssertNames("CREATE DATABASE testdb;", new ScriptContext(_database), DatabaseCreate);
             AssertNames(" plpgsql", new ScriptContext(_database.GetLanguages().First(l => l.Name == "plpgsql")), LanguageCreate, LanguageAlter, LanguageDrop);
             AssertNames("AS \n SELECT o.id,", bigOrders, ViewCreate);
             AssertNames("FUNCTION public.add_one(i integer)\n RETURNS integer", addOne, FunctionCreate);

@@ -13,7 +13,7 @@ namespace DbStudio.Data.PostgreSql.Script
         {
             StringBuilder sbOut  = new StringBuilder();
             sbOut.AppendLine(DisclaimerHeader);
-            sbOut.AppendFormat("DROP SCHEMA IF EXISTS {0};", context.Schema.Name);
+            sbOut.AppendFormat("DROP SCHEMA IF EXISTS {0};", context.Schema.SafeName);
             sbOut.AppendLine(DisclaimerFooter);
             return sbOut.ToString();
         }

@@ -133,7 +133,7 @@ namespace DbStudio.Data.PostgreSql.Script
             // The script is marked incomplete and ends with the provider's batch separator rather
             // than a semicolon.
             sb.Append(IncompleteScriptDisclaimer);
-            sb.Append("CREATE DATABASE IF NOT EXISTS ");
+            sb.Append("CREATE DATABASE ");
             sb.Append(context.Database.SafeName);
             sb.Append( context.Server.DbProvider.LanguageProvider.BatchSeparator);
             return sb.ToString();
