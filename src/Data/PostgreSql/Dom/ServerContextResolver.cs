@@ -32,10 +32,6 @@ namespace DbStudio.Data.PostgreSql.Dom
                 {
                     server = ServerManager.GetServer(tmp);
                 }
-                else
-                {
-                    server = currentServer;
-                }
             }
 
             // When nothing is resolved, the current server and its default database are used.
