@@ -47,7 +47,7 @@ namespace DbStudio.Tests
         public void AWrongPasswordFailsWithTheServersMessage()
         {
             string message;
-            Assert.False(TestEnvironment.PostgreSqlConnection("wrong password").CheckConnection(out message));
+            Assert.False(TestEnvironment.PostgreSqlConnection("wrong;password").CheckConnection(out message));
             Assert.Contains("password authentication failed", message);
         }
 

@@ -162,6 +162,8 @@ namespace DbStudio.Tests
                 Assert.Equal(new[] { "CustomerCities", "Customers", "LargeOrders", "Orders" }, CompletionAfter(form, "select * from", " "));
                 Assert.Equal(new[] { "Active", "City", "Id", "Name" }, CompletionAfter(form, "select Customers", "."));
                 Assert.Equal(new[] { "Amount", "CustomerId", "Note", "OrderDate", "OrderId" }, CompletionAfter(form, "select * from sales.Orders o where o", "."));
+                Assert.Equal(new[] { "cc", "cu" }, CompletionAfter(form, "select * from Customers as cu join CustomerCities cc where", " "));
+                Assert.Empty(CompletionAfter(form, "select * from .", "", Keys.Control | Keys.Space));
                 string[] keywords = CompletionAfter(form, "select 1 and", " ");
                 Assert.Single(keywords, k => k.Equals("select", StringComparison.OrdinalIgnoreCase));
                 Assert.Contains("nvarchar", keywords);

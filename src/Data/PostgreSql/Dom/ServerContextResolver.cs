@@ -32,13 +32,18 @@ namespace DbStudio.Data.PostgreSql.Dom
                 {
                     server = ServerManager.GetServer(tmp);
                 }
+                else if (server == null)
+                {
+                    server = currentServer;
+                }
             }
 
-            // When nothing is resolved, the current server and its default database are used.
-            if (server == null && database == null && user == null && dbobject == null)
+            // When no database, user or object is resolved, the server (the current one unless a
+            // part names another) and its default database are used.
+            if (database == null && user == null && dbobject == null)
             {
-                server = currentServer;
-                database = currentServer.DefaultDatabase;
+                server = server ?? currentServer;
+                database = server.DefaultDatabase;
             }
 
             return new ServerContext(server, database, user, dbobject);

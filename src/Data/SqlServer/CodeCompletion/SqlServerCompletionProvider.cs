@@ -358,22 +358,22 @@ namespace DbStudio.Data.SqlServer.CodeCompletion
                                 database.IsSelectable(part))
                             {
                                 var sel = database.GetSelectable(part);
-                                // A following word that is neither a join token nor a keyword is
-                                // the alias; after "as", the word after it is used. Example:
-                                // "orders as o" gives alias o.
+                                // A following word that is neither a join token nor a keyword other
+                                // than "as" is the alias; after "as", the word after it is used.
+                                // Example: "orders as o" gives alias o.
                                 if (i < parts.Length - 1)
                                 {
                                     string next = parts[i + 1];
                                     if (!langProvider.IsJoinToken(next) && 
-                                        !langProvider.IsKeyword(next))
+                                        (!langProvider.IsKeyword(next) || next.ToLower() == "as"))
                                     {
                                         i++;
                                         if (next.ToLower() == "as")
                                         {
                                             i++;
-                                            if (i < parts.Length - 1)
+                                            if (i < parts.Length)
                                             {
-                                                next = parts[i + 1];
+                                                next = parts[i];
                                             }
                                         }
                                         // Sets the alias on the object returned by the database,
@@ -476,6 +476,8 @@ namespace DbStudio.Data.SqlServer.CodeCompletion
             if (whereIndex < 0 || 
                 whereIndex > textArea.Caret.Offset)
                 whereIndex = textArea.Caret.Offset - _token.Length - 1;
+            if (whereIndex < fromPos)
+                return string.Empty;
             
             return doc.Substring(fromPos, whereIndex - fromPos);
         }
