@@ -14,7 +14,7 @@ namespace DbStudio.Data.PostgreSql.Script
             StringBuilder sbOut = new StringBuilder();
             // The schema name is filled in; the table name is left as an inline comment for the
             // user to type over.
-            sbOut.AppendFormat("CREATE TABLE IF NOT EXISTS {0}./* Enter table name here */ (\n", context.Schema.Name);
+            sbOut.AppendFormat("CREATE TABLE IF NOT EXISTS {0}./* Enter table name here */ (\n", context.Schema.SafeName);
             sbOut.AppendLine("col1 integer,");
             sbOut.AppendLine("col2 varchar(10),");
             sbOut.AppendLine("col3 date,");

@@ -87,7 +87,7 @@ namespace DbStudio.Data.PostgreSql.Script
             foreach (Function function in context.Schema.GetFunctionsByFamily(context.FunctionFamily))
             {
                 // DisplayName is used, so each overload of the family gets its own DROP line.
-                sb.AppendFormat("DROP FUNCTION IF EXISTS {0}.{1};\n", function.Schema.Name, function.DisplayName);
+                sb.AppendFormat("DROP FUNCTION IF EXISTS {0}.{1};\n", function.Schema.SafeName, function.DisplayName);
             }
             sb.AppendLine(DisclaimerFooter);
             return sb.ToString();
@@ -119,7 +119,7 @@ namespace DbStudio.Data.PostgreSql.Script
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine(DisclaimerHeader);
-            sb.AppendFormat("DROP FUNCTION IF EXISTS {0}.{1};", context.Function.Schema.Name, context.Function.DisplayName);
+            sb.AppendFormat("DROP FUNCTION IF EXISTS {0}.{1};", context.Function.Schema.SafeName, context.Function.DisplayName);
             sb.AppendLine(DisclaimerFooter);
             return sb.ToString();
         }
@@ -188,7 +188,7 @@ HANDLER call_handler [ INLINE inline_handler ] [ VALIDATOR valfunction ]";
 BEGIN
     RETURN i + 1;
 END;
-$$ LANGUAGE plpgsql; ", context.Schema.Name);
+$$ LANGUAGE plpgsql; ", context.Schema.SafeName);
                     break;
                 // The Drop case also emits a CREATE OR REPLACE template, a table-returning
                 // example. Other script types return an empty string.
@@ -204,7 +204,7 @@ BEGIN
  SELECT col1, col2 FROM table1
  WHERE title ILIKE p_pattern ;
 END; $$ 
-LANGUAGE plpgsql;", context.Schema.Name);
+LANGUAGE plpgsql;", context.Schema.SafeName);
                     break;
             }
             return sb.ToString();
@@ -231,8 +231,8 @@ LANGUAGE plpgsql;", context.Schema.Name);
             StringBuilder sb = new StringBuilder();
             // The schema is filled in, and the view and table names are left as comment markers to
             // replace.
-            sb.AppendFormat("CREATE OR REPLACE VIEW {0}./* Enter view name here */ AS\n",context.Schema.Name);
-            sb.AppendFormat("SELECT * FROM {0}./* Enter table name here */;", context.Schema.Name);
+            sb.AppendFormat("CREATE OR REPLACE VIEW {0}./* Enter view name here */ AS\n",context.Schema.SafeName);
+            sb.AppendFormat("SELECT * FROM {0}./* Enter table name here */;", context.Schema.SafeName);
             return sb.ToString();
         }
     }
