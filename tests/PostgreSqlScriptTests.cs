@@ -96,6 +96,7 @@ namespace DbStudio.Tests
                 });
 
                 Assert.Contains("'c25@example.com', NULL);", windows[1].Editor.Text);
+                Assert.Equal(new[] { "c", "o" }, TestEnvironment.CompletionAfter(newQuery, "select * from customers c join orders o where", "", System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Space));
                 foreach (QueryForm window in new[] { windows[0], windows[2], newQuery })
                 {
                     Assert.Equal("testdb", window.Server.Connection.DatabaseName);

@@ -115,12 +115,11 @@ namespace DbStudio.Data
         }
 
         /// <summary>
-        /// Comparison ignores case; throws if databases were never loaded, since _databases starts
-        /// null.
+        /// Comparison ignores case; databases never loaded, as on a clone, are loaded first.
         /// </summary>
         public Boolean IsDatabase(String databaseName)
         { 
-            foreach (IDatabase item in this._databases)
+            foreach (IDatabase item in this.GetDatabases(false))
             {
                 if (item.Name.Equals(databaseName, StringComparison.OrdinalIgnoreCase))
                 {
@@ -133,7 +132,7 @@ namespace DbStudio.Data
 
         public IDatabase GetDatabase(String databaseName)
         {
-            foreach (IDatabase item in this._databases)
+            foreach (IDatabase item in this.GetDatabases(false))
             {
                 if (item.Name.Equals(databaseName, StringComparison.OrdinalIgnoreCase))
                 {
