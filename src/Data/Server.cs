@@ -119,15 +119,7 @@ namespace DbStudio.Data
         /// </summary>
         public Boolean IsDatabase(String databaseName)
         { 
-            foreach (IDatabase item in this.GetDatabases(false))
-            {
-                if (item.Name.Equals(databaseName, StringComparison.OrdinalIgnoreCase))
-                {
-                    return true;
-                }
-            }
-
-            return false;
+            return this.GetDatabase(databaseName) != null;
         }
 
         public IDatabase GetDatabase(String databaseName)

@@ -243,7 +243,6 @@ namespace DbStudio.Data.SqlServer
 		private static void InitializeKeywords()
 		{
 			// Transact-SQL reserved keywords
-			_keywords.Clear();
 			_keywords.AddRange(new string[]{    "add", "all", "replace", "and", "any", "as", "asc", "begin", "between", "break", "cascade", "case",
 												"check", "close", "clustered", "coalesce", "collate", "column", "commit", "compute", "constraint",
 												"continue", "convert", "create", "cursor", "database", "deallocate", "declare", "default", "delete",
