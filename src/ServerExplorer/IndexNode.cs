@@ -10,8 +10,8 @@ namespace DbStudio.ServerExplorer {
     class IndexNode : BaseNode {
         Index _index;
 
-        public IndexNode(Index Index) {
-			_index = Index;
+        public IndexNode(Index index) {
+			_index = index;
             Text = _index.Name;
 			ImageKey = ImageTableIndex;
             SelectedImageKey = ImageKey;
