@@ -57,10 +57,10 @@ namespace DbStudio.ServerExplorer
 
                 foreach (TreeNode node in this.Nodes)
                 {
-                    ViewNode schemaNode = node as ViewNode;
-                    if (schemaNode != null)
+                    ViewNode viewNode = node as ViewNode;
+                    if (viewNode != null)
                     {
-                        sb.AppendLine(schemaNode.Text);
+                        sb.AppendLine(viewNode.Text);
                     }
                 }
 
