@@ -32,7 +32,7 @@ namespace DbStudio.TextEditor
       private EditorLanguage _editorLanguage;
       private bool _enableAutoComplete = true;
       private CodeCompletionWindow _codeCompletionWindow;
-      private ICodeCompletionBinding[] codeCompletionBindings;
+      private ICodeCompletionBinding[] _codeCompletionBindings;
       private FindForm _findForm;
       private IServer _server;
 
@@ -208,29 +208,29 @@ namespace DbStudio.TextEditor
          {
             // The bindings are built once and cached until Server is set again. If Server or its
             // provider fails here, an empty array is cached.
-            if (codeCompletionBindings == null)
+            if (_codeCompletionBindings == null)
             {
                try
                {
-                  var _codeCompletionBindings = new List<ICodeCompletionBinding>();
+                  var bindings = new List<ICodeCompletionBinding>();
 
-                  _codeCompletionBindings.Add(Server.DbProvider.CodeCompletionBinding);
+                  bindings.Add(Server.DbProvider.CodeCompletionBinding);
 
-                  codeCompletionBindings = _codeCompletionBindings.ToArray();
+                  _codeCompletionBindings = bindings.ToArray();
                }
                catch
                {
-                  codeCompletionBindings = new ICodeCompletionBinding[] { };
+                  _codeCompletionBindings = new ICodeCompletionBinding[] { };
                }
             }
-            return codeCompletionBindings;
+            return _codeCompletionBindings;
          }
       }
 
       public IServer Server
       {
          get { return _server; }
-         set { _server = value; codeCompletionBindings = null; }
+         set { _server = value; _codeCompletionBindings = null; }
       }
 
       public bool IsBusy
