@@ -364,7 +364,7 @@ namespace DbStudio.TextEditor
       public void ShowCompletionWindow(ICompletionDataProvider completionDataProvider, char ch)
       {
          _codeCompletionWindow = CodeCompletionWindow.ShowCompletionWindow(
-                                MainForm.Instance, (TextEditorControl)this,
+                                MainForm.Instance, this,
                                     this.FileName, completionDataProvider, ch);
 
          // ShowCompletionWindow can return null when there is nothing to show.
