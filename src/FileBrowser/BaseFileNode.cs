@@ -81,7 +81,7 @@ namespace DbStudio.FileBrowser
 				this.Nodes.Clear();
       }
       catch (Exception ex) {
-				MessageBox.Show(ex.Message, "DbStudio (Beta)", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				MessageBox.Show(ex.Message, ApplicationEx.ProductTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
       }
 		}
 

@@ -55,7 +55,7 @@ namespace DbStudio.FileBrowser
 				thread.Start();
 			}
 			catch(Exception ex) {
-				MessageBox.Show(ex.Message, "DbStudio (Beta)", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				MessageBox.Show(ex.Message, ApplicationEx.ProductTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 		}
     public override void PrepareChildren() {

@@ -62,7 +62,7 @@ namespace DbStudio.FileBrowser
 			{
 				// Any failure is shown as a warning instead of ending the tree build with an
 				// exception.
-				MessageBox.Show(e.Message, "DbStudio (Beta)", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show(e.Message, ApplicationEx.ProductTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}		
 		}
 	}
