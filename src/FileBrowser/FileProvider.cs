@@ -37,7 +37,7 @@ namespace DbStudio.FileBrowser
 		/// </summary>
 		internal static string GetImageKeyFromFileExtension(string extension) {
 			if (extension == ".sql") {
-				return "QueryFile";
+				return BaseFileNode.ImageQueryFile;
 			}
 
 			return "TextFile";
