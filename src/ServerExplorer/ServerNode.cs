@@ -62,7 +62,7 @@ namespace DbStudio.ServerExplorer
                     PopulateChildren(true);
 
                     // Expanding and restoring change the tree, so like PopulateChildren they run
-                    // on the tree's thread: X calls from this thread hang or crash the program.
+                    // on the tree's thread: X11 calls from this thread hang or crash the program.
                     Action restore = () =>
                     {
                         ExpandSync();
