@@ -21,10 +21,7 @@ namespace DbStudio.Data.SqlServer.Dom
         }
 
         public IServer Server { get => _server; set => _server = value; }
-        /// <summary>
-        /// Despite its name, this property holds the database.
-        /// </summary>
-        public IDatabase Table { get => _database; set => _database = value; }
+        public IDatabase Database { get => _database; set => _database = value; }
         public User User { get => _user; set => _user = value; }
         public SchemaChild DBObject { get => _dbobject; set => _dbobject = value; }
     }
