@@ -23,13 +23,13 @@ namespace DbStudio.Data.SqlServer.Dom
 				User user = null;
 				SchemaChild dbObject = null;
 
-				var LP = DbStudioMain.DbProviderFactory.GetDbEngineProvider(currentServer).LanguageProvider;
+				var languageProvider = DbStudioMain.DbProviderFactory.GetDbEngineProvider(currentServer).LanguageProvider;
 				foreach (string s in splits)
 				{
-					var unsafedName = LP.GetUnSafeObjectName(s);
-					if (ServerManager.IsServerName(unsafedName))
+					var unsafeName = languageProvider.GetUnSafeObjectName(s);
+					if (ServerManager.IsServerName(unsafeName))
 					{
-						server = ServerManager.GetServer(unsafedName);
+						server = ServerManager.GetServer(unsafeName);
 					}
 					else if (server == null)
 					{
