@@ -19,12 +19,12 @@ namespace DbStudio.Data.SqlServer.Script
 		
 			Column[] colList = context.Selectable.GetColumns();
 
-			var LP = context.Server.DbProvider.LanguageProvider;
+			var languageProvider = context.Server.DbProvider.LanguageProvider;
 			foreach (Column column in colList)
 			{
 				strColumns += string.Format("{0}, ",column.SafeName);
 			
-				if (LP.IsNumericDataType(column.DataType))
+				if (languageProvider.IsNumericDataType(column.DataType))
 				{
 					strValues += "{" + cnt.ToString () + "}, ";
 				}
@@ -44,8 +44,7 @@ namespace DbStudio.Data.SqlServer.Script
 				context.Selectable.SafeNameWithSchema, strColumns, strValues);
 
 			var builder = new StringBuilder();
-			var db = context.Server.DbProvider;
-			var tbl = db.MetadataProvider.GetData(context.Selectable, context.RowCount);
+			var tbl = context.Server.DbProvider.MetadataProvider.GetData(context.Selectable, context.RowCount);
 
 			if (tbl.Rows.Count > 0)
 			{
