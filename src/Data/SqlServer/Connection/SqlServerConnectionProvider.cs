@@ -8,13 +8,11 @@ namespace DbStudio.Data.SqlServer.Connection
     {
         public string GetConnectionString(ConnectionInfo connection)
         {
-            var connectionString = string.Empty;
-
             // An empty or whitespace database name is replaced with master, and the passed object
             // is changed as well.
             if (string.IsNullOrWhiteSpace(connection.DatabaseName))
             {
-                connection.DatabaseName = "master";
+                connection.DatabaseName = SqlServerStaticProvider.DEFAULT_DATABASE;
             }
 
             // The builder quotes each value, so a semicolon or equals sign in a name or password
@@ -30,9 +28,8 @@ namespace DbStudio.Data.SqlServer.Connection
                 builder.Password = connection.Password;
             }
             builder.InitialCatalog = connection.DatabaseName;
-            connectionString = builder.ConnectionString;
 
-            return connectionString;
+            return builder.ConnectionString;
         }
 
         /// <summary>
