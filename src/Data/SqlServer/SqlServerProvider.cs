@@ -37,9 +37,9 @@ namespace DbStudio.Data.SqlServer
         /// Used where no server exists yet, e.g. to get the connection provider for a
         /// ConnectionInfo.
         /// </summary>
-        internal SqlServerProvider(DbEngine DbEngine)
+        internal SqlServerProvider(DbEngine dbEngine)
         {
-            _dbEngine = DbEngine;
+            _dbEngine = dbEngine;
         }
 
         public ICodeCompletionBinding CodeCompletionBinding
@@ -323,11 +323,11 @@ namespace DbStudio.Data.SqlServer
                
                 while (reader.Read())
                 {
-                    string IndexName = reader["name"].ToString();
+                    string indexName = reader["name"].ToString();
 
-                    if (!string.IsNullOrWhiteSpace(IndexName))
+                    if (!string.IsNullOrWhiteSpace(indexName))
                     {
-                        items.Add(new Index(IndexName, selectable));
+                        items.Add(new Index(indexName, selectable));
                     }
                 }                
             }
