@@ -235,8 +235,6 @@ namespace DbStudio.Data.SqlServer
 
     class SqlServerStaticProvider : IStaticProvider
     {
-        static List<String> _keywords = new List<String>();
-
         internal const String LOCAL_SERVER = "localhost";
         internal const String DEFAULT_DATABASE = "master";
 
