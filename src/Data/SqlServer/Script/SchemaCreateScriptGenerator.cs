@@ -5,7 +5,7 @@ namespace DbStudio.Data.SqlServer.Script
     class SchemaCreateScriptGenerator : AbstractScriptGenerator
     {
         /// <summary>
-        /// Name goes in unbracketed, so names needing quotes must be edited by hand.
+        /// Name goes in bracketed, in its safe form.
         /// </summary>
         public override string Generate(ScriptContext context)
         {
