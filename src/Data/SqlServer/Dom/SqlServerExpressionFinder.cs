@@ -14,9 +14,7 @@ namespace DbStudio.Data.SqlServer.Dom
        
         public ExpressionResult FindExpression(string text, int offset)
         {
-            var word = string.Empty;
-
-            return new ExpressionResult(word);
+            return new ExpressionResult(string.Empty);
         }
 
         public ExpressionResult FindFullExpression(string text, int offset)
