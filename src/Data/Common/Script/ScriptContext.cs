@@ -79,11 +79,8 @@ namespace DbStudio.Data.Common.Script
             this.ScriptType = scriptType;
         }
 
-        /// <summary>
-        /// Casts to ISelectable so the chained call reaches the ISelectable constructor.
-        /// </summary>
         public ScriptContext(Selectable selectable, int rowCount)
-            : this((ISelectable)selectable)
+            : this(selectable)
         {
             this.RowCount = rowCount;
         }
