@@ -45,9 +45,7 @@ namespace DbStudio.Data
 				if (_cache.ForeignTables == null)
 					InitializeForeignTables();
 
-				// we need to create an array seperately with implicit cast between ForeignTable and Table
-				Table[] dts = _cache.ForeignTables.ToArray();
-				return dts;
+				return _cache.ForeignTables.ToArray();
 			}
 		}
 
