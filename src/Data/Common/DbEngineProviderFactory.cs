@@ -17,8 +17,7 @@ namespace DbStudio.Data.Common
         /// </summary>
         internal IDbEngineProvider GetDbEngineProvider(IServer server)
         {
-            var de = server.DbEngine;
-            switch (de)
+            switch (server.DbEngine)
             {
                 case DbEngine.PostgreSql:
                     return new DbStudio.Data.PostgreSql.PostgreSqlProvider(server);
