@@ -33,16 +33,16 @@ namespace DbStudio.Data.Common
         /// <summary>
         /// Builds a provider from the engine alone, when no server object exists yet.
         /// </summary>
-        internal IDbEngineProvider GetDbEngineProvider(DbEngine DbEngine)
+        internal IDbEngineProvider GetDbEngineProvider(DbEngine dbEngine)
         {
-            switch (DbEngine)
+            switch (dbEngine)
             {
                 case DbEngine.PostgreSql:
-                    return new DbStudio.Data.PostgreSql.PostgreSqlProvider(DbEngine);
+                    return new DbStudio.Data.PostgreSql.PostgreSqlProvider(dbEngine);
                 case DbEngine.SqlServer:
-                    return new DbStudio.Data.SqlServer.SqlServerProvider(DbEngine);
+                    return new DbStudio.Data.SqlServer.SqlServerProvider(dbEngine);
                 default:
-                    throw new NotImplementedException("DatabaseProvider not implemented for " + DbEngine.ToString());
+                    throw new NotImplementedException("DatabaseProvider not implemented for " + dbEngine.ToString());
             }
         }
     }
