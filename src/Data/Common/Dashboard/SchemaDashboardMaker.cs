@@ -27,21 +27,21 @@ namespace DbStudio.Data.Common.Dashboard {
 
             // Unsupported kinds get no section at all. Each kind keeps its own sectionN class, so
             // a missing section does not shift the styling of the others.
-            IDbFeatureProvider providerFeature = _schema.Server.DbProvider.DbFeatureProvider;
+            IDbFeatureProvider featureProvider = _schema.Server.DbProvider.DbFeatureProvider;
 
-            if (providerFeature.IsFeatureSupported(DbFeature.Table)) {
+            if (featureProvider.IsFeatureSupported(DbFeature.Table)) {
                 sb.AppendFormat("<div class=\"section1\"><h3>Tables</h3><p>{0}</p></div>", _schema.Tables.Count());
             }
 
-            if (providerFeature.IsFeatureSupported(DbFeature.View)) {
+            if (featureProvider.IsFeatureSupported(DbFeature.View)) {
                 sb.AppendFormat("<div class=\"section2\"><h3>Views</h3><p>{0}</p></div>", _schema.Views.Count());
             }
 
-            if (providerFeature.IsFeatureSupported(DbFeature.StoredProcedure)) {
+            if (featureProvider.IsFeatureSupported(DbFeature.StoredProcedure)) {
                 sb.AppendFormat("<div class=\"section3\"><h3>Procedures</h3><p>{0}</p></div>", _schema.Procedures.Count());
             }
 
-            if (providerFeature.IsFeatureSupported(DbFeature.Function)) {
+            if (featureProvider.IsFeatureSupported(DbFeature.Function)) {
                 sb.AppendFormat("<div class=\"section4\"><h3>Functions</h3><p>{0}</p></div>", _schema.Functions.Count());
             }
 
