@@ -1,6 +1,5 @@
 namespace DbStudio.Data.Common
 {
-#warning PostgreSql specific
     /// <summary>
     /// Engines this tool can talk to.
     /// </summary>
