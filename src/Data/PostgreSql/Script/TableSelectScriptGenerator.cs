@@ -16,7 +16,7 @@ namespace DbStudio.Data.PostgreSql.Script
             sbOut.Append("SELECT ");
             switch (context.ScriptType)
             {
-                case 0:
+                case DbObjectScriptType.Select:
                     Column[] columns = context.Selectable.GetColumns();
                     // A table with no known columns falls back to SELECT *.
                     if (columns.Length != 0)
@@ -35,10 +35,10 @@ namespace DbStudio.Data.PostgreSql.Script
                     }
 
                     break;
-                case 1:
+                case DbObjectScriptType.SelectCountBig:
                     sbOut.Append("COUNT(1)");
                     break;
-                case 2:
+                case DbObjectScriptType.SelectCount:
                     sbOut.Append("COUNT(*)");
                     break;
             }
