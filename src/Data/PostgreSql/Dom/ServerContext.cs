@@ -32,7 +32,7 @@ namespace DbStudio.Data.PostgreSql.Dom
         /// <summary>
         /// Returns the database given to the constructor.
         /// </summary>
-        public IDatabase Table
+        public IDatabase Database
         {
             get { return _database; }
             set { _database = value; }
