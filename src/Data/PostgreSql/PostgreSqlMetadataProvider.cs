@@ -322,7 +322,7 @@ namespace DbStudio.Data.PostgreSql
         {
             // The database has a null server, so ConnectionString on this schema depends on Schema
             // and Database with no server, which this code does not show.
-            ISchema schema  = new Schema("pg_catalog", new Database("postgres", null));
+            ISchema schema  = new Schema("pg_catalog", new Database(PostgreSqlStaticProvider.DEFAULT_DATABASE, null));
             return GetFunctions(schema);
         }
 

@@ -25,7 +25,7 @@ namespace DbStudio.Data.PostgreSql.Connection
         {
             if (string.IsNullOrWhiteSpace(connection.DatabaseName))
             {
-                connection.DatabaseName = "postgres";
+                connection.DatabaseName = PostgreSqlStaticProvider.DEFAULT_DATABASE;
             }
 
             string connectionString;
