@@ -282,22 +282,22 @@ namespace DbStudio.Data.PostgreSql
         /// <see cref="DbStudio.Data.Common.IMetadataProvider.GetViews(ISchema)"/>
         public List<View> GetViews(ISchema schema)
         {
-            List<View> tables = new List<View>();
+            List<View> views = new List<View>();
             string queryText = string.Format("SELECT table_name, table_schema FROM information_schema.Tables WHERE table_schema = '{0}' AND table_type = 'VIEW' ORDER BY table_name;", EscapeLiteral(schema.Name));
 
             IDataProvider provider = new PostgreSqlDataProvider(schema.ConnectionString);
             using (IDataReader reader = provider.ExecuteReader(queryText))
             {
                 while (reader.Read())
-                    tables.Add(new View(reader["table_name"].ToString(), schema));
+                    views.Add(new View(reader["table_name"].ToString(), schema));
             }
-            return tables;
+            return views;
         }
 
         /// <see cref="DbStudio.Data.Common.IMetadataProvider.GetFunctions(ISchema)"/>
         public List<Function> GetFunctions(ISchema schema)
         {
-            List<Function> tables = new List<Function>();
+            List<Function> functions = new List<Function>();
             // Overloads share a proname, so each function is identified by its oid. The return
             // type and argument list come back as the server formats them.
             string queryText = string.Format(@"select f.oid, f.proname function_name,  
@@ -311,9 +311,9 @@ namespace DbStudio.Data.PostgreSql
             using (IDataReader reader = provider.ExecuteReader(queryText))
             {
                 while (reader.Read())
-                    tables.Add(new Function(Convert.ToUInt32(reader["oid"]), reader["function_name"].ToString(), reader["return_type"].ToString(), reader["arguments"].ToString(), schema));
+                    functions.Add(new Function(Convert.ToUInt32(reader["oid"]), reader["function_name"].ToString(), reader["return_type"].ToString(), reader["arguments"].ToString(), schema));
             }
-            return tables;
+            return functions;
         }
 
 
