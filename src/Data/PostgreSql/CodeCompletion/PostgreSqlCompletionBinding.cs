@@ -23,8 +23,6 @@ namespace DbStudio.Data.PostgreSql.CodeCompletion
 
         public override bool HandleKeyPress(DbStudioEditorControl editor, char ch)
         {
-            int carOffset = editor.ActiveTextAreaControl.Caret.Offset;
-
             // Letters, underscore, space and dot open completion; any other key goes to the base
             // binding.
             if (char.IsLetter(ch) || ch == '_' || ch == ' ' || ch == '.')
