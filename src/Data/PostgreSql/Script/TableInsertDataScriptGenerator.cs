@@ -18,11 +18,11 @@ namespace DbStudio.Data.PostgreSql.Script
             string columns = string.Empty;
             string values = string.Empty;
             int i = 0;
-            Column[] columnsc = context.Selectable.GetColumns();
+            Column[] columnList = context.Selectable.GetColumns();
             ILanguageProvider lp = context.Server.DbProvider.LanguageProvider;
 
             //Build insert sql for the selectable
-            foreach (Column column in columnsc)
+            foreach (Column column in columnList)
             {
                 columns += string.Format("{0}, ", column.SafeName);
                 // Numeric columns get a bare placeholder and all others a quoted one. For columns
