@@ -100,7 +100,7 @@ namespace DbStudio.Gui {
     }
 
     private void ConnectForm_Load(object sender, EventArgs e) {
-      lblAppTitle.Text = "DbStudio (Beta)";
+      lblAppTitle.Text = ApplicationEx.ProductTitle;
       // Set before LoadDbEngines, when the auth list may still be empty, in which case the setter
       // does nothing; selecting an engine fills the list and picks index 0 anyway.
       this.IntegratedSecurity = true;
@@ -248,7 +248,7 @@ namespace DbStudio.Gui {
         // Index 0 is the blank entry and maps to null in _connections, so nothing is removed for
         // it.
         if (this.cboSavedConnections.SelectedIndex != -1 && cboSavedConnections.Text != string.Empty) {
-          DialogResult result = MessageBox.Show("Do you want to remove this connection?", "DbStudio (Beta)", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+          DialogResult result = MessageBox.Show("Do you want to remove this connection?", ApplicationEx.ProductTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
           if (result == DialogResult.Yes) {
             ConnectionInfo ci = _connections[cboSavedConnections.SelectedIndex];
             if (ci != null) {
@@ -259,7 +259,7 @@ namespace DbStudio.Gui {
         }
       }
       catch (Exception ex) {
-        MessageBox.Show(ex.Message, "DbStudio (Beta)", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        MessageBox.Show(ex.Message, ApplicationEx.ProductTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
       }
     }
 
@@ -298,7 +298,7 @@ namespace DbStudio.Gui {
       string server = (cboServerName.Text.Length == 0) ? sp.LocalServerName : cboServerName.Text;
       // A user name is required only for engine authentication.
       if (!IntegratedSecurity && UserName.Length == 0) {
-        MessageBox.Show("Please enter a user name.", "DbStudio (Beta)", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        MessageBox.Show("Please enter a user name.", ApplicationEx.ProductTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         return false;
       }
       string database = (cboDefaultDatabase.Text.Trim().Length == 0) ? sp.DefaultDatabase : cboDefaultDatabase.Text.Trim();
@@ -307,7 +307,7 @@ namespace DbStudio.Gui {
       // The profile is saved only after the connection test succeeds, so failed attempts are never
       // stored.
       if (!_connection.CheckConnection(out msg)) {
-        MessageBox.Show(msg, "DbStudio (Beta)", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        MessageBox.Show(msg, ApplicationEx.ProductTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
         return false;
       }
       if (chkSaveConnection.Checked) {
