@@ -11,7 +11,7 @@ namespace DbStudio.Core {
         internal static RecentOpen RecentOpen {
             get {
                 if (recentOpen == null) {
-                    recentOpen = RecentOpen.FromXmlElement(PropertyService.Get<Properties>("RecentOpen", new Properties()));
+                    recentOpen = RecentOpen.FromProperties(PropertyService.Get<Properties>("RecentOpen", new Properties()));
                 }
                 return recentOpen;
             }

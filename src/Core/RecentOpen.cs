@@ -29,7 +29,7 @@ namespace DbStudio.Core
 				recentFiles.RemoveRange(MaxLength, recentFiles.Count - MaxLength);
 		}
 
-		internal static RecentOpen FromXmlElement(Properties properties)
+		internal static RecentOpen FromProperties(Properties properties)
 		{
 			RecentOpen recentOpen = new RecentOpen();
 			foreach (string fileName in properties.Get("Files", string.Empty).Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
