@@ -28,11 +28,10 @@ namespace DbStudio.Core {
             lock (typeof(AssemblyResolver)) {
                 string namePure = name.Substring(0, name.IndexOf(","));
                 string[] parts = name.Split(',');
-                string nameFull = parts[0];
                 string culture = parts[2];
                 // Satellite resource assemblies for a specific culture get null, so the runtime
                 // falls back to neutral resources.
-                if (nameFull.EndsWith(".resources") && !culture.EndsWith("neutral")) {
+                if (namePure.EndsWith(".resources") && !culture.EndsWith("neutral")) {
                     return null;
                 }
                 if (_assemblies.ContainsKey(namePure)) {
