@@ -13,9 +13,9 @@ namespace DbStudio.Core
 		/// it; a null would turn the folders into "\Temp" and "\Logs".
 		/// </summary>
 		readonly static string		_userHomeFolder			= Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.ApplicationData), "DbStudio");
-		readonly static string		_tempFilesFolder		= @"" + _userHomeFolder + @"\Temp";
-		readonly static string		_logFilesFolder			= @"" + _userHomeFolder + @"\Logs";
-		readonly static string		_layoutFile				= @"" + _userHomeFolder + @"\Layout.xml";
+		readonly static string		_tempFilesFolder		= _userHomeFolder + @"\Temp";
+		readonly static string		_logFilesFolder			= _userHomeFolder + @"\Logs";
+		readonly static string		_layoutFile				= _userHomeFolder + @"\Layout.xml";
 		readonly static string		_connectionsFile		= Path.Combine (_userHomeFolder, "Connections.xml");
 		readonly static string		_serverStateFile		= Path.Combine (_userHomeFolder, "ServerTreeState.xml");
 		readonly static string		_queryWindowListFile	= Path.Combine (_userHomeFolder, "QueryWindowList.xml");
@@ -23,7 +23,7 @@ namespace DbStudio.Core
 		/// <summary>
 		/// {0} is filled by string.Format to name each log file.
 		/// </summary>
-		readonly static string		_logFileTemplate		= @"" + _logFilesFolder + @"\DbStudio_{0}.log";
+		readonly static string		_logFileTemplate		= _logFilesFolder + @"\DbStudio_{0}.log";
 
 
 		internal static string		UserHomeFolder
