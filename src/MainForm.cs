@@ -193,10 +193,7 @@ namespace DbStudio
         {
             recentFilesMenu.DropDownItems.Clear();
             foreach (string fileName in FileService.RecentOpen.RecentFiles)
-            {
-                string file = fileName;
-                recentFilesMenu.DropDownItems.Add(file, null, (s, e) => OpenFile(file, _serverExplorerView.SelectedServer));
-            }
+                recentFilesMenu.DropDownItems.Add(fileName, null, (s, e) => OpenFile(fileName, _serverExplorerView.SelectedServer));
             recentFilesMenu.Enabled = recentFilesMenu.DropDownItems.Count > 0;
         }
 
