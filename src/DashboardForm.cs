@@ -90,8 +90,7 @@ namespace DbStudio
 
             if (this.InvokeRequired)
             {
-                InspectCallback d = new InspectCallback(InspectObjectInternal);
-                this.Invoke(d);
+                this.Invoke(new InspectCallback(InspectObjectInternal));
             }
             else
             {
@@ -132,9 +131,9 @@ namespace DbStudio
             {
                 if (_tempFilePath != null)
                     File.Delete(_tempFilePath);
-                string filePath = _tempFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".html");
-                File.AppendAllText(filePath, templateText);
-                webDashboard.Navigate(filePath);
+                _tempFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".html");
+                File.AppendAllText(_tempFilePath, templateText);
+                webDashboard.Navigate(_tempFilePath);
             }
         }
 
