@@ -79,7 +79,7 @@ namespace DbStudio
 
         #endregion
 
-        #region Legacy Handling
+        #region Object Inspection
 
         internal void InspectObject(IServerChild objectToInspect)
         {
