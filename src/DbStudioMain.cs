@@ -17,7 +17,6 @@ namespace DbStudio
         private static SplashScreenForm _splashScreen;
         private static DbEngineProviderFactory _dbProviderFactory;
 
-        private static string[] _commandLineArgs = null;
         private static List<string> _parameterList = new List<string>();
         private static List<string> _requestedFileList = new List<string>();
 
@@ -122,8 +121,6 @@ namespace DbStudio
 
         private static void Run(string[] args)
         {
-            _commandLineArgs = args;
-
             // The exception form is registered first so failures during the rest of start-up are
             // reported.
             ExceptionForm.RegisterExceptionFormForUnhandledExceptions();
