@@ -46,20 +46,20 @@ namespace DbStudio.Core.Persistence
 
 		internal static void RemoveConnection (ConnectionInfo connection)
 		{
-			List<int>	index = new List<int>();
+			List<int>	indexes = new List<int>();
 
 			for (int i = 0; i < _connections.Count; i++)
 			{
 				if (connection.Equals(_connections[i]))
 				{
-					index.Add(i);
+					indexes.Add(i);
 				}
 			}
 
 			// Removing from the highest index down keeps the earlier indexes valid.
-			for (int i = index.Count - 1; i >= 0;  i--)
+			for (int i = indexes.Count - 1; i >= 0;  i--)
 			{
-				_connections.RemoveAt(index[i]);
+				_connections.RemoveAt(indexes[i]);
 			}
 			Save();
 
@@ -87,7 +87,7 @@ namespace DbStudio.Core.Persistence
 			string			port;
 			string			databaseName;
 			string			userId;
-			string 			t_engine;
+			string 			engineName;
 			DbEngine		dbEngine = DbEngine.PostgreSql;
 			string			password;
 			ConnectionInfo	connection;
@@ -113,10 +113,10 @@ namespace DbStudio.Core.Persistence
 						databaseName = reader.GetAttribute("DatabaseName");
 						userId = reader.GetAttribute("UserName");
 
-						t_engine = reader.GetAttribute("DbEngine");
+						engineName = reader.GetAttribute("DbEngine");
 						// On failure TryParse sets dbEngine to the enum's zero value, so the
 						// PostgreSql initializer holds for nothing beyond the first parse.
-						Enum.TryParse(t_engine, out dbEngine);
+						Enum.TryParse(engineName, out dbEngine);
 
 						connection = new ConnectionInfo (serverName, Convert.ToInt32(port), databaseName, userId, string.Empty, integratedSecurity, savePassword, dbEngine);
 
